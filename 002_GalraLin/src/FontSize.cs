@@ -1,0 +1,11 @@
+namespace GalraLin
+{
+    /// <summary>
+    /// Text size choice.
+    /// </summary>
+    public enum FontSize
+    {
+        Small,
+        Big
+    }
+}

@@ -1,0 +1,12 @@
+namespace GalraLin
+{
+    /// <summary>
+    /// How a UI element appears or leaves.
+    /// </summary>
+    public enum GameUIBehavior
+    {
+        FlyIn,
+        Hide,
+        Show
+    }
+}

@@ -1,0 +1,14 @@
+namespace GalraLin.Kinds
+{
+    /// <summary>
+    /// Kind of music track.
+    /// </summary>
+    public enum MusicKind
+    {
+        None,
+        Level,
+        Menu,
+        Fanfare,
+        Crickets
+    }
+}

@@ -1,0 +1,12 @@
+namespace GalraLin.Kinds
+{
+    /// <summary>
+    /// How a particle moves.
+    /// </summary>
+    public enum ParticleKind
+    {
+        Static,
+        Jump,
+        Bounce
+    }
+}

@@ -1,0 +1,31 @@
+namespace GalraLin
+{
+    /// <summary>
+    /// Cause of a movement; Involuntary is the default.
+    /// </summary>
+    public enum MovementType
+    {
+        Involuntary,
+        Voluntary,
+        Scripted,
+        Utility,
+        Nothing
+    }
+
+    /// <summary>
+    /// Tile parity filter.
+    /// </summary>
+    public enum Oddity
+    {
+        Any,
+        Even,
+        Odd
+    }
+
+    public enum Orientation
+    {
+        Horizontal,
+        Vertical,
+        None
+    }
+}

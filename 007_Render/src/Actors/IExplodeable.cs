@@ -1,0 +1,10 @@
+namespace Render.Actors
+{
+  /// <summary>
+  /// Actors that can be destroyed with an explosion effect.
+  /// </summary>
+  public interface IExplodeable
+  {
+    void Explode();
+  }
+}

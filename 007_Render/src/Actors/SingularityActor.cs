@@ -1,0 +1,51 @@
+using System.Linq;
+using GalraLin;
+using VisualCore;
+using VisualCore.Particles;
+using World.Elements;
+using World.Elements.Enemies;
+
+namespace Render.Actors
+{
+    /// <summary>
+    /// Objective actor drawn flat. It plays the send effect and clears the teleported Albodo.
+    /// </summary>
+    public class SingularityActor : ObjectiveActor
+    {
+        public Singularity Singularity { get; private set; }
+
+        public SingularityActor(Singularity singularity)
+            : base(singularity, "Singularity")
+        {
+            base.IsFlat = true;
+
+            Singularity = singularity;
+        }
+
+        protected override void OnObjectiveStatusChanged()
+        {
+            base.OnObjectiveStatusChanged();
+            // A fixed problem cues the ProblemFixedEnded animation on this actor, in addition to
+            // the cue made by the base class.
+            if (Singularity.ObjectiveStatus == ObjectiveStatus.ProblemFixed)
+            {
+                this.Cue(new Cue(GameEvent.ProblemFixedEnded), true);
+            }
+        }
+
+        public void Send()
+        {
+            this.Cue(new Cue(GameEvent.ElementTeleported), true);
+
+            // Only the first Albodo on the singularity's tile is removed.
+            Element teleportedElement = Singularity.Level[Singularity.MapLocation].Elements.Where(t => t.Category == GameObjectKind.Albodo).FirstOrDefault();
+            if (teleportedElement != null)
+            {
+                PaintableObject po = teleportedElement.VisualData as PaintableObject;
+                this.VisualManager.CueParticle(GameEvent.ActiveSprite, po, null);
+                // The particle is cued on the sprite before the sprite expires.
+                po.Expire();
+            }
+        }
+    }
+}

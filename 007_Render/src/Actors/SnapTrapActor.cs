@@ -1,0 +1,72 @@
+using System;
+using GalraLin;
+using VisualCore;
+using VisualCore.Animation;
+using World.Elements;
+using World.Elements.Enemies;
+
+namespace Render.Actors
+{
+    /// <summary>
+    /// Actor for a trap that sleeps, wakes and snaps, with larger animations for bigger victims.
+    /// </summary>
+    public class SnapTrapActor : Actor
+    {
+        public SnapTrap SnapTrap { get; private set; }
+
+        public SnapTrapActor(SnapTrap snapTrap)
+            : base(snapTrap, "SnapTrap")
+        {
+            SnapTrap = snapTrap;
+            SnapTrap.Waking += SnapTrap_Waking;
+            SnapTrap.Snapping += SnapTrap_Snapping;
+            SnapTrap.Awake += SnapTrap_Awake;
+        }
+
+        void SnapTrap_Awake(object sender, EventArgs e)
+        {
+            this.Cue(new Cue(GameEvent.Stand), true);
+        }
+
+        public override void OnActivated()
+        {
+            base.OnActivated();
+
+            // Changes how the trap sorts against other sprites.
+            base.SortModifier = 1;
+
+            this.Cue(new Cue(GameEvent.Sleep), true);
+        }
+
+        protected override void OnAnimationEnded(AnimationEndedEventArgs e)
+        {
+            base.OnAnimationEnded(e);
+
+            // Snap animations loop into their Unsnap animation, so the trap keeps resetting after
+            // each snap.
+            if (e.Cue.Category == GameEvent.Snap || e.Cue.Category == GameEvent.Unsnap)
+            {
+                this.Cue(new Cue(GameEvent.Unsnap), true);
+            }
+            else if (e.Cue.Category == GameEvent.SnapBig || e.Cue.Category == GameEvent.UnsnapBig)
+            {
+                this.Cue(new Cue(GameEvent.UnsnapBig), true);
+            }
+        }
+
+        void SnapTrap_Snapping(object sender, Element e)
+        {
+            // Crates, crawlers and squabs trigger the big snap. Everything else triggers the small
+            // one.
+            if (e.Category == GameObjectKind.Crate || e.Category == GameObjectKind.Crawler || e.Category == GameObjectKind.Squab)
+                this.Cue(new Cue(GameEvent.SnapBig), true);
+            else
+                this.Cue(new Cue(GameEvent.Snap), true);
+        }
+
+        void SnapTrap_Waking(object sender, EventArgs e)
+        {
+            this.Cue(new Cue(GameEvent.Wake), true);
+        }
+    }
+}

@@ -1,0 +1,101 @@
+using System;
+using GalraLin;
+using Microsoft.Xna.Framework;
+using VisualCore;
+using VisualCore.Animation;
+using VisualCore.Particles;
+using World.Elements;
+using World.Elements.Enemies;
+
+namespace Render.Actors
+{
+    /// <summary>
+    /// Actor for a chain of teleporters. The gate animation runs from the first teleporter along
+    /// the chain through Next.
+    /// </summary>
+    public class TeleporterActor : Actor
+    {
+        public Teleporter Teleporter { get; private set; }
+
+        public TeleporterActor(Teleporter teleporter)
+            : base(teleporter, "Teleporter")
+        {
+            Teleporter = teleporter;
+            Teleporter.TeleportSendingSucceeded += Teleporter_TeleportSendingSucceeded;
+            Teleporter.TeleportSendingFailed += Teleporter_TeleportSendingFailed;
+            Teleporter.TeleportReceivingSucceeded += Teleporter_TeleportReceivingSucceeded;
+            Teleporter.TeleportReceivingFailed += Teleporter_TeleportReceivingFailed;
+
+            base.IsFlat = true;
+        }
+
+        public override void OnActivated()
+        {
+            base.OnActivated();
+            if (Teleporter.IsFirst)
+                this.Cue(new Cue(GameEvent.GateIdle), true);
+        }
+
+        protected override void OnAnimationEnded(AnimationEndedEventArgs e)
+        {
+            base.OnAnimationEnded(e);
+
+            // When the gate animation ends, the next teleporter starts its own, so the animation
+            // moves down the chain.
+            if (e.Cue.Category == GameEvent.GateIdle && Teleporter.Next != null)
+            {
+                // Start the gate animation on the next teleporter
+                (Teleporter.Next.VisualData as TeleporterActor).Cue(new Cue(GameEvent.GateIdle), true);
+            }
+        }
+
+        protected override void OnUndoing()
+        {
+            base.OnUndoing();
+            // On undo, only the first teleporter restarts the chain; the others go back to
+            // standing.
+            if (Teleporter.IsFirst)
+                this.Cue(new Cue(GameEvent.GateIdle), true);
+            else
+                this.Cue(new Cue(GameEvent.Stand), true);
+        }
+
+        void Teleporter_TeleportReceivingFailed(object sender, EventArgs e)
+        {
+            // Returns early when the teleporter has already been removed from a level.
+            if (Teleporter.Level == null)
+                return;
+
+            for (int i = 0; i < Teleporter.Level[Teleporter.MapLocation].Elements.Count; i++)
+            {
+                Element t = Teleporter.Level[Teleporter.MapLocation].Elements[i];
+
+                // Every element on the tile except a cauldron is thrown up at half the hop
+                // momentum.
+                if (t.Category != GameObjectKind.Cauldron) // Super Hard-Coded!
+                {
+                    (t.VisualData as PaintableObject).Momentum = new Vector3(0, 0, RenderUtilities.HopMomentum.Z / 2);
+                }
+            }
+
+            this.Cue(new Cue(GameEvent.ShootingPoop), true);
+        }
+
+        void Teleporter_TeleportReceivingSucceeded(object sender, Element e)
+        {
+            this.Cue(new Cue(GameEvent.ElementReceived), true);
+            this.VisualManager.CueParticle(GameEvent.ActiveSprite, e.VisualData as PaintableObject, null);
+        }
+
+        void Teleporter_TeleportSendingFailed(object sender, EventArgs e)
+        {
+            this.Cue(new Cue(GameEvent.TeleportFailed), true);
+        }
+
+        void Teleporter_TeleportSendingSucceeded(object sender, Element e)
+        {
+            this.Cue(new Cue(GameEvent.ElementTeleported), true);
+            this.VisualManager.CueParticle(GameEvent.ActiveSprite, e.VisualData as PaintableObject, null);
+        }
+    }
+}

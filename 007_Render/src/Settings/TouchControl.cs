@@ -1,0 +1,13 @@
+namespace Render.Settings
+{
+  /// <summary>
+  /// Touch input schemes that can be chosen in settings.
+  /// </summary>
+  public enum TouchControl
+  {
+    Swipe,
+    Dpad,
+    DpadPlus,
+    None
+  }
+}

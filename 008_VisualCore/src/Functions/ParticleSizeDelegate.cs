@@ -1,0 +1,9 @@
+using VisualCore.Particles;
+
+namespace VisualCore.Functions
+{
+    /// <summary>
+    /// Computes a size for the given particle.
+    /// </summary>
+    public delegate int ParticleSizeDelegate(PaintableParticle particle);
+}
