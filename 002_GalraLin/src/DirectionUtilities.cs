@@ -103,7 +103,7 @@ namespace GalraLin
         = new ReadOnlyCollection<Direction>(_cardinalDirectionList);
     }
 
-    public static Direction GetOppositeDirection(Direction direction)
+    public static Direction GetOppositeDirection(this Direction direction)
     {
       switch (direction)
       {

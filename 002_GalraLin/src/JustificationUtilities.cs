@@ -7,7 +7,7 @@ namespace GalraLin
     /// left; North, South and None are centered.
     /// </summary>
     public static HorizontalJustification GetHorizontalJustificationFromDirection(
-      Direction direction)
+      this Direction direction)
     {
       switch (direction)
       {
@@ -29,7 +29,7 @@ namespace GalraLin
     /// one gives Bottom.
     /// </summary>
     public static VerticalJustification GetVerticalJustificationFromDirection(
-      Direction direction)
+      this Direction direction)
     {
       switch (direction)
       {

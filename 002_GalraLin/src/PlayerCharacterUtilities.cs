@@ -46,7 +46,7 @@ namespace GalraLin
     /// Only GenericPlayer is replaced; WarkAndWimble passes through unchanged.
     /// </summary>
     public static PreferredCharacter CoerceToNonGenericCharacter(
-      PreferredCharacter preferredCharacter)
+      this PreferredCharacter preferredCharacter)
     {
       return preferredCharacter == PreferredCharacter.GenericPlayer
         ? PreferredCharacter.Wark
@@ -82,7 +82,7 @@ namespace GalraLin
     /// Enum.TryParse is case-sensitive here and also accepts numeric strings. Null or an unknown
     /// name gives GenericPlayer.
     /// </summary>
-    public static PreferredCharacter GetPlayerCharacterFromName(string name)
+    public static PreferredCharacter GetPlayerCharacterFromName(this string name)
     {
       PreferredCharacter character;
 
@@ -101,7 +101,7 @@ namespace GalraLin
     /// anything added.
     /// </summary>
     public static PreferredCharacter AddPlayerCharacterAvailability(
-      PreferredCharacter originalCharacter, PreferredCharacter newCharacter)
+      this PreferredCharacter originalCharacter, PreferredCharacter newCharacter)
     {
       if (originalCharacter == PreferredCharacter.GenericPlayer)
       {

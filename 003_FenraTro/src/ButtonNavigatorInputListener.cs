@@ -65,52 +65,52 @@ namespace FenraTro
             {
                 ButtonNavigationState.EnableButtonNavigation(ButtonNavigationKind.Keyboard);
                 _nextMoveCoolDownTimer.Start();
-                MoveFocus?.Invoke(this, Direction.Left);
+                MoveFocus?.Invoke(this, Direction.West);
             }
             else if (KeyboardStateHolder.State.IsKeyDown(Keys.Up) || KeyboardStateHolder.State.IsKeyDown(Keys.W))
             {
                 ButtonNavigationState.EnableButtonNavigation(ButtonNavigationKind.Keyboard);
                 _nextMoveCoolDownTimer.Start();
-                MoveFocus?.Invoke(this, Direction.Up);
+                MoveFocus?.Invoke(this, Direction.North);
             }
             else if (KeyboardStateHolder.State.IsKeyDown(Keys.Right) || KeyboardStateHolder.State.IsKeyDown(Keys.D))
             {
                 ButtonNavigationState.EnableButtonNavigation(ButtonNavigationKind.Keyboard);
                 _nextMoveCoolDownTimer.Start();
-                MoveFocus?.Invoke(this, Direction.Right);
+                MoveFocus?.Invoke(this, Direction.East);
             }
             else if (KeyboardStateHolder.State.IsKeyDown(Keys.Down) || KeyboardStateHolder.State.IsKeyDown(Keys.S))
             {
                 ButtonNavigationState.EnableButtonNavigation(ButtonNavigationKind.Keyboard);
                 _nextMoveCoolDownTimer.Start();
-                MoveFocus?.Invoke(this, Direction.Down);
+                MoveFocus?.Invoke(this, Direction.South);
             }
             else if (GamePadStateHolder.State.IsButtonDown(Buttons.DPadLeft) || GamePadStateHolder.State.ThumbSticks.Left.X < -0.3f)
             {
                 ButtonNavigationState.EnableButtonNavigation(ButtonNavigationKind.Gamepad);
                 _nextMoveCoolDownTimer.Start();
-                MoveFocus?.Invoke(this, Direction.Left);
+                MoveFocus?.Invoke(this, Direction.West);
 
             }
             else if (GamePadStateHolder.State.IsButtonDown(Buttons.DPadUp) || GamePadStateHolder.State.ThumbSticks.Left.Y > 0.3f)
             {
                 ButtonNavigationState.EnableButtonNavigation(ButtonNavigationKind.Gamepad);
                 _nextMoveCoolDownTimer.Start();
-                MoveFocus?.Invoke(this, Direction.Up);
+                MoveFocus?.Invoke(this, Direction.North);
 
             }
             else if (GamePadStateHolder.State.IsButtonDown(Buttons.DPadRight) || GamePadStateHolder.State.ThumbSticks.Left.X > 0.3f)
             {
                 ButtonNavigationState.EnableButtonNavigation(ButtonNavigationKind.Gamepad);
                 _nextMoveCoolDownTimer.Start();
-                MoveFocus?.Invoke(this, Direction.Right);
+                MoveFocus?.Invoke(this, Direction.East);
 
             }
             else if (GamePadStateHolder.State.IsButtonDown(Buttons.DPadDown) || GamePadStateHolder.State.ThumbSticks.Left.Y < -0.3f)
             {
                 ButtonNavigationState.EnableButtonNavigation(ButtonNavigationKind.Gamepad);
                 _nextMoveCoolDownTimer.Start();
-                MoveFocus?.Invoke(this, Direction.Down);
+                MoveFocus?.Invoke(this, Direction.South);
 
             }
 

@@ -63,11 +63,11 @@ namespace TalteroAudio
             VolumeMultiplier = volumeMultiplier;
 
             // The single modes read the first instance, so they need at least one sound.
-            if (Behavior == SoundSetBehavior.SingleSound
-                || Behavior == SoundSetBehavior.SingleSoundInterruptOnPlay)
+            if (Behavior == SoundSetBehavior.Singleton
+                || Behavior == SoundSetBehavior.SingletonRestart)
                 _singletonInstance = _soundEffectList[0];
-            else if (Behavior == SoundSetBehavior.MultipleSoundsPerSetMasQ
-                || Behavior == SoundSetBehavior.MultipleSoundsPerSet)
+            else if (Behavior == SoundSetBehavior.MultipleUnique
+                || Behavior == SoundSetBehavior.Multiple)
             {
                 _multipleAvailableList = new RandomCollection<SoundEffectInstance>(_soundEffectList);
                 _multipleUnavailableList = new List<SoundEffectInstance>();
@@ -79,7 +79,7 @@ namespace TalteroAudio
 
         public void Play()
         {
-            if (Behavior == SoundSetBehavior.MultipleSoundsPerSet)
+            if (Behavior == SoundSetBehavior.Multiple)
             {
                 // Returns finished instances to the idle list before one is chosen.
                 RecycleInstances();
@@ -100,7 +100,7 @@ namespace TalteroAudio
                     instance.Play();
                 }
             }
-            else if (Behavior == SoundSetBehavior.SingleSound)
+            else if (Behavior == SoundSetBehavior.Singleton)
             {
                 // A new play is ignored while the current sound is still going.
                 if (_singletonInstance.State == SoundState.Playing)
@@ -109,7 +109,7 @@ namespace TalteroAudio
                 _singletonInstance = _soundEffectList.GetRandom();
                 _singletonInstance.Play();
             }
-            else if (Behavior == SoundSetBehavior.SingleSoundInterruptOnPlay)
+            else if (Behavior == SoundSetBehavior.SingletonRestart)
             {
                 // Cuts off the current sound so only one is ever audible.
                 if (_singletonInstance.State == SoundState.Playing)
@@ -118,7 +118,7 @@ namespace TalteroAudio
                 _singletonInstance = _soundEffectList.GetRandom();
                 _singletonInstance.Play();
             }
-            else if (Behavior == SoundSetBehavior.MultipleSoundsPerSetMasQ)
+            else if (Behavior == SoundSetBehavior.MultipleUnique)
             {
                 // Fixed pool: when all instances are busy, the play is dropped.
                 RecycleInstances();

@@ -8,7 +8,8 @@ namespace TalteroAudio
 {
     /// <summary>
     /// Plays the tune for the cued MusicKind, moves from intro to body, and fades out on request.
-    /// Update must be called every frame for the fade and the intro switch to happen. It listens
+    /// Update must be called every frame for the fade, the intro switch and the audio engine's
+    /// own work to happen. It listens
     /// for requests from creation until Dispose.
     /// </summary>
     public class TunePlayer : IDisposable
@@ -182,6 +183,8 @@ namespace TalteroAudio
 
         public void Update(GameTime gameTime)
         {
+            FmodEngine.FmodEngine.Update();
+
             if (_isFading)
             {
                 _fadeTimeRemaining -= gameTime.ElapsedGameTime;

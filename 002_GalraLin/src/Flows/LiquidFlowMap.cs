@@ -13,6 +13,8 @@ namespace GalraLin.Flows
             Instance = new LiquidFlowMap();
         }
 
+        public static LiquidFlowMap Instance { get; private set; }
+
         private LiquidFlowMap()
         {
             BuildFlowSourceDictionary();

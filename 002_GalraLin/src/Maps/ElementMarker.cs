@@ -13,17 +13,17 @@ namespace GalraLin.Maps
     { }
 
     public ElementMarker(
-      string name,
-      int x, int y,
-      GameObjectKind kind,
-      Direction facing,
-      int index,
-      string stageName)
-      : base(name, x, y)
+      string markerName,
+      int mapX, int mapY,
+      GameObjectKind elementType,
+      Direction direction,
+      int colorSetIndex = 0,
+      string stageName = null)
+      : base(markerName, mapX, mapY)
     {
-      this.Kind = kind;
-      this.Facing = facing;
-      this.Index = index;
+      this.Kind = elementType;
+      this.Facing = direction;
+      this.Index = colorSetIndex;
       this.StageName = stageName;
     }
 

@@ -61,6 +61,11 @@ namespace GalraLin.Maps
       _stickers.Clear();
     }
 
+    private List<ElementMarker> _elements;
+    private List<TileMarker> _tiles;
+    private List<FlowMarker> _flows;
+    private List<StickerMarker> _stickers;
+
     public void FromXElement(XElement mapDataElement)
     {
       // Loading replaces earlier contents instead of merging with them.
