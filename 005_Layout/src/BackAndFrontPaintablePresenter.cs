@@ -62,7 +62,7 @@ namespace Layout
 
             // The foreground is always centered, ignoring its own justification; if it is larger
             // than the space left after padding and margin, it is clamped to fill that space.
-            var widthSpan = LayoutUtilities.Justify(DestinationRectangle.Left, DestinationRectangle.Width, Padding, Foreground.DestinationRectangle.Width, Foreground.Margin, HorizontalJustification.Middle);
+            var widthSpan = LayoutUtilities.Justify(DestinationRectangle.Left, DestinationRectangle.Width, Padding, Foreground.DestinationRectangle.Width, Foreground.Margin, HorizontalJustification.Center);
             var heightSpan = LayoutUtilities.Justify(DestinationRectangle.Top, DestinationRectangle.Height, Padding, Foreground.DestinationRectangle.Height, Foreground.Margin, VerticalJustification.Center);
 
             Foreground.Arrange(LayoutUtilities.RectangleFromSpans(widthSpan, heightSpan));
@@ -111,42 +111,42 @@ namespace Layout
 
             // A disabled element keeps its disabled look and gets no hover highlight.
             if (IsEnabled)
-                Cue(new Cue(GameEvent.HighLightOn));
+                Cue(new Cue(GameEvent.MousedOver));
         }
         internal override void OnMouseLeave()
         {
             base.OnMouseLeave();
 
             if (IsEnabled)
-                Cue(new Cue(GameEvent.HighLightOff));
+                Cue(new Cue(GameEvent.Idle));
         }
         internal override void OnPressed()
         {
             base.OnPressed();
 
             // Press and release cue both paintables whether or not the element is enabled.
-            Cue(new Cue(GameEvent.HighLightActivate));
+            Cue(new Cue(GameEvent.Pressed));
         }
 
         internal override void OnReleased()
         {
             base.OnReleased();
 
-            Cue(new Cue(GameEvent.HighLightOff));
+            Cue(new Cue(GameEvent.Idle));
         }
 
         internal override void OnEnabled()
         {
             base.OnEnabled();
 
-            Cue(new Cue(GameEvent.HighLightOff));
+            Cue(new Cue(GameEvent.Idle));
         }
 
         internal override void OnDisabled()
         {
             base.OnDisabled();
 
-            Cue(new Cue(GameEvent.HighLightDisable));
+            Cue(new Cue(GameEvent.Disabled));
         }
 
 

@@ -91,9 +91,9 @@ namespace Layout
             if (!IsEnabled)
                 return;
 
-            // While the button is still focused, the removal does not force an update, so the
-            // focused look stays.
-            RemoveInteractingSource(InteractionSource.Focus, forceUpdate: !IsFocused);
+            // Only a release while the button is still focused clicks it; the release that comes
+            // with losing focus does not.
+            RemoveInteractingSource(InteractionSource.Focus, ignoreClick: !IsFocused);
         }
 
         // All buttons pass cues to the underlying presenter.

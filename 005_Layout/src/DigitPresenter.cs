@@ -40,9 +40,9 @@ namespace Layout
         }
 
         /// <summary>
-        /// Normal size uses "Digit"; any other size uses "DigitBig".
+        /// Small size uses "Digit"; any other size uses "DigitBig".
         /// </summary>
-        public DigitPresenter(FontSize fontSize) : base(fontSize == FontSize.Normal ? "Digit" : "DigitBig")
+        public DigitPresenter(FontSize fontSize) : base(fontSize == FontSize.Small ? "Digit" : "DigitBig")
         {
 
         }

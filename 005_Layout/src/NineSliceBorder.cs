@@ -38,7 +38,7 @@ namespace Layout
             for (var i = 0; i < DirectionUtilities.Directions.Count; i++)
             {
                 var paintable = new BasicPaintable("9SliceBorder", VisualLayer.UI);
-                paintable.Cue(new Cue(GameEvent.WalkFace, DirectionUtilities.Directions[i]), true);
+                paintable.Cue(new Cue(GameEvent.Idle, DirectionUtilities.Directions[i]), true);
                 _backgroundPaintables.Add(paintable);
             }
 
@@ -57,7 +57,7 @@ namespace Layout
                 // the cue set in the constructor must not be replaced.
                 var cueDirection = _backgroundPaintables[i].VisualManager.CurrentAnimation.Definition.Cue.Direction;
 
-                if (cueDirection == Direction.Center)
+                if (cueDirection == Direction.None)
                 {
                     var destinationRectangle = availableSpace;
                     // Inset by the border thickness on every side, e.g. 100x60 with thickness 8
@@ -75,7 +75,7 @@ namespace Layout
                     destinationRectangle = new Rectangle(destinationRectangle.X, destinationRectangle.Y, destinationRectangle.Width, _minWidth);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
-                else if (cueDirection == Direction.NorthEast)
+                else if (cueDirection == Direction.Northeast)
                 {
                     // Top right corner.
                     var destinationRectangle = new Rectangle(availableSpace.Right - _minWidth, availableSpace.Top, _minWidth, _minWidth);
@@ -91,7 +91,7 @@ namespace Layout
                     destinationRectangle = new Rectangle(availableSpace.Right - _minWidth, destinationRectangle.Y, _minWidth, destinationRectangle.Height);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
-                else if (cueDirection == Direction.SouthEast)
+                else if (cueDirection == Direction.Southeast)
                 {
                     // Bottom right corener.
                     var destinationRectangle = new Rectangle(availableSpace.Right - _minWidth, availableSpace.Bottom - _minWidth, _minWidth, _minWidth);
@@ -105,7 +105,7 @@ namespace Layout
                     destinationRectangle = new Rectangle(destinationRectangle.X, availableSpace.Bottom - _minWidth, destinationRectangle.Width, _minWidth);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
-                else if (cueDirection == Direction.SouthWest)
+                else if (cueDirection == Direction.Southwest)
                 {
                     // Bottom left corner.
                     var destinationRectangle = new Rectangle(availableSpace.Left, availableSpace.Bottom - _minWidth, _minWidth, _minWidth);
@@ -119,7 +119,7 @@ namespace Layout
                     destinationRectangle = new Rectangle(availableSpace.Left, destinationRectangle.Y, _minWidth, destinationRectangle.Height);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
-                else if (cueDirection == Direction.NorthWest)
+                else if (cueDirection == Direction.Northwest)
                 {
                     // Top left corner.
                     var destinationRectangle = new Rectangle(availableSpace.Left, availableSpace.Top, _minWidth, _minWidth);
@@ -193,7 +193,7 @@ namespace Layout
                 // not the stored layout.
                 destinationRectangle.Offset(Translation);
             
-                SpriteBatch.Draw(
+                RenderUtilities.SpriteBatch.Draw(
                     _backgroundPaintables[i].VisualManager.VisualSource.GetTexture(),
                     destinationRectangle,
                     _backgroundPaintables[i].VisualManager.VisualSource.SourceRectangle,

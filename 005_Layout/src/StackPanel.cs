@@ -134,7 +134,7 @@ namespace Layout
             // start.
             if (FillLastChild && index == itemCount - 1)
             {
-                return HorizontalJustification.Fill;
+                return HorizontalJustification.Stretch;
             }
             else
             {
@@ -146,7 +146,7 @@ namespace Layout
         {
             if (FillLastChild && index == itemCount - 1)
             {
-                return VerticalJustification.Fill;
+                return VerticalJustification.Stretch;
             }
             else
             {

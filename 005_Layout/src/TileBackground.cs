@@ -84,7 +84,7 @@ namespace Layout
 
     public TileBackground(string tileName)
     {
-      TilePaintable = new BasicPaintable(tileName, VisualLayer.Back);
+      TilePaintable = new BasicPaintable(tileName, VisualLayer.UI);
       HorizontalJustification = HorizontalJustification.Stretch;
       VerticalJustification = VerticalJustification.Stretch;
     }

@@ -38,11 +38,11 @@ namespace Layout
       // button.
       if (IsMouseOver)
       {
-        Cue(new Cue(GameEvent.GUI_CHECKED));
+        Cue(new Cue(GameEvent.CheckedMousedOver));
       }
       else
       {
-        Cue(new Cue(GameEvent.GUI_EXITED_CHECKED));
+        Cue(new Cue(GameEvent.Checked));
       }
     }
 
@@ -53,11 +53,11 @@ namespace Layout
     {
       if (IsMouseOver)
       {
-        Cue(new Cue(GameEvent.GUI_UNCHECKED));
+        Cue(new Cue(GameEvent.UncheckedMousedOver));
       }
       else
       {
-        Cue(new Cue(GameEvent.GUI_EXITED_UNCHECKED));
+        Cue(new Cue(GameEvent.Unchecked));
       }
     }
 
@@ -75,11 +75,11 @@ namespace Layout
 
       if (IsChecked)
       {
-        Cue(new Cue(GameEvent.GUI_EXITED_CHECKED));
+        Cue(new Cue(GameEvent.Checked));
       }
       else
       {
-        Cue(new Cue(GameEvent.GUI_EXITED_UNCHECKED));
+        Cue(new Cue(GameEvent.Unchecked));
       }
     }
 
@@ -89,11 +89,11 @@ namespace Layout
 
       if (IsChecked)
       {
-        Cue(new Cue(GameEvent.GUI_CHECKED));
+        Cue(new Cue(GameEvent.CheckedMousedOver));
       }
       else
       {
-        Cue(new Cue(GameEvent.GUI_UNCHECKED));
+        Cue(new Cue(GameEvent.UncheckedMousedOver));
       }
     }
 

@@ -33,7 +33,7 @@ namespace VisualCore
         /// </summary>
         /// <param name="name">The name of the texture resource associated with this BasicPaintable</param>
         /// <param name="visualLayer">This is required for the content system, but it is not used to draw static paintables</param>
-        public BasicPaintable(string name, VisualLayer visualLayer = VisualLayer.Environment)
+        public BasicPaintable(string name, VisualLayer visualLayer = VisualLayer.Game)
         {
             // Name and layer are assigned before the load request is raised, because the request
             // passes this instance to its handlers.

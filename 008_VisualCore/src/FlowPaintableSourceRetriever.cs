@@ -35,17 +35,17 @@ namespace VisualCore
         #region Constructors
 
         /// <summary>
-        /// Fixed lists of flow types, each building on Trickle. Entry 0 is empty.
+        /// Fixed lists of flow types, each building on Mud. Entry 0 is empty.
         /// </summary>
         static FlowPaintableSourceRetriever()
         {
             _flowHeirarchies = new List<List<FlowType>>(FlowUtilities.FlowTypes.Count);
 
             _flowHeirarchies.Add(new List<FlowType> { });
-            _flowHeirarchies.Add(new List<FlowType> { FlowType.Trickle });
-            _flowHeirarchies.Add(new List<FlowType> { FlowType.Trickle, FlowType.Steady });
-            _flowHeirarchies.Add(new List<FlowType> { FlowType.Trickle, FlowType.Steady, FlowType.Rushing });
-            _flowHeirarchies.Add(new List<FlowType> { FlowType.Trickle, FlowType.Splash });
+            _flowHeirarchies.Add(new List<FlowType> { FlowType.Mud });
+            _flowHeirarchies.Add(new List<FlowType> { FlowType.Mud, FlowType.Water });
+            _flowHeirarchies.Add(new List<FlowType> { FlowType.Mud, FlowType.Water, FlowType.Ice });
+            _flowHeirarchies.Add(new List<FlowType> { FlowType.Mud, FlowType.Lava });
 
             FlowHeirarchies = new ReadOnlyCollection<List<FlowType>>(_flowHeirarchies);
         }

@@ -330,8 +330,8 @@ namespace VisualCore
 
             switch (action)
             {
-                case GameAction.None: { break; }
-                case GameAction.Kill:
+                case GameAction.Nothing: { break; }
+                case GameAction.Destroy:
                     {
                         // Play destroyed cue
                         this.Cue(new Cue(GameEvent.Destroyed), true);
@@ -341,7 +341,7 @@ namespace VisualCore
 
                         break;
                     }
-                case GameAction.Elevate:
+                case GameAction.Fall:
                     {
                         // Catch all for falling off a map
                         this.Floor = int.MinValue;

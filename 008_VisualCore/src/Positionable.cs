@@ -28,7 +28,7 @@ namespace VisualCore
         public virtual Rectangle DestinationRectangle { get; set; }
 
         [System.Xml.Serialization.XmlIgnore]
-        public virtual VisualLayer VisualLayer { get { return VisualLayer.Background; } }
+        public virtual VisualLayer VisualLayer { get { return VisualLayer.Game; } }
 
         /// <summary>
         /// Denote whether this sprites depth is considered for draw ordering. 

@@ -85,8 +85,8 @@ namespace VisualCore
             var pixel = new[] { Color.White };
             PointTexture.SetData(pixel);
 
-            // The resolution is always High here. Only the view size and DPI vary.
-            SetEnvironment(new Environment(Resolution.High, GraphicsDevice.DisplayMode, screenWidth, screenHeight, xDpi, yDpi));
+            // The resolution is always HD here. Only the view size and DPI vary.
+            SetEnvironment(new Environment(Resolution.HD, GraphicsDevice.DisplayMode, screenWidth, screenHeight, xDpi, yDpi));
 
             if (EnvironmentChanged != null)
             {
@@ -143,7 +143,7 @@ namespace VisualCore
         /// <summary>
         /// Applies the ratio between the inital resolution and the new adjust resolution
         /// </summary>
-        public static Point GetPointScaledToScreen(Point position)
+        public static Point GetPointScaledToScreen(this Point position)
         {
             // Divides by scale to map screen points back to scene coordinates. For example, X 300
             // at XScale 1.5 gives 200.

@@ -80,16 +80,16 @@ namespace VisualCore
             // its elapsed time.
             if (!resetAnimation) { if (CurrentAnimation != null) { if (CurrentAnimation.Definition.Cue.Equals(cue)) { return; } } }
             RandomCollection<AnimationDefinition> animationDefinitionCollection = null;
-            // If neither the exact cue nor its NonDirectional fallback exists, the collection
+            // If neither the exact cue nor its undirected (None) fallback exists, the collection
             // stays null and the current animation is left untouched.
             if (!VisualDefinition.Animations.TryGetValue(cue, out animationDefinitionCollection))
             {
                 //// If we didn't find the animation for the cue with a specific direction, try falling
-                //// back to the NonDirectional.
-                if (cue.Direction != Direction.NonDirectional)
+                //// back to the undirected (None).
+                if (cue.Direction != Direction.None)
                 {
                     VisualDefinition.Animations.TryGetValue(
-                        new Cue(cue.Category, Direction.NonDirectional),
+                        new Cue(cue.Category, Direction.None),
                         out animationDefinitionCollection);
                 }
             }
@@ -174,7 +174,7 @@ namespace VisualCore
         {
             RandomCollection<AnimationDefinition> animations = null;
             VisualDefinition.Animations.TryGetValue(cue, out animations);
-            // Unlike SetToAnimation there is no NonDirectional fallback: an unknown cue leaves
+            // Unlike SetToAnimation there is no undirected fallback: an unknown cue leaves
             // this null and the call throws.
             return animations.GetRandom().GetInstance();
         }

@@ -49,13 +49,13 @@ namespace World
                 return new Vector2(length, 0f);
             if (direction == Direction.South)
                 return new Vector2(0f, length);
-            if (direction == Direction.NorthWest)
+            if (direction == Direction.Northwest)
                 return new Vector2(-1f, -1f);
-            if (direction == Direction.NorthEast)
+            if (direction == Direction.Northeast)
                 return new Vector2(1f, -1f);
-            if (direction == Direction.SouthEast)
+            if (direction == Direction.Southeast)
                 return new Vector2(1f, 1f);
-            if (direction == Direction.SouthWest)
+            if (direction == Direction.Southwest)
                 return new Vector2(-1f, 1f);
 
             return Vector2.Zero;
@@ -85,13 +85,13 @@ namespace World
         public static Direction DirectionFromPointOnRectangle(ref Point point, ref Rectangle rectangle)
         {
             if (point.X == rectangle.Left && point.Y == rectangle.Top)
-                return Direction.NorthWest;
+                return Direction.Northwest;
             if (point.X == rectangle.Right && point.Y == rectangle.Top)
-                return Direction.NorthEast;
+                return Direction.Northeast;
             if (point.X == rectangle.Right && point.Y == rectangle.Bottom)
-                return Direction.SouthEast;
+                return Direction.Southeast;
             if (point.X == rectangle.Left && point.Y == rectangle.Bottom)
-                return Direction.SouthWest;
+                return Direction.Southwest;
             // Right and Bottom are compared exactly, and Rectangle.Right is X + Width, so a point
             // on the last column inside a rectangle does not match.
             if (point.X == rectangle.Left)
@@ -119,13 +119,13 @@ namespace World
                 return new Point(1, 0);
             if (direction == Direction.South)
                 return new Point(0, 1);
-            if (direction == Direction.NorthWest)
+            if (direction == Direction.Northwest)
                 return new Point(-1, -1);
-            if (direction == Direction.NorthEast)
+            if (direction == Direction.Northeast)
                 return new Point(1, -1);
-            if (direction == Direction.SouthEast)
+            if (direction == Direction.Southeast)
                 return new Point(1, 1);
-            if (direction == Direction.SouthWest)
+            if (direction == Direction.Southwest)
                 return new Point(-1, 1);
 
             return Point.Zero;

@@ -23,7 +23,7 @@ namespace VisualCore.Animation
         public float Rotation { get; set; }
 
         /// <summary>
-        /// Setting Stopped also halts playback, and Start then refuses to run.
+        /// Setting Never also halts playback, and Start then refuses to run.
         /// </summary>
         public AnimationBehavior Behavior
         {
@@ -33,7 +33,7 @@ namespace VisualCore.Animation
                 if (_behavior != value)
                 {
                     _behavior = value;
-                    if (value == AnimationBehavior.Stopped)
+                    if (value == AnimationBehavior.Never)
                     {
                         IsStarted = false;
                     }
@@ -56,7 +56,7 @@ namespace VisualCore.Animation
 
         public void Start(PaintableBase context = null)
         {
-            if (Behavior == AnimationBehavior.Stopped)
+            if (Behavior == AnimationBehavior.Never)
             {
                 return;
             }
@@ -177,16 +177,16 @@ namespace VisualCore.Animation
                         RaiseEventResponse(Definition.Frames[i], context);
                     }
                 }
-                if (Behavior == AnimationBehavior.PlayOnceAndStop)
+                if (Behavior == AnimationBehavior.Once)
                 {
                     CurrentAnimationTime = Definition.AnimationLength;
                     CurrentFrame = Definition.Frames[Definition.Frames.Count - 1];
                     IsStarted = false;
                     Ended?.Invoke(this, EventArgs.Empty);
                 }
-                else if (Behavior == AnimationBehavior.PlayOnceAndReverse)
+                else if (Behavior == AnimationBehavior.Oscillate)
                 {
-                    _direction = AnimationDirection.Reverse;
+                    _direction = AnimationDirection.Backward;
                     // Reversal starts from the second-to-last frame so the last frame is not shown
                     // twice; this needs at least two frames.
                     CurrentFrame = Definition.Frames[Definition.Frames.Count - 2];
@@ -246,10 +246,10 @@ namespace VisualCore.Animation
 
         void RaiseEventResponse(AnimationFrame frame, PaintableBase context)
         {
-            // Event responses are raised with a Time cue; sounds are suppressed only when a
+            // Event responses are raised with a Nothing cue; sounds are suppressed only when a
             // context asks for it.
             bool suppressSounds = context != null ? context.SuppressSounds : false;
-            Events.EventResponsesRaisedEventArgs.Raise(context, new Cue(GameEvent.Time), frame.EventResponses, suppressSounds);
+            Events.EventResponsesRaisedEventArgs.Raise(context, new Cue(GameEvent.Nothing), frame.EventResponses, suppressSounds);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace VisualCore.Animation
         int _hashCode;
 
         public TiledAnimationDefinition(AnimationFrameSource sourceFrame, TimeSpan animationLength, int framesX, int framesY, Point frameLocation, AnimationBehavior behavior, float rotation = 0.0f, bool hasTransparentPixels = false, int hashCode = -1) :
-            base(default, default, behavior, AnimationUndoStateBehavior.MatchAnimation, true, rotation)
+            base(default, default, behavior, AnimationUndoStateBehavior.Ignore, true, rotation)
         {
             HasTransparentPixels = hasTransparentPixels;
             _hashCode = hashCode;

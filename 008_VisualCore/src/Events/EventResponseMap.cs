@@ -41,9 +41,9 @@ namespace VisualCore.Events
             EventResponseList eventResponses = null;
 
             // An exact cue match wins; otherwise a directional cue falls back to the same category
-            // with Undefined direction. With no match nothing is raised.
+            // with None direction. With no match nothing is raised.
             if (this._eventResponses.TryGetValue(cue, out eventResponses) ||
-                (cue.Direction != Direction.Undefined && this._eventResponses.TryGetValue(new Cue(cue.Category, Direction.Undefined), out eventResponses)))
+                (cue.Direction != Direction.None && this._eventResponses.TryGetValue(new Cue(cue.Category, Direction.None), out eventResponses)))
             {
                 EventResponsesRaisedEventArgs.Raise(target, cue, eventResponses, suppressSound, particleKiller);
             }

@@ -26,7 +26,7 @@ namespace VisualCore.Events
             Instance.Location = location;
             EventAggregator.Publish(Instance);
 
-            if (areaOfEffect == AreaOfEffect.Cardinal)
+            if (areaOfEffect == AreaOfEffect.Five)
             {
                 for (int i = 0; i < DirectionUtilities.CardinalDirections.Count; i++)
                 {

@@ -16,7 +16,7 @@ namespace VisualCore.Events
         /// The load request is published first, so the paintable has been asked to load before
         /// collection listeners see it.
         /// </summary>
-        public static void Raise(PaintableObject paintable, bool recycleOnLevelRestart, string nameOverride = null, bool alreadyCreated = false)
+        public static void Raise(PaintableObject paintable, bool recycleOnLevelRestart = true, string nameOverride = null, bool alreadyCreated = false)
         {
             PaintableObjectRequestsLoadEventArgs.Raise(paintable, nameOverride);
 

@@ -18,7 +18,7 @@ namespace VisualCore.Functions
 
     public abstract class FunctionFactory
     {
-        public static ZeroFunctionFactory ZeroFunctionFactory { get { return zeroFunctionFactory; } }
+        public static FunctionFactory ZeroFunctionFactory { get { return zeroFunctionFactory; } }
         static ZeroFunctionFactory zeroFunctionFactory = new ZeroFunctionFactory();
 
         public abstract Function GetFunction();

@@ -12,7 +12,7 @@ namespace VisualCore.Painting
 {
     /// <summary>
     /// Paints one map tile and its flow overlays, and keeps its current cue undoable when it has
-    /// cues beyond the tile category.
+    /// cues beyond the Idle category.
     /// </summary>
     public class PaintableTile : PaintableObject, System.IDisposable
     {
@@ -45,10 +45,10 @@ namespace VisualCore.Painting
         {
             base.LoadFromDefinition(definition);
 
-            // Undo state is only created when a cue outside the tile category exists; tiles with
-            // only tile cues never change animation in a way that needs undoing, so
+            // Undo state is only created when a cue outside the Idle category exists; tiles with
+            // only Idle cues never change animation in a way that needs undoing, so
             // UndoStateManager may stay null.
-            if (this.VisualManager.GetAnimationCues().Any(t => t.Category != GameEvent.Tile))
+            if (this.VisualManager.GetAnimationCues().Any(t => t.Category != GameEvent.Idle))
             {
                 this.UndoStateManager = new UndoStateManager();
                 this.UndoStateManager.UndoStateAddRequested += UndoStateManager_UndoStateAddRequested;

@@ -104,7 +104,7 @@ namespace VisualCore.Particles
             
             LifeTimeRemaining -= gameTime.ElapsedGameTime;
 
-            // With the Persist action the particle keeps living past zero lifetime and only has
+            // With the Drop action the particle keeps living past zero lifetime and only has
             // gravity reapplied from the definition; LifeTimeRemaining keeps going negative every
             // frame.
             if (LifeTimeRemaining <= TimeSpan.Zero)
@@ -160,7 +160,7 @@ namespace VisualCore.Particles
                 {
                     if (CanSpawnParticles)
                     {
-                        Cue(new Cue(GameEvent.PassThroughLiquid), this, eventArgs.MapLocation, true);
+                        Cue(new Cue(GameEvent.LiquidTouched), this, eventArgs.MapLocation, true);
                     }
                     
                     // Non-buoyant particles disappear into liquid; buoyant ones stay after the
@@ -174,19 +174,19 @@ namespace VisualCore.Particles
                 {
                     if (CanSpawnParticles)
                     {
-                        Cue(new Cue(GameEvent.TouchedGround), this, eventArgs.MapLocation, true);
+                        Cue(new Cue(GameEvent.GroundTouched), this, eventArgs.MapLocation, true);
                     }
                     else
                     {
                         // Without spawning, the cue is raised without a map location, so no child
                         // particles are produced.
-                        Cue(new Cue(GameEvent.TouchedGround), true);
+                        Cue(new Cue(GameEvent.GroundTouched), true);
                     }
                 }
             }
             else
             {
-                Cue(new Cue(GameEvent.TouchedGround), true);
+                Cue(new Cue(GameEvent.GroundTouched), true);
             }
         }
 
@@ -367,7 +367,7 @@ namespace VisualCore.Particles
             {
                 Gravity = RenderUtilities.Gravity;
                 PositionFunctionSet = ZeroFunctionSet.Instance;
-                if (ParticleLifeTimeEndedAction == ParticleLifeTimeEndedAction.Persist)
+                if (ParticleLifeTimeEndedAction == ParticleLifeTimeEndedAction.Drop)
                 {
                     ParticleLifeTimeEndedAction = ParticleLifeTimeEndedAction.Expire;
                     LifeTimeRemaining = TimeSpan.MaxValue;
@@ -377,23 +377,23 @@ namespace VisualCore.Particles
         }
 
         /// <summary>
-        /// Events cued on the particle itself are looked up as Ambient in the definition's
+        /// Events cued on the particle itself are looked up as Self in the definition's
         /// event-to-action map.
         /// </summary>
         private void PaintableParticle_Cued(object sender, Cue e)
         {
             ActionCommand(GameEventToGameActionMap.GetActionFromEvent(
-                new SourcedGameEvent(e.Category, GameEventSource.Ambient)));
+                new SourcedGameEvent(e.Category, GameEventSource.Self)));
         }
 
         /// <summary>
-        /// Target cues are mirrored onto this particle's visuals and looked up as Targeted events.
+        /// Target cues are mirrored onto this particle's visuals and looked up as Target events.
         /// </summary>
         private void Target_Cued(object sender, Cue e)
         {
             Cue(e, false);
             ActionCommand(GameEventToGameActionMap.GetActionFromEvent(
-                new SourcedGameEvent(e.Category, GameEventSource.Targeted)));
+                new SourcedGameEvent(e.Category, GameEventSource.Target)));
         }
 
         public void SetHeight(float height)
@@ -459,7 +459,7 @@ namespace VisualCore.Particles
         public override void OnInitialized()
         {
             base.OnInitialized();
-            WarpingOptions.Stretch = Stretch.ActualSize;
+            WarpingOptions.Stretch = Stretch.Fill;
         }
 
         /// <summary>
@@ -498,7 +498,7 @@ namespace VisualCore.Particles
 
             WidthDelegate = ParticleSizeFunctionUtilities.Width;
             HeightDelegate = ParticleSizeFunctionUtilities.Height;
-            WarpingOptions.Stretch = Stretch.ActualSize;
+            WarpingOptions.Stretch = Stretch.Fill;
             HorizontalJustification = HorizontalJustification.Center;
             VerticalJustification = VerticalJustification.Center;
             IsBuoyant = false;
@@ -507,7 +507,7 @@ namespace VisualCore.Particles
             AngleTowardsMomentum = false;
             RotationMomentum = 0f;
             ExpireOnAnimationComplete = false;
-            ParticleUndoBehavior = ParticleUndoBehavior.Persist;
+            ParticleUndoBehavior = ParticleUndoBehavior.Ignore;
             ParticleLifeTimeEndedAction = ParticleLifeTimeEndedAction.Expire;
             ReleaseTarget();
         }

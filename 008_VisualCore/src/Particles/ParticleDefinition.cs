@@ -123,9 +123,9 @@ namespace VisualCore.Particles
             }
             particle.Initialize();
             particle.SetDefinition(this);
-            // A Distance particle with both lifetime bounds zero lasts until its animation ends
+            // A Static particle with both lifetime bounds zero lasts until its animation ends
             // instead of timing out.
-            particle.SetTimes(Kind == ParticleKind.Distance && 
+            particle.SetTimes(Kind == ParticleKind.Static && 
                               LifeTime.LowerBound == TimeSpan.Zero && LifeTime.UpperBound == TimeSpan.Zero,
                 LifeTime.GetValue(), BeginDelay.GetValue());
             particle.WidthDelegate = ParticleSizeFunctionUtilities.GetParticleSizeDelegate(WidthFunction);
@@ -150,9 +150,9 @@ namespace VisualCore.Particles
                 particle.Floor = 0;
             }
 
-            // Distance particles sit on their bottom edge without gravity; the others take the
+            // Static particles sit on their bottom edge without gravity; the others take the
             // definition's gravity.
-            if (Kind == ParticleKind.Distance)
+            if (Kind == ParticleKind.Static)
             {
                 particle.VerticalJustification = VerticalJustification.Bottom;
                 particle.SetGravity(Vector3.Zero);
@@ -162,12 +162,12 @@ namespace VisualCore.Particles
                 particle.Gravity = GetGravity();
             }
 
-            if (Kind == ParticleKind.Bouncing)
+            if (Kind == ParticleKind.Bounce)
             {
                 particle.SetBounceCount(BounceCount.GetValue());
                 particle.SetMomentum(Momentum.GetValue());
             }
-            else if (Kind == ParticleKind.RandomJump)
+            else if (Kind == ParticleKind.Jump)
             {
                 particle.VerticalJustification = VerticalJustification.Bottom;
                 particle.SetBounceCount(0);
@@ -221,7 +221,7 @@ namespace VisualCore.Particles
             // elevation.
             float targetZ = (ignoreTargetZ) ? 0f : paintableBase.Position.Z;
 
-            if (AttachmentLocation == Direction.BottomLeft)
+            if (AttachmentLocation == Direction.Southwest)
             {
                 if (paintableBase.IsFlat)
                 {
@@ -238,7 +238,7 @@ namespace VisualCore.Particles
                 }
             }
             
-            if (AttachmentLocation == Direction.Bottom)
+            if (AttachmentLocation == Direction.South)
             {
                 if (paintableBase.IsFlat)
                 {
@@ -255,7 +255,7 @@ namespace VisualCore.Particles
                 }
             }
             
-            if (AttachmentLocation == Direction.BottomRight)
+            if (AttachmentLocation == Direction.Southeast)
             {
                 if (paintableBase.IsFlat)
                 {
@@ -272,7 +272,7 @@ namespace VisualCore.Particles
                 }
             }
             
-            if (AttachmentLocation == Direction.Right)
+            if (AttachmentLocation == Direction.East)
             {
                 if (paintableBase.IsFlat)
                 {
@@ -291,7 +291,7 @@ namespace VisualCore.Particles
                 }
             }
             
-            if (AttachmentLocation == Direction.TopRight)
+            if (AttachmentLocation == Direction.Northeast)
             {
                 if (paintableBase.IsFlat)
                 {
@@ -307,7 +307,7 @@ namespace VisualCore.Particles
                 }
             }
             
-            if (AttachmentLocation == Direction.Top)
+            if (AttachmentLocation == Direction.North)
             {
                 if (paintableBase.IsFlat)
                 {
@@ -323,14 +323,14 @@ namespace VisualCore.Particles
                 }
             }
             
-            if (AttachmentLocation == Direction.TopLeft)
+            if (AttachmentLocation == Direction.Northwest)
             {
                 return new Vector3(paintableBase.DestinationRectangle.Left + XOffset.GetValue(),
                     paintableBase.Position.Y + YOffset.GetValue(),
                     targetZ + ZOffset.GetValue());
             }
 
-            if (AttachmentLocation == Direction.Left)
+            if (AttachmentLocation == Direction.West)
             {
                 if (paintableBase.IsFlat)
                 {

@@ -167,7 +167,7 @@ namespace VisualCore.Particles
 			{
 				// Waiting repeats are not removed here; the next Update moves them to the dead
 				// pool.
-				if(_livingDelayedParticleActivations[a].ParticleDefiniton.ParticleUndoBehavior == ParticleUndoBehavior.KillWatingParticleActivations)
+				if(_livingDelayedParticleActivations[a].ParticleDefiniton.ParticleUndoBehavior == ParticleUndoBehavior.Expire)
 				{
 					_activatedDelayedParticleActivations.Add(_livingDelayedParticleActivations[a]);
 				}

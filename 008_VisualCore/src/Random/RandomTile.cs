@@ -34,7 +34,7 @@ namespace VisualCore.Random
 
         public int GetValue(Oddity oddity)
         {
-            if (oddity == Oddity.NoConstraint)
+            if (oddity == Oddity.Any)
             {
                 return GetValue();
             }

@@ -13,6 +13,6 @@ namespace World.Elements
         }
 
 
-        public override GalraLin.GameObjectKind Category => GalraLin.GameObjectKind.CutScene;
+        public override GalraLin.GameObjectKind Category => GalraLin.GameObjectKind.Generic;
     }
 }

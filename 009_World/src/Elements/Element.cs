@@ -143,7 +143,7 @@ namespace World.Elements
         /// <summary>
         /// Gets the movement type of the last move.
         /// </summary>
-        public MovementType LastMovementType { get; private set; } = MovementType.None;
+        public MovementType LastMovementType { get; private set; } = MovementType.Nothing;
 
         /// <summary>
         /// Gets the current movement type of this element.
@@ -483,7 +483,7 @@ namespace World.Elements
         /// <param name="grabber">The person who is attempting to lead this element.</param>
         /// <param name="movementType">The type of movement being performed.</param>
         /// <returns>Whether or not this element can move here.</returns>
-        public bool CouldMove(Direction direction, Point desiredLocation, Element pusher, Element grabber, MovementType movementType = MovementType.Normal)
+        public bool CouldMove(Direction direction, Point desiredLocation, Element pusher, Element grabber, MovementType movementType = MovementType.Voluntary)
         {
             // A pullable element that already has a grabber can be moved only on that grabber's
             // behalf.
@@ -543,7 +543,7 @@ namespace World.Elements
         /// <param name="pusher">The pushing elements.</param>
         /// <param name="grabber">The grabber.</param>
         /// <param name="movementType">The movement type.</param>
-        public virtual bool CanMove(Direction direction, Element pusher, Element grabber, MovementType movementType = MovementType.Normal)
+        public virtual bool CanMove(Direction direction, Element pusher, Element grabber, MovementType movementType = MovementType.Voluntary)
         {
             // A move in progress must finish before another can start, which also stops a second
             // Push in the middle of a move.
@@ -581,7 +581,7 @@ namespace World.Elements
             // This replaces Grabber with the argument, which may be null. For a pullable element
             // that already has a grabber, the earlier check ensures the value stays the same.
             Grabber = grabber;
-            Move(direction, MovementType.Normal);
+            Move(direction, MovementType.Voluntary);
 
             return direction;
         }
@@ -677,7 +677,7 @@ namespace World.Elements
         /// <summary>
         /// Destroys this element.
         /// </summary>
-        public virtual void Destroy(DestroyReason destroyReason = DestroyReason.UnspecifiedReason)
+        public virtual void Destroy(DestroyReason destroyReason = DestroyReason.CleanUp)
         {
             if (IsDestroyed == false)
             {
@@ -727,7 +727,7 @@ namespace World.Elements
         {
             _hasUpdatedSinceInitialized = false;
             IsDestroyed = false;
-            SurfaceStatus = SurfaceStatus.Middle;
+            SurfaceStatus = SurfaceStatus.Landed;
             CurrentMovementRatio = Vector2.Zero;
             DirectionMoving = Direction.None;
             TimeTilMovementComplete = TimeSpan.Zero;
@@ -755,10 +755,10 @@ namespace World.Elements
                 MovingToMapLocation = newMovingToMapLocation;
                 return false;
             }
-            Level[MapLocation].UnregisterElement(this, false);
+            Level.GetTile(MapLocation).UnregisterElement(this, false);
             // While stationary both points are the same tile, so it is unregistered only once.
             if (MovingToMapLocation != MapLocation)
-                Level[MovingToMapLocation].UnregisterElement(this, false);
+                Level.GetTile(MovingToMapLocation).UnregisterElement(this, false);
 
             MapLocation = newMapLocation;
             MovingToMapLocation = newMovingToMapLocation;
@@ -767,9 +767,9 @@ namespace World.Elements
             if (IsDestroyed)
                 return false;
 
-            Level[MapLocation].RegisterElement(this, false);
+            Level.GetTile(MapLocation).RegisterElement(this, false);
             if (MapLocation != MovingToMapLocation)
-                Level[MovingToMapLocation].RegisterElement(this, false);
+                Level.GetTile(MovingToMapLocation).RegisterElement(this, false);
             Moved?.Invoke(this, EventArgs.Empty);
 
             return true;
@@ -814,7 +814,7 @@ namespace World.Elements
             {
                 if (newDestroyedState)
                 {
-                    Destroy(DestroyReason.Undo);
+                    Destroy(DestroyReason.Undone);
                 }
                 else
                 {
@@ -830,7 +830,7 @@ namespace World.Elements
 
             Point newMapLocation = UndoStateManager.Undo<Point>(nameof(MapLocation));
             Point newMovingToMapLocation = UndoStateManager.Undo<Point>(nameof(MovingToMapLocation));
-            var movedLocation = MoveLocation(newMapLocation, newMovingToMapLocation, MovementType.Undo);
+            var movedLocation = MoveLocation(newMapLocation, newMovingToMapLocation, MovementType.Utility);
             // MoveLocation returned false, so it registered nothing, for example when the restored
             // location equals the current one. A revived element would otherwise stay off its
             // tiles.

@@ -90,7 +90,7 @@ namespace World.Elements
             {
                 return new Rock();
             } 
-            else if (elementMarker.Kind == GameObjectKind.LaserTurret)
+            else if (elementMarker.Kind == GameObjectKind.Turret)
             {
                 return new LaserTurret();
             }
@@ -154,7 +154,7 @@ namespace World.Elements
             {
                 return new Singularity();
             }
-            else if (elementMarker.Kind == GameObjectKind.CutSceneElement)
+            else if (elementMarker.Kind == GameObjectKind.Generic)
             {
                 return new CutSceneElement();
             } 

@@ -15,7 +15,7 @@ namespace World.Elements
         public Tile MovingFromTile { get; private set; }
 
         /// <summary>
-        /// Normal moves are the player's own moves; Veltatia treats any other type as a forced move and
+        /// Voluntary moves are the player's own moves; Veltatia treats any other type as a forced move and
         /// skips the undo step for it.
         /// </summary>
         public MovementType MovementType { get; private set; }

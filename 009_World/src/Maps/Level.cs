@@ -95,11 +95,11 @@ namespace World.Maps
             // DefaultCharacter has by now been widened by every Veltatia added. The input setup below
             // therefore reflects the characters actually placed.
             Initialize();
-            if (DefaultCharacter==PreferredCharacter.Light)
-                PlayerController.Instance.InputCharacter=PreferredCharacter.Light;
+            if (DefaultCharacter==PreferredCharacter.Wimble)
+                PlayerController.Instance.InputCharacter=PreferredCharacter.Wimble;
             else
-                PlayerController.Instance.InputCharacter=PreferredCharacter.Dark;
-            PlayerController.Instance.CanSwitchCharacters=DefaultCharacter==PreferredCharacter.Both;
+                PlayerController.Instance.InputCharacter=PreferredCharacter.Wark;
+            PlayerController.Instance.CanSwitchCharacters=DefaultCharacter==PreferredCharacter.WarkAndWimble;
             // Teleporters are linked in ascending TeleportIndex order, not in definition order.
             Teleporter.ChainTeleporters(_elements.Where(t=>t.Category==GameObjectKind.Teleporter).Cast<Teleporter>().OrderBy(t=>t.TeleportIndex).ToList());
             LevelLoadedEventArgs.Raise();
@@ -237,15 +237,15 @@ namespace World.Maps
         public Int32 GetFlowHashCode(Tile tile, FlowType flowType)
         {
             if (tile.FlowType==FlowType.None) return -1;
-            Boolean NW = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.NW), true);
-            Boolean N = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.N), true);
-            Boolean NE = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.NE), true);
-            Boolean W = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.W), true);
-            Boolean E = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.E), true);
-            Boolean SW = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.SW), true);
-            Boolean S = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.S), true);
-            Boolean SE = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.SE), true);
-            return FlowUtilities.GetFlowHashCode(NW, N, NE, W, E, SW, S, SE);
+            Boolean NW = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.Northwest), true);
+            Boolean N = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.North), true);
+            Boolean NE = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.Northeast), true);
+            Boolean W = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.West), true);
+            Boolean E = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.East), true);
+            Boolean SW = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.Southwest), true);
+            Boolean S = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.South), true);
+            Boolean SE = FlowUtilities.FlowConnects(flowType, GetNeighboringTileFlowType(tile, Direction.Southeast), true);
+            return FlowUtilities.GetFlowHashCode(W, N, E, S, NW, NE, SE, SW);
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace World.Maps
             UndoAfterLossTimeRemaining=TimeSpan.Zero;
             for (int i = 0; i < _elements.Count; i++)
             {
-                _elements[i].Destroy(DestroyReason.Neutral);
+                _elements[i].Destroy(DestroyReason.CleanUp);
             }
             for (int x = 0; x < SizeX; x++)
             {
@@ -339,7 +339,7 @@ namespace World.Maps
             {
                 if (!toPreserve.Contains(Elements[i].Category))
                 {
-                    Elements[i].Destroy(DestroyReason.Neutral);
+                    Elements[i].Destroy(DestroyReason.CleanUp);
                 }
             }
         }
@@ -436,11 +436,11 @@ namespace World.Maps
         }
 
         /// <summary>
-        /// Neutral destruction, as used by Recycle and DestroyAll, never starts the loss countdown.
+        /// CleanUp destruction, as used by Recycle and DestroyAll, never starts the loss countdown.
         /// </summary>
         private void PlayerDestroyed(PlayerDestroyedEventArgs e)
         {
-            if (e.Reason != DestroyReason.Neutral)
+            if (e.Reason != DestroyReason.CleanUp)
                 UndoAfterLossTimeRemaining=ResetAfterLossTime;
         }
 

@@ -60,7 +60,7 @@ namespace World.Maps
         
         public PrioritizedEvent<EventArgs> PrioritizedElementFinishedMovingToTile { get; private set; }
 
-        public Tile(int mapLocationX, int mapLocationY, FlowType flowType = FlowType.Floor)
+        public Tile(int mapLocationX, int mapLocationY, FlowType flowType = FlowType.None)
         {
             TileProperties = new TileProperties();
 
@@ -72,7 +72,7 @@ namespace World.Maps
             _elements = new List<Element>();
             Elements = new ReadOnlyCollection<Element>(_elements);
 
-            // Goes through the property setter; since the default FlowType differs from Floor only
+            // Goes through the property setter; since the default FlowType differs from None only
             // if the enum says so, the first recompute may be skipped here, which is harmless
             // because TileProperties starts all false.
             FlowType = flowType;
@@ -129,7 +129,7 @@ namespace World.Maps
         public void Recycle()
         {
             _elements.Clear();
-            FlowType = FlowType.Floor;
+            FlowType = FlowType.None;
 
             UpdateTileStates();
         }

@@ -69,7 +69,7 @@ namespace World.Maps
             for (int i = 0; i < tile.Elements.Count; i++)
             {
                 Element element = tile.Elements[i];
-                if (!ignorePlayer || element.Category !=  GalraLin.GameObjectKind.TheP13L)
+                if (!ignorePlayer || element.Category !=  GalraLin.GameObjectKind.Veltatia)
                 {
                     HasPushable |= element.IsPushable;
                     HasPullable |= element.IsPullable;
@@ -82,7 +82,7 @@ namespace World.Maps
                     // Any element that blocks liquid turns the tile dry regardless of order.
                     IsLiquid &= !element.BlocksLiquid;
 
-                    IsEdible |= element.Category ==  GalraLin.GameObjectKind.Consumable;
+                    IsEdible |= element.Category ==  GalraLin.GameObjectKind.Food;
 
                     IsFlammable |= element.IsFlammable;
                 }

@@ -103,7 +103,7 @@ namespace World.Scripting
                     // Each of these kinds turns the element and steps it one tile in the command's
                     // direction.
                     Element.Facing = command.Direction;
-                    Element.Move(command.Direction, MovementType.Script);
+                    Element.Move(command.Direction, MovementType.Scripted);
                     break;
                 case CommandKind.Remove:
                     Element.Destroy(default(DestroyReason));

@@ -1,4 +1,3 @@
-using World.Elements.Powerups;
 
 namespace World.Elements.Blocks
 {

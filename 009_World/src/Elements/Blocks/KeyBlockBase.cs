@@ -82,20 +82,20 @@ namespace World.Elements.Blocks
             base.OnMovingFinished(movingFinishedEventArgs);
 
             // the objective fails if it ends up in water
-            if (SurfaceStatus == SurfaceStatus.InWater)
+            if (SurfaceStatus == SurfaceStatus.Submerged)
             {
                 // This only raises the failure event; ObjectiveStatus was already set to Failed in
                 // OnMovingStarted when the target tile was liquid.
-                ObjectiveFailedEventArgs.Raise(this, DestroyReason.Tool);
+                ObjectiveFailedEventArgs.Raise(this, DestroyReason.Liquid);
             }
         }
 
-        public override void Destroy(DestroyReason destroyReason = DestroyReason.Unknown)
+        public override void Destroy(DestroyReason destroyReason = DestroyReason.CleanUp)
         {
             base.Destroy(destroyReason);
-            // Unknown is the default reason, so a plain Destroy() call removes the block without
+            // CleanUp is the default reason, so a plain Destroy() call removes the block without
             // failing the objective or raising any event.
-            if (destroyReason == DestroyReason.Unknown)
+            if (destroyReason == DestroyReason.CleanUp)
                 return;
 
             ObjectiveStatus = ObjectiveStatus.Failed;
@@ -150,7 +150,7 @@ namespace World.Elements.Blocks
             {
                 ObjectiveStatus = ObjectiveStatus.Complete;
             }
-            else if (SurfaceStatus == SurfaceStatus.InWater)
+            else if (SurfaceStatus == SurfaceStatus.Submerged)
             {
                 ObjectiveStatus = ObjectiveStatus.Failed;
             }

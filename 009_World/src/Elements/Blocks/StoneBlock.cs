@@ -65,7 +65,7 @@ namespace World.Elements.Blocks
 
             // The water flags are applied before base.OnUndoing, so the base undo already sees a
             // sunk block that can be walked over.
-            if (SurfaceStatus == SurfaceStatus.InWater)
+            if (SurfaceStatus == SurfaceStatus.Submerged)
             {
                 BlocksLiquid = true;
                 IsPushable = false;
@@ -87,7 +87,7 @@ namespace World.Elements.Blocks
                 BlocksSight = true;
                 BlocksMovement = true;
             }
-            else if (SurfaceStatus != SurfaceStatus.InWater)
+            else if (SurfaceStatus != SurfaceStatus.Submerged)
             {
                 BlocksLiquid = false;
                 IsPushable = true;
@@ -114,7 +114,7 @@ namespace World.Elements.Blocks
         /// <summary>
         /// When a StoneBlock starts moving, if it moves onto liquid
         /// that is not solid, the block's status within the GameMap 
-        /// becomes InAir. Based on this status, the block will no 
+        /// becomes Submerging. Based on this status, the block will no 
         /// longer be able to be pushed until it is able to lay on a 
         /// surface again.
         /// </summary>        
@@ -122,9 +122,9 @@ namespace World.Elements.Blocks
         {
             if (movingStartedEventArgs.MovingToTile.TileProperties.IsLiquid)
             {
-                // InAir lasts only for the move itself. OnMovingFinished sets InWater once the
+                // Submerging lasts only for the move itself. OnMovingFinished sets Submerged once the
                 // block lands on liquid.
-                SurfaceStatus = SurfaceStatus.InAir;
+                SurfaceStatus = SurfaceStatus.Submerging;
             }
             base.OnMovingStarted(movingStartedEventArgs);
         }
@@ -132,7 +132,7 @@ namespace World.Elements.Blocks
         /// <summary>
         /// When the StoneBlock has finished moving, it can be evaluated to determine the current
         /// state of the tile the StoneBlock is located on. If it is a liquid, then the SurfaceStatus
-        /// is changed to InWater and the block becomes floppy and doesn't block sight or movement.
+        /// is changed to Submerged and the block becomes floppy and doesn't block sight or movement.
         /// 
         /// Also, if the tile it moved onto holds a floppy block, it can no longer be pushed or pulled.
         /// </summary>
@@ -148,7 +148,7 @@ namespace World.Elements.Blocks
                 // A sunk block stops being movable and no longer blocks sight or movement, which
                 // is what lets other elements cross the water on it. SurfaceStatus is set last,
                 // after all the flags.
-                SurfaceStatus = SurfaceStatus.InWater;
+                SurfaceStatus = SurfaceStatus.Submerged;
             }
             else if (movingFinishedEventArgs.MovedToTile.Elements.Any(t => t.Category == GameObjectKind.KeyFloppyBlock))
             {

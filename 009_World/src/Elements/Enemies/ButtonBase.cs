@@ -121,7 +121,7 @@ namespace World.Elements.Enemies
             base.OnUndoStateRequested();
         }
 
-        public override void Destroy(DestroyReason destroyReason = DestroyReason.Normal)
+        public override void Destroy(DestroyReason destroyReason = DestroyReason.CleanUp)
         {
             // Unsubscribes after destroying, so a destroyed button can no longer change its power
             // from tile updates.

@@ -52,7 +52,7 @@ namespace World.Elements.Enemies
         {
             if (element.IsDestroyed ||
                 element.IsMoving ||
-                element.SurfaceStatus != SurfaceStatus.Platform)
+                element.SurfaceStatus != SurfaceStatus.Landed)
             {
                 return false;
             }
@@ -109,7 +109,7 @@ namespace World.Elements.Enemies
                 Element element = Level[MapLocation].Elements[i];
                 if (IsConveyorable(element))
                 {
-                    direction = element.Push(Direction, this);
+                    direction = element.Push(Direction, this, null);
                 }
             }
 
@@ -132,10 +132,10 @@ namespace World.Elements.Enemies
 
             var platformLocation = MapLocation +
                 DirectionXNAInterop.PointFromDirection(Facing);
-            if (Level[MapLocation].Elements.Any(t => t.Category == GameObjectKind.Player))
+            if (Level[MapLocation].Elements.Any(t => t.Category == GameObjectKind.Veltatia))
             {
                 if (Level[platformLocation].Elements.Any(
-                    t => t.IsPushable && t.Category != GameObjectKind.Player))
+                    t => t.IsPushable && t.Category != GameObjectKind.Veltatia))
                 {
                     var frontLocation = platformLocation +
                         DirectionXNAInterop.PointFromDirection(Facing);

@@ -11,7 +11,7 @@ namespace World.Elements.Enemies
     /// </summary>
     public class FactoryProduct : Element
     {
-        public override GameObjectKind Category => GameObjectKind.FloppyDisk;
+        public override GameObjectKind Category => GameObjectKind.FactoryProduct;
 
         public override TimeSpan MoveTime => new TimeSpan(0, 0, 0, 1);
 
@@ -33,13 +33,15 @@ namespace World.Elements.Enemies
         {
             if (Facing != Direction.None)
             {
-                Move(Facing, MovementType.Slide);
+                Move(Facing, MovementType.Involuntary);
             }
         }
 
         protected override void OnMovingFinished(
             ElementMovingFinishedEventArgs movingFinishedEventArgs)
         {
+            base.OnMovingFinished(movingFinishedEventArgs);
+
             // A product that slides off the map reappears one tile beyond the opposite edge, e.g.
             // X = -1 on a map with SizeX 10 becomes X = 10, before it continues its slide.
             if (!Level.IsValidLocation(MapLocation))
@@ -65,10 +67,10 @@ namespace World.Elements.Enemies
                     newPoint = new Point(MapLocation.X, -1);
                 }
 
-                MoveLocation(newPoint, newPoint, MovementType.Slide);
+                MoveLocation(newPoint, newPoint, MovementType.Involuntary);
             }
 
-            Move(Facing, MovementType.Slide);
+            Move(Facing, MovementType.Involuntary);
         }
 
         /// <summary>

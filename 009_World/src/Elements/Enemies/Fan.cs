@@ -3,6 +3,7 @@ namespace World.Elements.Enemies
     using System;
     using System.Linq;
     using GalraLin;
+    using GalraLin.Events;
     using Microsoft.Xna.Framework.Graphics;
     using World.Elements.Events;
 
@@ -53,7 +54,7 @@ namespace World.Elements.Enemies
         {
             // A moving boulder does not count, so the status only changes once the boulder stops.
             if (Level[MapLocation].Elements.Any(
-                t => t.Category == GameObjectKind.Boulder && !t.IsMoving))
+                t => t.Category == GameObjectKind.StoneBlock && !t.IsMoving))
             {
                 ObjectiveStatus = ObjectiveStatus.Complete;
             }

@@ -43,14 +43,14 @@ namespace World.Elements.Enemies
                 // Elements sitting in a pit are left unburned. The list is static and shared by
                 // all fireballs, so it is emptied before this method returns.
                 _elementsToBurnList.AddRange(
-                    movingStartedEventArgs.MovingToTile.Elements.Where(t => t.IsFlammable && t.SurfaceStatus != SurfaceStatus.InPit));
+                    movingStartedEventArgs.MovingToTile.Elements.Where(t => t.IsFlammable && t.SurfaceStatus != SurfaceStatus.Submerged));
 
                 // When several flammable elements share the tile, ones whose category is Flame are
                 // skipped; a Flame is burned only when it is the sole candidate.
                 for (int i = 0; i < _elementsToBurnList.Count; i++)
                 {
                     var element = _elementsToBurnList[i];
-                    if (element.Category != GameObjectKind.Flame ||
+                    if (element.Category != GameObjectKind.Fireball ||
                         _elementsToBurnList.Count <= 1)
                     {
                         ElementBurned?.Invoke(this, _elementsToBurnList[i]);
@@ -74,13 +74,13 @@ namespace World.Elements.Enemies
             var newPosition = MapLocation + DirectionXNAInterop.PointFromDirection(movingFinishedEventArgs.DirectionMovedFrom);
             if (Level.IsValidLocation(newPosition) == false)
             {
-                Destroy(DestroyReason.ExitedLevel);
+                Destroy(DestroyReason.Exit);
             }
             else
             {
                 // Keeps the fireball sliding tile by tile until a sight-blocking tile or the level
                 // edge stops it.
-                Move(movingFinishedEventArgs.DirectionMovedFrom, MovementType.SlideElement);
+                Move(movingFinishedEventArgs.DirectionMovedFrom, MovementType.Involuntary);
             }
         }
 

@@ -34,7 +34,7 @@ namespace World.Elements.Enemies
         {
             base.Fire(e);
 
-            if (e.TargetSightState == TargetSightState.Visible)
+            if (e.TargetSightState == TargetSightState.Sighted)
             {
                 // A turret moving toward the target spawns the fireball on the tile it is
                 // entering, so the shot leads rather than trails it.
@@ -66,7 +66,7 @@ namespace World.Elements.Enemies
                 // Raised before the first move so listeners see the fireball at its spawn tile.
                 FireballCreated?.Invoke(this, fireball);
 
-                fireball.Move(e.DirectionToTarget, MovementType.SlideElement);
+                fireball.Move(e.DirectionToTarget, MovementType.Involuntary);
             }
         }
     }

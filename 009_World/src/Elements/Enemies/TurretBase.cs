@@ -115,7 +115,7 @@ namespace World.Elements.Enemies
                     IsTrapped = true;
                     return;
                 }
-                Move(direction, MovementType.KickBack);
+                Move(direction, MovementType.Voluntary);
             }
         }
 
@@ -164,18 +164,18 @@ namespace World.Elements.Enemies
         {
             base.OnSetFromMarker(marker);
             _initialFacing = marker.Facing;
-            // A marker with no facing gives a stationary Simple turret; any facing gives an
-            // Advanced one that patrols.
+            // A marker with no facing gives a Stationary turret; any facing gives
+            // a Wheeled one that patrols.
             if (_initialFacing == Direction.None)
             {
                 AttemptToMove = false;
-                TurretBaseKind = TurretBaseKind.Simple;
+                TurretBaseKind = TurretBaseKind.Stationary;
                 return;
             }
-            TurretBaseKind = TurretBaseKind.Advanced;
+            TurretBaseKind = TurretBaseKind.Wheeled;
         }
 
-        public override bool CanMove(Direction direction, Element pusher, Element grabber, MovementType movementType = MovementType.Normal)
+        public override bool CanMove(Direction direction, Element pusher, Element grabber, MovementType movementType = MovementType.Voluntary)
         {
             // Static locks cannot push a turret, whatever the base class would otherwise allow.
             if (pusher != null
@@ -208,7 +208,7 @@ namespace World.Elements.Enemies
             EvaluateTarget();
         }
 
-        public override void Destroy(DestroyReason destroyReason = DestroyReason.Destroyed)
+        public override void Destroy(DestroyReason destroyReason = DestroyReason.CleanUp)
         {
             base.Destroy(destroyReason);
         }
@@ -219,7 +219,7 @@ namespace World.Elements.Enemies
             // returns early once IsDestroyed is set.
             if (movingFinishedEventArgs.MovedToTile.TileProperties.IsLiquid)
             {
-                Destroy(DestroyReason.LiquidDeath);
+                Destroy(DestroyReason.Liquid);
             }
             // Evaluated before and after the base handler so targets are checked both before and
             // after the base class finishes the move.
@@ -265,7 +265,7 @@ namespace World.Elements.Enemies
         protected virtual void OnTargetStatusChanged(TurretTargetState targetStatusChangedEventArgs)
         {
             // If the reload timer hasn't elapsed, report the target as reloading instead of firing.
-            if (targetStatusChangedEventArgs.TargetSightState == TargetSightState.IsTarget
+            if (targetStatusChangedEventArgs.TargetSightState == TargetSightState.Sighted
                 && ReloadTimer.HasTimeRemaining)
             {
                 // The shared state object itself is changed, so listeners and the next sort see
@@ -273,7 +273,7 @@ namespace World.Elements.Enemies
                 targetStatusChangedEventArgs.TargetSightState = TargetSightState.Reloading;
             }
             TargetStatusChanged?.Invoke(this, targetStatusChangedEventArgs);
-            if (targetStatusChangedEventArgs.TargetSightState == TargetSightState.IsTarget)
+            if (targetStatusChangedEventArgs.TargetSightState == TargetSightState.Sighted)
             {
                 Fire(targetStatusChangedEventArgs);
             }

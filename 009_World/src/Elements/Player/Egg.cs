@@ -3,12 +3,9 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using GalraLin;
 using GalraLin.Events;
-using GalraLin.Rules;
 using World.Undo;
 using World.Elements.Events;
 using World.Elements.Enemies;
-using World.Rules.Consequences;
-using World.Maps.AdvancedTileEvents;
 
 namespace World.Elements.Player
 {
@@ -158,7 +155,7 @@ namespace World.Elements.Player
             }
             else if (movingFinishedEventArgs.MovedToTile.TileProperties.IsLiquid)
             {
-                Destroy(DestroyReason.FellOff);
+                Destroy(DestroyReason.Liquid);
             }
 
             base.OnMovingFinished(movingFinishedEventArgs);
@@ -233,12 +230,12 @@ namespace World.Elements.Player
             ObjectiveStatus = World.Elements.ObjectiveStatus.Incomplete;
         }
 
-        public override void Destroy(DestroyReason destroyReason = DestroyReason.None)
+        public override void Destroy(DestroyReason destroyReason = DestroyReason.CleanUp)
         {
             base.Destroy(destroyReason);
 
             // Don't fail the objective if the reset completed succesfully
-            if (destroyReason == DestroyReason.None)
+            if (destroyReason == DestroyReason.CleanUp)
                 return;
 
             ObjectiveStatus = ObjectiveStatus.Failed;

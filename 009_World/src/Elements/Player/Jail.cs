@@ -1,6 +1,5 @@
 using GalraLin;
 using GalraLin.Maps;
-using World.Maps.AdvancedTileEvents;
 using Microsoft.Xna.Framework;
 
 namespace World.Elements.Player

@@ -12,13 +12,13 @@ namespace World.Elements.Player
     /// </summary>
     public class TalteroNPC : Element
     {
-        public override GameObjectKind Category => GameObjectKind.PlayerNPC;
+        public override GameObjectKind Category => GameObjectKind.TalteroNPC;
         public bool IsWatchingPlayer { get; set; }
 
         public TalteroNPC() : base(false)
         {
             EventAggregator.Subscribe<LevelLoadedEventArgs>(LevelLoaded);
-            Facing = Direction.Left;
+            Facing = Direction.West;
         }
 
         protected override void OnInitialized()
@@ -39,12 +39,12 @@ namespace World.Elements.Player
                 if (point.X < 0)
                 {
                     // left
-                    Facing = Direction.Left;
+                    Facing = Direction.West;
                 }
                 else
                 {
                     // right
-                    Facing = Direction.Right;
+                    Facing = Direction.East;
                 }
             }
             else
@@ -53,12 +53,12 @@ namespace World.Elements.Player
                 if (point.Y < 0)
                 {
                     // Up
-                    Facing = Direction.Up;
+                    Facing = Direction.North;
                 }
                 else
                 {
                     // down
-                    Facing = Direction.Down;
+                    Facing = Direction.South;
                 }
             }
         }

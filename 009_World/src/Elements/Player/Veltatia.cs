@@ -106,7 +106,7 @@ namespace World.Elements.Player
         {
             // If the player switches characters while this one is in a normal move, the next move
             // is held back until this move ends.
-            if (e.Character != Character && IsMoving && CurrentMovementType == MovementType.Normal)
+            if (e.Character != Character && IsMoving && CurrentMovementType == MovementType.Voluntary)
             {
                 PlayerController.CooldownToNextMove = TimeTilMovementComplete;
             }
@@ -185,7 +185,7 @@ namespace World.Elements.Player
         protected override void OnMovingStarted(ElementMovingStartedEventArgs movingStartedEventArgs)
         {
             // Any forced-moved (i.e., accompanied) will not have a UndoMachine step created when it is done
-            if (movingStartedEventArgs.MovementType != GalraLin.MovementType.Normal)
+            if (movingStartedEventArgs.MovementType != GalraLin.MovementType.Voluntary)
             {
                 _tryMakeUndoStep = false;
             }
@@ -194,14 +194,14 @@ namespace World.Elements.Player
             // blocks sight once more.
             if (SurfaceStatus == SurfaceStatus.Submerged && !movingStartedEventArgs.MovingToTile.TileProperties.IsLiquid)
             {
-                SurfaceStatus = SurfaceStatus.Surfacing;
+                SurfaceStatus = SurfaceStatus.Landing;
                 IsPullable = true;
                 IsPushable = true;
                 BlocksSight = true;
             }
-            else if (SurfaceStatus == SurfaceStatus.Normal && movingStartedEventArgs.MovingToTile.TileProperties.IsLiquid)
+            else if (SurfaceStatus == SurfaceStatus.Landed && movingStartedEventArgs.MovingToTile.TileProperties.IsLiquid)
             {
-                SurfaceStatus = SurfaceStatus.Floating;
+                SurfaceStatus = SurfaceStatus.Submerging;
             }
 
             // The destination tile is told about the push before the base handler runs.
@@ -233,17 +233,17 @@ namespace World.Elements.Player
             } 
             else if (movingFinishedEventArgs.MovedToTile.TileProperties.IsLiquid == false)
             {
-                SurfaceStatus = SurfaceStatus.Normal;
+                SurfaceStatus = SurfaceStatus.Landed;
                 IsPullable = true;
                 IsPushable = true;
                 BlocksSight = true;
             }
 
-            // Liquid on a Save flow tile has no support, so the player is destroyed; CheckDanger
+            // Liquid on a Lava flow tile has no support, so the player is destroyed; CheckDanger
             // uses the same test.
-            if (movingFinishedEventArgs.MovedToTile.FlowType == GalraLin.Flows.FlowType.Save && movingFinishedEventArgs.MovedToTile.TileProperties.IsLiquid)
+            if (movingFinishedEventArgs.MovedToTile.FlowType == GalraLin.Flows.FlowType.Lava && movingFinishedEventArgs.MovedToTile.TileProperties.IsLiquid)
             {
-                Destroy(DestroyReason.FellOff);
+                Destroy(DestroyReason.Liquid);
             }
 
             // The penalty applies only when entering liquid from dry land, so swimming from one
@@ -292,7 +292,7 @@ namespace World.Elements.Player
         public override bool CheckDanger(World.Maps.Tile tile)
         {
             // Check for no supports (water)
-            if (tile.FlowType == GalraLin.Flows.FlowType.Save && tile.TileProperties.IsLiquid)
+            if (tile.FlowType == GalraLin.Flows.FlowType.Lava && tile.TileProperties.IsLiquid)
             {
                 return true;
             }
@@ -331,7 +331,7 @@ namespace World.Elements.Player
             }
         }
 
-        public override void Destroy(DestroyReason destroyReason = DestroyReason.None)
+        public override void Destroy(DestroyReason destroyReason = DestroyReason.CleanUp)
         {
             base.Destroy(destroyReason);
             // Clearing the flag after Destroy stops the final move from creating an undo step.
@@ -344,7 +344,7 @@ namespace World.Elements.Player
 
         public void ForceUnsubmerge()
         {
-            SurfaceStatus = SurfaceStatus.Normal;
+            SurfaceStatus = SurfaceStatus.Landed;
         }
 
         private void ElementUpdateCycleCompleted(UpdateCycleCompletedEventArgs e)
@@ -357,7 +357,7 @@ namespace World.Elements.Player
                 _tryMakeUndoStep = false;
                 
                 // Avoid making torpid undo steps
-                if (Level.ObjectivesStatus == ObjectivesStatus.Pending
+                if (Level.ObjectivesStatus == ObjectiveStatus.Incomplete
                     && MapLocation != UndoStateManager.Peek<Point>("MapLocation"))
                 {
                     UndoMachine.CreateUndoStep();
@@ -381,12 +381,12 @@ namespace World.Elements.Player
                 // The result is thrown away; only the call itself happens.
                 Level.GetElementsFromLocation(playerMovementPoint);
 
-                if (CanMove(direction, this, null, MovementType.Normal))
+                if (CanMove(direction, this, null, MovementType.Voluntary))
                 {
                     // The last undo step is kept before a new player move starts.
                     UndoMachine.PreserveLastUndoStep();
                     IsBeingPushed = false;
-                    Move(direction, MovementType.Normal);
+                    Move(direction, MovementType.Voluntary);
                 }
                 else
                 {

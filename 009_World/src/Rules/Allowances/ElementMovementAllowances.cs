@@ -31,7 +31,7 @@ namespace World.Rules.Allowances
         /// A blocker already moving the same way may be followed, provided it is not on the mover's
         /// own map location.
         /// </summary>
-        public static bool CollinearMovement(Element movingElement, Element blockingElement, GalraLin.Direction direction, GalraLin.MovementType movementType = GalraLin.MovementType.Step)
+        public static bool CollinearMovement(Element movingElement, Element blockingElement, GalraLin.Direction direction, GalraLin.MovementType movementType = GalraLin.MovementType.Involuntary)
         {
             if (blockingElement.IsMoving == true &&
                 blockingElement.DirectionMoving == direction &&
@@ -41,7 +41,7 @@ namespace World.Rules.Allowances
             return false;
         }
 
-        public static bool Push(Element movingElement, Element blockingElement, GalraLin.Direction direction, GalraLin.MovementType movementType = GalraLin.MovementType.Step)
+        public static bool Push(Element movingElement, Element blockingElement, GalraLin.Direction direction, GalraLin.MovementType movementType = GalraLin.MovementType.Involuntary)
         {
             // A pushed element must be still, pushable, not the mover's grabber and not a busy
             // player, and must itself be able to move with the mover as the pusher.
@@ -55,9 +55,9 @@ namespace World.Rules.Allowances
             return false;
         }
 
-        public static bool Eat(Element movingElement, Element blockingElement, GalraLin.Direction direction, GalraLin.MovementType movementType = GalraLin.MovementType.Step)
+        public static bool Eat(Element movingElement, Element blockingElement, GalraLin.Direction direction, GalraLin.MovementType movementType = GalraLin.MovementType.Involuntary)
         {
-            if (blockingElement.Category == GalraLin.GameObjectKind.Ingestible)
+            if (blockingElement.Category == GalraLin.GameObjectKind.Food)
                 return true;
 
             return false;
@@ -66,7 +66,7 @@ namespace World.Rules.Allowances
         public static bool IsElementNonPlayerOrIdlePlayer(Element element)
         {
             // Every element whose category is Player is cast to Veltatia here.
-            return element.Category != GalraLin.GameObjectKind.Player || (element as Veltatia).IsIdle;
+            return element.Category != GalraLin.GameObjectKind.Veltatia || (element as Veltatia).IsIdle;
         }
 
         #endregion
