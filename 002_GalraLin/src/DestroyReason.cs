@@ -13,6 +13,7 @@ namespace GalraLin
         Liquid,
         Whacked,
         Electrocuted,
-        SnapTrapped
+        SnapTrapped,
+        Gravity
     }
 }

@@ -58,6 +58,7 @@ namespace GalraLin
         SlideStarted,
         Sliding,
         SlideEnded,
+        EnemyTransition,
         SlipStarted,
         Slipping,
         SlipEnded,
@@ -79,6 +80,9 @@ namespace GalraLin
         Burned,
         Electrocuted,
         SnapTrapped,
+        SnapBig,
+        Unsnap,
+        UnsnapBig,
         Bounced,
         GroundTouched,
         LiquidTouched,
@@ -122,6 +126,9 @@ namespace GalraLin
         Exploded,
         Panic,
         Celebrate,
+        MorphFromIdleToAction,
+        MorphIntoNPC,
+        MorphIntoEnding,
         Fall,
         HappyIdle,
         HappyHop,
@@ -134,6 +141,11 @@ namespace GalraLin
         Content,
         Look,
         Stomp,
+        Pause,
+        Unpause,
+        Spin,
+        Repel,
+        Flip,
         TurretMostlyNorth,
         TurretMostlyProfileToNorth,
         TurretMostlyProfileToSouth,
@@ -148,6 +160,7 @@ namespace GalraLin
         Busy,
         Finished,
         Unlock,
+        PadlockLocked,
         Complete,
         One,
         Two,
@@ -162,7 +175,8 @@ namespace GalraLin
         Dash,
         A,
         B,
-        C
+        C,
+        GenericError
     }
 
     /// <summary>

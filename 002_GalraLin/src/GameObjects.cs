@@ -58,6 +58,8 @@ namespace GalraLin
         Particle,
         Event,
         TileSticker,
-        FlatSticker
+        FlatSticker,
+        KeyFloppyBlock,
+        StaticLock
     }
 }

@@ -9,7 +9,10 @@ namespace GalraLin
         Voluntary,
         Scripted,
         Utility,
-        Nothing
+        Nothing,
+        Jump,
+        Torpid,
+        UndoSnapShot
     }
 
     /// <summary>

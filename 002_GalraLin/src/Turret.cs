@@ -19,7 +19,8 @@ namespace GalraLin.Turret
     {
         Sighted,
         OneTileAway,
-        NotSeen
+        NotSeen,
+        Reloading
     }
 
     public enum TurretSpinDirection

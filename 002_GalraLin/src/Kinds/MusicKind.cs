@@ -9,6 +9,11 @@ namespace GalraLin.Kinds
         Level,
         Menu,
         Fanfare,
+        Intro,
+        Escape,
+        Chaos,
+        FerventAction,
+        IndustrialFinale,
         Crickets
     }
 }

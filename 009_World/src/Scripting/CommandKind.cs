@@ -109,6 +109,19 @@ namespace World.Scripting
         Stomp,
         ChargingUp,
         Fall,
-        Wait
+        Wait,
+        Unpause,
+        Pause,
+        Alert,
+        Rest,
+        Spin,
+        Yawn,
+        Repel,
+        Writhe,
+        Bounce,
+        Trigger,
+        Launch,
+        Flip,
+        Explode
     }
 }

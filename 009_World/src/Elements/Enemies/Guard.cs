@@ -83,9 +83,13 @@ namespace World.Elements.Enemies
                 {
                     Veltatia player = Level.Players[i];
                     if (player.IsDestroyed) continue;
-                    if (!player.IsMoving && DirectionXNAInterop.IsAdjacent(MapLocation, player.MapLocation))
+                    if (DirectionXNAInterop.IsAdjacent(MapLocation, player.MapLocation))
                     {
-                        Attack(player);
+                        // A player next to the guard is hit once it stands still; until then the guard waits.
+                        if (!player.IsMoving)
+                        {
+                            Attack(player);
+                        }
                         return;
                     }
                     _target = player;
