@@ -1,6 +1,5 @@
 using System.IO;
 using Android.App;
-using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
 using Microsoft.Xna.Framework;

@@ -20,7 +20,7 @@ namespace SysaBex
         public event EventHandler AdsRestoringStarted;
         public event EventHandler<bool> AdsRestoringFinished;
 
-        private AdsStatus _adsStatus = AdsStatus.None;
+        private AdsStatus _adsStatus = AdsStatus.Active;
         public AdsStatus AdsStatus
         {
             get
@@ -108,6 +108,7 @@ namespace SysaBex
         public void ShowBanner()
         {
             _androidBillingManager?.EnsureConnection();
+            LoadBanner();
             _bannerFrame.Visibility = ViewStates.Visible;
         }
 

@@ -1,5 +1,4 @@
 using Android.App;
-using Android.Content.PM;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using System;
@@ -36,7 +35,7 @@ namespace SysaBex
         {
             IsFixedTimeStep = true;
             var xmlLoader = new AndroidXMLLoader();
-            Render.Settings.GameSettings.Initialize(false, false, Render.Settings.TouchControl.Tap, xmlLoader);
+            Render.Settings.GameSettings.Initialize(false, false, Render.Settings.TouchControl.Swipe, xmlLoader);
 
             // The native FMOD libraries must be loaded before any audio engine call.
             Java.Lang.JavaSystem.LoadLibrary("fmod");
@@ -103,7 +102,7 @@ namespace SysaBex
 
         private void _androidAdController_AdsStatusChanged(object sender, EventArgs e)
         {
-            if (_androidAdController.AdsStatus == GalraLin.AdsStatus.NoLongerShowingAds)
+            if (_androidAdController.AdsStatus == GalraLin.AdsStatus.Disabled)
             {
                 DisableAds();
             }
@@ -124,7 +123,7 @@ namespace SysaBex
         private void _renderer_Exit(object sender, EventArgs e)
         {
             // Sends the app to the background instead of finishing the activity.
-            Activity.MoveTaskToBack(true);
+            SysaBexGame.Activity.MoveTaskToBack(true);
         }
 
         protected override void LoadContent()

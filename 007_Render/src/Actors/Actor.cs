@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Render.DrawableEffects;
 using GalraLin;
 using GalraLin.Events;
 using GalraLin.Flows;
 using VisualCore;
 using VisualCore.Events;
-using VisualCore.Compositing;
 using World.Elements;
 using World.Elements.Events;
 using VisualCore.Particles;
@@ -68,13 +66,13 @@ namespace Render.Actors
 		{
 			//simple cases - boolean drawable states
 
-			if(command.CommandKind == CommandKind.Visible)
+			if(command.CommandKind == CommandKind.RestoreFloor)
 			{
-				// Visible puts the floor back at ground level, zero; Invisible drops it to
+				// RestoreFloor puts the floor back at ground level, zero; RemoveFloor drops it to
 				// int.MinValue so nothing can stand on it.
 				Floor = 0;
 			}
-			else if(command.CommandKind == CommandKind.Invisible)
+			else if(command.CommandKind == CommandKind.RemoveFloor)
 			{
 				Floor = int.MinValue;
 			}
@@ -95,19 +93,19 @@ namespace Render.Actors
             }
 			else if (command.CommandKind == CommandKind.Alert)
             {
-                Cue(new Cue(GameEvent.Alert, Element.Facing));
+                Cue(new Cue(GameEvent.Threatened, Element.Facing));
             }
-            else if (command.CommandKind == CommandKind.Hit)
+            else if (command.CommandKind == CommandKind.Attack)
 			{
-				Cue(new Cue(GameEvent.Hit, Element.Facing));
+				Cue(new Cue(GameEvent.Attacking, Element.Facing));
 			}
-			else if (command.CommandKind == CommandKind.Talk)
+			else if (command.CommandKind == CommandKind.Idle)
 			{
 				Cue(new Cue(GameEvent.Idle, Element.Facing));
 			}
 			else if (command.CommandKind == CommandKind.Rest)
             {
-                Cue(new Cue(GameEvent.Rest, Element.Facing));
+                Cue(new Cue(GameEvent.Sleeping, Element.Facing));
             }
 			else if(command.CommandKind == CommandKind.Spin)
 			{
@@ -118,7 +116,7 @@ namespace Render.Actors
 			}
 			else if (command.CommandKind == CommandKind.Yawn)
 			{
-				Cue(new Cue(GameEvent.Yawn, Element.Facing));
+				Cue(new Cue(GameEvent.Waking, Element.Facing));
 			}
 			else if (command.CommandKind == CommandKind.Repel)
 			{
@@ -126,56 +124,56 @@ namespace Render.Actors
 			}
 			else if (command.CommandKind == CommandKind.Writhe)
 			{
-				Cue(new Cue(GameEvent.Writhe, Element.Facing));
+				Cue(new Cue(GameEvent.Panic, Element.Facing));
 			}
 			else if (command.CommandKind == CommandKind.Bounce)
 			{
-				Cue(new Cue(GameEvent.Bounce, Element.Facing));
+				Cue(new Cue(GameEvent.Bounced, Element.Facing));
 			}
 			else if (command.CommandKind == CommandKind.Trigger)
 			{
-				Cue(new Cue(GameEvent.Trigger, Element.Facing));
+				Cue(new Cue(GameEvent.Activated, Element.Facing));
             }
-			else if (command.CommandKind == CommandKind.Search)
+			else if (command.CommandKind == CommandKind.Look)
             {
-                Cue(new Cue(GameEvent.Search, Element.Facing));
+                Cue(new Cue(GameEvent.Look, Element.Facing));
             }
-			else if (command.CommandKind == CommandKind.Charge)
+			else if (command.CommandKind == CommandKind.ChargingUp)
             {
-                Cue(new Cue(GameEvent.Charge, Element.Facing));
+                Cue(new Cue(GameEvent.ChargingUp, Element.Facing));
             }
 			else if(command.CommandKind == CommandKind.Launch)
 			{
-                Cue(new Cue(GameEvent.Launch, Element.Facing));
+                Cue(new Cue(GameEvent.FlyingAway, Element.Facing));
 			}
-			else if (command.CommandKind == CommandKind.Land)
+			else if (command.CommandKind == CommandKind.Fall)
 			{
-				Cue(new Cue(GameEvent.Land, Element.Facing));
+				Cue(new Cue(GameEvent.Fall, Element.Facing));
 			}
 			else if (command.CommandKind == CommandKind.Flip)
 			{
                 Cue(new Cue(GameEvent.Flip, Element.Facing));
 			}
-			else if (command.CommandKind == CommandKind.Destroy)
+			else if (command.CommandKind == CommandKind.Remove)
 			{
-				Cue(new Cue(GameEvent.Destroy, Element.Facing));
+				Cue(new Cue(GameEvent.Destroyed, Element.Facing));
 			}
 			else if (command.CommandKind == CommandKind.Explode)
 			{
-				// Explode is shown with the ElementMoved cue, not a cue of its own.
-				Cue(new Cue(GameEvent.ElementMoved, Element.Facing));
+				// Explode is shown with the WalkStarted cue, not a cue of its own.
+				Cue(new Cue(GameEvent.WalkStarted, Element.Facing));
 			}
-			else if (command.CommandKind == CommandKind.Menace)
+			else if (command.CommandKind == CommandKind.Stomp)
 			{
-				Cue(new Cue(GameEvent.Menace, Element.Facing));
+				Cue(new Cue(GameEvent.Stomp, Element.Facing));
 			}
-			else if (command.CommandKind == CommandKind.Cheer)
+			else if (command.CommandKind == CommandKind.Celebrate)
 			{
-				Cue(new Cue(GameEvent.Cheer, Element.Facing));
+				Cue(new Cue(GameEvent.Celebrate, Element.Facing));
 			}
-			else if (command.CommandKind == CommandKind.Shock)
+			else if (command.CommandKind == CommandKind.Horrified)
 			{
-				Cue(new Cue(GameEvent.Shock, Element.Facing));
+				Cue(new Cue(GameEvent.Horrified, Element.Facing));
 			}
 
 		}
@@ -233,15 +231,15 @@ namespace Render.Actors
 			{
                 // The repositioned cue goes out at the tile before Position is overwritten, so it
                 // plays where the figure is now.
-                Cue(new Cue(GameEvent.ElementRepositioned, Element.Facing), this, Element.MapLocation);
+                Cue(new Cue(GameEvent.UndoMoved, Element.Facing), this, Element.MapLocation);
 				Position = newPosition;
 			}
 
 			var indicatorBehavior = UndoStateManager.Undo<AnimationUndoStateBehavior>("AnimationUndoStateBehavior");
 
-			// NoStateAdded means no "Cue" key was stored, so reading one here would not match the
+			// Ignore means no "Cue" key was stored, so reading one here would not match the
 			// snapshot.
-			if(indicatorBehavior != AnimationUndoStateBehavior.NoStateAdded)
+			if(indicatorBehavior != AnimationUndoStateBehavior.Ignore)
 			{
 				var newCue = UndoStateManager.Undo<Cue>("Cue");
 
@@ -252,9 +250,9 @@ namespace Render.Actors
 					Cue(newCue);
 				}
 
-				// Only ResetStateToNewToggled and Immediate stored a time. Default and
-				// ResetStateToCurrentDirection keep the animation's own timing.
-				if(indicatorBehavior != AnimationUndoStateBehavior.Default)
+				// Only Reset and SaveCueAndTime stored a time. SaveCue and
+				// GoIdle keep the animation's own timing.
+				if(indicatorBehavior == AnimationUndoStateBehavior.Reset || indicatorBehavior == AnimationUndoStateBehavior.SaveCueAndTime)
 				{
 					VisualManager.CurrentAnimation.SetToTime(UndoStateManager.Undo<TimeSpan>("CurrentAnimationTime"));
 
@@ -284,11 +282,11 @@ namespace Render.Actors
 			var behaviorUsed = VisualManager.CurrentAnimation.Definition.AnimationUndoStateBehavior;
 			UndoStateManager.AddUndoState(behaviorUsed, "AnimationUndoStateBehavior");
 
-			if(behaviorUsed != AnimationUndoStateBehavior.NoStateAdded)
+			if(behaviorUsed != AnimationUndoStateBehavior.Ignore)
 			{
-				if(behaviorUsed == AnimationUndoStateBehavior.ResetStateToCurrentDirection)
+				if(behaviorUsed == AnimationUndoStateBehavior.GoIdle)
 				{
-					// ResetStateToCurrentDirection stores an idle cue in the current animation's
+					// GoIdle stores an idle cue in the current animation's
 					// direction, not the running cue.
 					UndoStateManager.AddUndoState(new Cue(GameEvent.Idle, VisualManager.CurrentAnimation.Definition.Cue.Direction), "Cue");
 				}
@@ -297,13 +295,13 @@ namespace Render.Actors
 					var cue = VisualManager.CurrentAnimation.Definition.Cue;
 					UndoStateManager.AddUndoState(cue, "Cue");
 
-					if(behaviorUsed == AnimationUndoStateBehavior.ResetStateToNewToggled)
+					if(behaviorUsed == AnimationUndoStateBehavior.Reset)
 					{
-						// ResetStateToNewToggled restarts from zero, while Immediate resumes at
+						// Reset restarts from zero, while SaveCueAndTime resumes at
 						// the exact time the snapshot was taken.
 						UndoStateManager.AddUndoState(TimeSpan.Zero, "CurrentAnimationTime");
 					}
-					else if(behaviorUsed == AnimationUndoStateBehavior.Immediate)
+					else if(behaviorUsed == AnimationUndoStateBehavior.SaveCueAndTime)
 					{
 						UndoStateManager.AddUndoState(VisualManager.CurrentAnimation.CurrentAnimationTime, "CurrentAnimationTime");
 					}
@@ -332,20 +330,20 @@ namespace Render.Actors
 			Invalidate();
 
 			//go back to a stopped state
-			VisualManager.CueAnimation(new Cue(GameEvent.Idle, Element.Facing));
+			VisualManager.CueAnimation(new Cue(GameEvent.Idle, Element.Facing), true);
 
 
 			// Gravity is only set after positioning, so the figure does not start to fall during
 			// setup.
 			Gravity = RenderUtilities.Gravity;
             RaiseInitializationCue();
-            VisualManager.CueAnimation(new Cue(GameEvent.Idle, Element.Facing));
+            VisualManager.CueAnimation(new Cue(GameEvent.Idle, Element.Facing), true);
         }
 
         protected virtual void RaiseInitializationCue()
         {
-            Cue(new Cue(GameEvent.ElementInitialized), new Cue(GameEvent.ElementInitialized),
-                new Cue(GameEvent.ElementInitialized), this, Element.MapLocation);
+            Cue(new Cue(GameEvent.Initialized), new Cue(GameEvent.Initialized),
+                new Cue(GameEvent.Initialized), this, Element.MapLocation);
         }
 
 		public override void OnActivated()
@@ -396,22 +394,22 @@ namespace Render.Actors
 			// there.
 			if(Element.IsMoving)
 			{
-                Cue(new Cue(GameEvent.ElementLanded, Element.Facing), this, Element.MovingToMapLocation);
+                Cue(new Cue(GameEvent.GroundTouched, Element.Facing), this, Element.MovingToMapLocation);
 			}
 			else
 			{
-                Cue(new Cue(GameEvent.ElementLanded, Element.Facing), this, Element.MapLocation);
+                Cue(new Cue(GameEvent.GroundTouched, Element.Facing), this, Element.MapLocation);
 			}
 		}
 
-		public virtual void Hop(Direction direction = Direction.Undirected)
+		public virtual void Hop(Direction direction = Direction.None)
 		{
             // Inactive figures (for example destroyed ones) neither hop nor play the cue.
             if (!IsActive)
                 return; //don't play if we are destroyed
 
             Momentum = RenderUtilities.HopMomentum;
-            Cue(new Cue(GameEvent.HopLaunched, direction), this, Element.MapLocation);
+            Cue(new Cue(GameEvent.HopStarted, direction), this, Element.MapLocation);
 		}
 
 		protected virtual void OnAnimationEnded(AnimationEndedEventArgs e)
@@ -419,7 +417,7 @@ namespace Render.Actors
 			if(e.Cue.Category == GameEvent.Idle)
 			{
 				// Idle animations restart when they end, so the idle state loops.
-				VisualManager.CueAnimation(new Cue(GameEvent.Idle, Element.Facing));
+				VisualManager.CueAnimation(new Cue(GameEvent.Idle, Element.Facing), true);
 			}
 		}
 
@@ -435,7 +433,7 @@ namespace Render.Actors
 				Hop();
 
 				//if we're walking off a falling tile, BOLT.
-				if (e.MovingToTile.FlowType == FlowType.Fall)
+				if (e.MovingToTile.FlowType == FlowType.Lava)
 				{
 					Floor = int.MinValue;
 				}
@@ -444,11 +442,11 @@ namespace Render.Actors
 			else if (!e.MovingToTile.Elements.Where(t => t.Category == GameObjectKind.Conveyor).Any())
 			{
 				//best place i can think of to do this right now? render cue of the form GameEvent, Move, Direction to our result object?
-				VisualManager.CueEventResponse(new Cue(GameEvent.ElementMoved, e.DirectionMoving), this, SuppressSounds);
-                // Moved plays at the target tile and Moving at the source tile, so both tiles
+				VisualManager.CueEventResponse(new Cue(GameEvent.WalkStarted, e.DirectionMoving), this, SuppressSounds);
+                // WalkStarted plays at the target tile and at the source tile, so both tiles
                 // react.
-                Cue(new Cue(GameEvent.ElementMoved, e.DirectionMoving), new Cue(GameEvent.ElementMoved, e.DirectionMoving), new Cue(GameEvent.ElementMoved, e.DirectionMoving), this, e.MovingToTile.MapLocation);
-                Cue(new Cue(GameEvent.ElementMoving, e.DirectionMoving), new Cue(GameEvent.ElementMoving, e.DirectionMoving), new Cue(GameEvent.ElementMoving, e.DirectionMoving), this, e.MovingFromTile.MapLocation);
+                Cue(new Cue(GameEvent.WalkStarted, e.DirectionMoving), new Cue(GameEvent.WalkStarted, e.DirectionMoving), new Cue(GameEvent.WalkStarted, e.DirectionMoving), this, e.MovingToTile.MapLocation);
+                Cue(new Cue(GameEvent.WalkStarted, e.DirectionMoving), new Cue(GameEvent.WalkStarted, e.DirectionMoving), new Cue(GameEvent.WalkStarted, e.DirectionMoving), this, e.MovingFromTile.MapLocation);
             }
 		}
 
@@ -456,36 +454,36 @@ namespace Render.Actors
 		{
 			if (e.MovedToTile.TileProperties.IsLiquid)
 			{
-                Cue(new Cue(GameEvent.ElementDrown, Element.Facing), this, Element.MapLocation);
+                Cue(new Cue(GameEvent.Sunken, Element.Facing), this, Element.MapLocation);
 			}
 			else
 			{
-				VisualManager.CueEventResponse(new Cue(GameEvent.ElementDone, e.DirectionMovedFrom), this, SuppressSounds);
-                TileCueEventArgs.Raise(new Cue(GameEvent.ElementDone, e.DirectionMovedFrom), this, e.MovedToTile.MapLocation, SuppressSounds);
+				VisualManager.CueEventResponse(new Cue(GameEvent.WalkEnded, e.DirectionMovedFrom), this, SuppressSounds);
+                TileCueEventArgs.Raise(new Cue(GameEvent.WalkEnded, e.DirectionMovedFrom), this, e.MovedToTile.MapLocation, SuppressSounds);
 			}
 		}
 
 		protected virtual void OnElementDestroyed(DestroyedEventArgs e)
 		{
 			FindPosition();
-            Cue(new Cue(GameEvent.ElementDestroyed, Element.Facing), this, Element.MapLocation);
+            Cue(new Cue(GameEvent.Destroyed, Element.Facing), this, Element.MapLocation);
 
 			// Only a fall keeps the figure alive to drop below the floor and expire there. Every
 			// other reason expires it at once.
-			if (e.Reason == DestroyReason.Fell)
+			if (e.Reason == DestroyReason.Liquid)
 			{
 				ExpireWhenBelowFloor = true;
 				Floor = int.MinValue;
 				// Falling into flame: the figure is put at height zero with no momentum and one
 				// twelfth gravity, so it sinks slowly.
-				if (e.DestroyedElement.Level[e.DestroyedElement.MapLocation].FlowType == FlowType.Flame)
+				if (e.DestroyedElement.Level[e.DestroyedElement.MapLocation].FlowType == FlowType.Lava)
 				{
 					Momentum = Vector3.Zero;
 					Position = new Vector3(Position.X, Position.Y, 0);
 					Gravity = RenderUtilities.Gravity / 12;
 				}
                 // A fall leaves residue at the tile.
-                Cue(new Cue(GameEvent.ElementResidueCreated, Element.Facing), this, Element.MapLocation);
+                Cue(new Cue(GameEvent.LiquidTouched, Element.Facing), this, Element.MapLocation);
 			}
 			else
 			{

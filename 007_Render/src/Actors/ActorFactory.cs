@@ -4,7 +4,6 @@ using World.Elements.Enemies;
 using World.Elements.Player;
 using GalraLin.Maps;
 using VisualCore;
-using World.Levels;
 
 namespace Render.Actors
 {
@@ -15,7 +14,7 @@ namespace Render.Actors
     {
         public static PaintableObject CreateActor(Element element, ElementMarker marker)
         {
-            if (element.Category == GalraLin.GameObjectKind.Player)
+            if (element.Category == GalraLin.GameObjectKind.Veltatia)
             {
                 // The "as" casts give null when an element's type does not match its category, and
                 // that null goes to the constructor.
@@ -47,15 +46,15 @@ namespace Render.Actors
 			{				
 				 return new BlockActor(element as StoneBlock, marker.Name);
 			}
-			else if (element.Category == GalraLin.GameObjectKind.KeyBlock || element.Category == GalraLin.GameObjectKind.NestKeyBlock)
+			else if (element.Category == GalraLin.GameObjectKind.BlueKeyBlock || element.Category == GalraLin.GameObjectKind.RedKeyBlock)
 			{
 				 return new KeyBlockActor(element as KeyBlockBase, marker.Name);
 			}
-			else if (element.Category == GalraLin.GameObjectKind.KeyLock || element.Category == GalraLin.GameObjectKind.EggKeyLock)
+			else if (element.Category == GalraLin.GameObjectKind.BlueLock || element.Category == GalraLin.GameObjectKind.RedLock)
 			{
 				 return new LockActor(element as LockBase, marker.Name);
 			}
-			else if (element.Category == GalraLin.GameObjectKind.LaserTurret)
+			else if (element.Category == GalraLin.GameObjectKind.Turret)
 			{
 				return new LaserTurretActor(element as LaserTurret, marker.Name);
 			}
@@ -75,7 +74,7 @@ namespace Render.Actors
 			{
 				return new BollardActor(element as Bollard);
 			}
-            else if (element.Category == GalraLin.GameObjectKind.Button)
+            else if (element.Category == GalraLin.GameObjectKind.PowerButton)
             {
                 return new PowerButtonActor(element as PowerButton);
             }

@@ -24,7 +24,7 @@ namespace Render.Actors
 
         void AlarmButton_AlarmRaised(object sender, EventArgs e)
         {
-            Cue(new Cue(GameEvent.AlarmRaised));
+            Cue(new Cue(GameEvent.Alarming));
         }
 
         #region IDisposable

@@ -23,29 +23,29 @@ namespace Render.Actors
 		{
 			base.OnInitialized();
 
-			// A new building starts with the cold, fully packed look, matching HeatLevel.Cold.
-			Cue(new Cue(GameEvent.PackingComplete, Element.Facing));
+			// A new building starts with the cold, fully packed look, matching HeatLevel.None.
+			Cue(new Cue(GameEvent.HeatLevel0, Element.Facing));
 		}
 
 		private void BaseBuilding_HeatLevelChanged(object sender, EventArgs e)
 		{
 			// Each heat level has its own packing cue. A level not listed here leaves the current
 			// animation as it is.
-			if (BaseBuilding.HeatLevel == HeatLevel.Cold)
+			if (BaseBuilding.HeatLevel == HeatLevel.None)
 			{
-				Cue(new Cue(GameEvent.PackingComplete, Element.Facing));
+				Cue(new Cue(GameEvent.HeatLevel0, Element.Facing));
 			}
-			else if (BaseBuilding.HeatLevel == HeatLevel.Step1)
+			else if (BaseBuilding.HeatLevel == HeatLevel.Warm)
 			{
-				Cue(new Cue(GameEvent.PackingLow, Element.Facing));
+				Cue(new Cue(GameEvent.HeatLevel1, Element.Facing));
 			}
-			else if (BaseBuilding.HeatLevel == HeatLevel.Step2)
+			else if (BaseBuilding.HeatLevel == HeatLevel.Hot)
 			{
-				Cue(new Cue(GameEvent.PackingMid, Element.Facing));
+				Cue(new Cue(GameEvent.HeatLevel2, Element.Facing));
 			}
-			else if(BaseBuilding.HeatLevel == HeatLevel.Hot)
+			else if(BaseBuilding.HeatLevel == HeatLevel.VeryHot)
 			{
-				Cue(new Cue(GameEvent.PackingHigh, Element.Facing));
+				Cue(new Cue(GameEvent.HeatLevel3, Element.Facing));
 			}
 		}
 
@@ -71,7 +71,7 @@ namespace Render.Actors
 
 		public void Explode()
 		{
-            Cue(new Cue(GameEvent.HotZoneTriggered));
+            Cue(new Cue(GameEvent.Exploded));
             // Removing the floor makes the building fall out of view after the hot-zone cue.
             Floor = int.MinValue;
 		}

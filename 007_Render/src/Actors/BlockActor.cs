@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using GalraLin;
 using VisualCore;
 using VisualCore.Events;
-using VisualCore.Rendering;
 using World;
 using World.Elements;
 using GameEvent = GalraLin.GameEvent;
@@ -26,20 +25,20 @@ namespace Render.Actors
         public override void OnInitialized()
         {
             base.OnInitialized();
-            this.SortLayer = GalraLin.SortLayer.Default;
+            this.SortLayer = GalraLin.SortLayer.Middle;
             IsBouncy = false;
         }
         
         public override void Update(GameTime gameTime)
         {
             // Once a swimming block has sunk half a tile below the surface, it is treated as
-            // landed on the bottom. Floor 0 stops further sinking, and the Sunk animation is cued
+            // landed on the bottom. Floor 0 stops further sinking, and the Sunken animation is cued
             // before the landing event.
-            if (Position.Z <= -RenderUtilities.TileHalfSize && Element.SurfaceStatus == SurfaceStatus.Swimming)
+            if (Position.Z <= -RenderUtilities.TileHalfSize && Element.SurfaceStatus == SurfaceStatus.Submerged)
             {
                 Floor = 0;
-                VisualManager.CueAnimation(new Cue(GameEvent.Sunk), false);
-                Cue(new Cue(GameEvent.GravityLanding), this, Element.MapLocation, true);
+                VisualManager.CueAnimation(new Cue(GameEvent.Sunken), false);
+                Cue(new Cue(GameEvent.GroundTouched), this, Element.MapLocation, true);
             }
 
             base.Update(gameTime);
@@ -50,7 +49,7 @@ namespace Render.Actors
             base.OnAnimationChanged();
 
             // The sunk block lies flat so it sorts as part of the floor, not as an upright sprite.
-            if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.Sunk)
+            if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.Sunken)
             {
                 IsFlat = true;
                 return;
@@ -68,7 +67,7 @@ namespace Render.Actors
                 Hop(Direction.None);
                 Floor = int.MinValue;
             }
-            else if (e.MovingToTile.Elements.Any(t => t.Category == GameObjectKind.IceBoard))
+            else if (e.MovingToTile.Elements.Any(t => t.Category == GameObjectKind.IceBlock))
             {
                 Hop(Direction.None);
                 // On an ice board the block rests slightly below ground level, an eighth of a tile
@@ -83,21 +82,19 @@ namespace Render.Actors
 
         protected override void OnElementMovingFinished(ElementMovingFinishedEventArgs e)
         {
-            base.VisualManager.CueEventResponse(new Cue(GameEvent.VeltatiaPushEnd, e.DirectionMovedFrom), this, SuppressSounds);
-            TileCueEventArgs.Raise(new Cue(GameEvent.VeltatiaPushEnd, e.DirectionMovedFrom), this, e.MovedToTile.MapLocation,
+            base.VisualManager.CueEventResponse(new Cue(GameEvent.Pushed, e.DirectionMovedFrom), this, SuppressSounds);
+            TileCueEventArgs.Raise(new Cue(GameEvent.Pushed, e.DirectionMovedFrom), this, e.MovedToTile.MapLocation,
                 base.SuppressSounds);
 
             // The tile looked up is the one the block came from, where its pusher stands.
             // BlockMount plays only when the pusher is a Veltatia or a grounded crate and the block
             // did not land in liquid.
             if (!e.MovedToTile.TileProperties.IsLiquid && Element.Level[Element.MapLocation + World.DirectionXNAInterop.PointFromDirection(e.DirectionMovedFrom)].Elements.Where(
-            n => n.Category == GameObjectKind.VeltatiaRed || 
-            n.Category == GameObjectKind.VeltatiaGreen ||
-            n.Category == GameObjectKind.VeltatiaBlue ||
-            (n.Category == GameObjectKind.Crate
-                && n.SurfaceStatus == SurfaceStatus.Grounded)).Any())
+            n => n.Category == GameObjectKind.Veltatia ||
+            (n.Category == GameObjectKind.StoneBlock
+                && n.SurfaceStatus == SurfaceStatus.Landed)).Any())
             {
-                Cue(new Cue(GameEvent.BlockMount), true);
+                Cue(new Cue(GameEvent.BlocksCollided), true);
             }
         }
 

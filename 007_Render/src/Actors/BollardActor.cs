@@ -29,7 +29,7 @@ namespace Render.Actors
 
             // A retracting bollard lies flat so it sorts with the floor and can be walked over
             // visually.
-            if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.BollardRetracting)
+            if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.Retracting)
             {
                 IsFlat = true;
                 return;
@@ -40,12 +40,12 @@ namespace Render.Actors
 
         private void Bollard_Extending(object sender, System.EventArgs e)
         {
-            Cue(new Cue(GameEvent.BollardExtending), this, Bollard.MapLocation, true);
+            Cue(new Cue(GameEvent.Extending), this, Bollard.MapLocation, true);
         }
 
         private void Bollard_Retracting(object sender, System.EventArgs e)
         {
-            Cue(new Cue(GameEvent.BollardRetracting), this, Bollard.MapLocation, true);
+            Cue(new Cue(GameEvent.Retracting), this, Bollard.MapLocation, true);
         }
 
         protected override void OnUndoing()

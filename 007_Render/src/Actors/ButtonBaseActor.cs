@@ -2,7 +2,6 @@ using System;
 using GalraLin;
 using VisualCore;
 using VisualCore.Particles;
-using VisualCore.Rendering;
 using World.Elements.Enemies;
 using GameEvent = GalraLin.GameEvent;
 
@@ -41,7 +40,7 @@ namespace Render.Actors
 
             if (ButtonBase.IsPowered)
             {
-                Cue(new Cue(GameEvent.ButtonBasePressing), this, ButtonBase.MapLocation, true, _particleKiller);
+                Cue(new Cue(GameEvent.Powered), this, ButtonBase.MapLocation, true, _particleKiller);
             }
             else
             {
@@ -49,9 +48,9 @@ namespace Render.Actors
                 // a silent release at initialisation or a repeat release. Sounds are re-enabled
                 // right after.
                 SuppressSounds = !(VisualManager.CurrentAnimation.Definition.Cue.Category ==
-                                   GameEvent.ButtonBasePressing);
+                                   GameEvent.Powered);
 
-                Cue(new Cue(GameEvent.ButtonBaseReleasing), this, ButtonBase.MapLocation, true, _particleKiller);
+                Cue(new Cue(GameEvent.Unpowered), this, ButtonBase.MapLocation, true, _particleKiller);
 
                 SuppressSounds = false;
             }

@@ -8,6 +8,7 @@ using VisualCore.Events;
 using World;
 using World.Elements;
 using World.Elements.Enemies;
+using World.Maps;
 
 namespace Render.Actors
 {
@@ -83,11 +84,11 @@ namespace Render.Actors
                     // The two diagonal facings don't justify along their own direction, so they
                     // are mapped to East or North instead. Start and end swap those two, so
                     // SouthEast ends East and starts North.
-                    if (Conveyor.Facing == Direction.SouthEast)
+                    if (Conveyor.Facing == Direction.Southeast)
                     {
                         justificationDirection = Direction.East;
                     }
-                    else if (Conveyor.Facing == Direction.NorthEast)
+                    else if (Conveyor.Facing == Direction.Northeast)
                     {
                         justificationDirection = Direction.North;
                     }
@@ -100,11 +101,11 @@ namespace Render.Actors
                 {
                     layerID = "ConveyorStart";
 
-                    if (Conveyor.Facing == Direction.SouthEast)
+                    if (Conveyor.Facing == Direction.Southeast)
                     {
                         justificationDirection = Direction.North;
                     }
-                    else if (Conveyor.Facing == Direction.NorthEast)
+                    else if (Conveyor.Facing == Direction.Northeast)
                     {
                         justificationDirection = Direction.East;
                     }
@@ -114,7 +115,7 @@ namespace Render.Actors
                     }
                 }
                 
-                var conveyorEdge = new TileSticker(layerID, direction, SortLayer.Floors, true);
+                var conveyorEdge = new TileSticker(layerID, direction, SortLayer.Background, true);
                 // One above the belt so the edge draws over it on the shared floor layer.
                 conveyorEdge.SortModifier = SortModifier + 1;
                 PaintableCollectionObjectCreatedEventArgs.Raise(conveyorEdge, false, null, false);
@@ -141,7 +142,7 @@ namespace Render.Actors
 
         public void Explode()
         {
-            Cue(new Cue(GameEvent.ExplodeNormal), true);
+            Cue(new Cue(GameEvent.Exploded), true);
             // Sends the belt below every floor once it has exploded. The edge stickers are
             // deactivated with it rather than left floating.
             Floor = int.MinValue;

@@ -88,13 +88,13 @@ namespace Render.Actors
 
         public void StartEat()
         {
-            Cue(new Cue(GameEvent.EggHatchStart), this, Element.MapLocation, true, _eggShadowKiller);
+            Cue(new Cue(GameEvent.Cracking), this, Element.MapLocation, true, _eggShadowKiller);
         }
 
         public void Eat()
         {
             _eggShadowKiller.Kill();
-            Cue(new Cue(GameEvent.EggHatchEnd), this, Element.MapLocation, true);
+            Cue(new Cue(GameEvent.Hatched), this, Element.MapLocation, true);
         }
 
         #region Overrides
@@ -113,7 +113,7 @@ namespace Render.Actors
             // shadows.
             if (_eggShadowKiller.Count == 0)
             {
-                Cue(new Cue(GameEvent.EnemyWake), this, Element.MapLocation, true, _eggShadowKiller);
+                Cue(new Cue(GameEvent.ShadowCast), this, Element.MapLocation, true, _eggShadowKiller);
             }
         }
         /// <summary>
@@ -122,25 +122,25 @@ namespace Render.Actors
         /// </summary>
         public override void Update(GameTime gameTime)
         {
-            if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.EggIdle)
+            if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.Idle)
             {
                 _hatchedEggTimeLeft -= gameTime.ElapsedGameTime;
                 if (_hatchedEggTimeLeft <= TimeSpan.Zero)
                 {
-                    VisualManager.CueAnimation(new Cue(GameEvent.EggCryStartRight), true);
+                    VisualManager.CueAnimation(new Cue(GameEvent.CryingStarted), true);
                     // The countdown reloads with the wait time here, but the idle branch reloads
                     // it with the crying time.
                     _hatchedEggTimeLeft = _timeTilCry;
                 }
             }
-            else if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.EggCryStartRight || VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.EggHorrifyStartLeft)
+            else if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.CryingStarted || VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.Horrified)
             {
                 _hatchedEggTimeLeft -= gameTime.ElapsedGameTime;
                 if (_hatchedEggTimeLeft <= TimeSpan.Zero)
                 {
                     // The timer isn't reset here. The transition animation ending reloads it in
                     // OnAnimationEnded.
-                    VisualManager.CueAnimation(new Cue(GameEvent.EggCryToIdleRight), true);
+                    VisualManager.CueAnimation(new Cue(GameEvent.Crying), true);
                 }
             }
 
@@ -152,16 +152,16 @@ namespace Render.Actors
         {
             base.OnActivated();
             Invalidate();
-            Cue(new Cue(GameEvent.EnemyIdle), this, Element.MapLocation, true);
+            Cue(new Cue(GameEvent.Idle), this, Element.MapLocation, true);
             // The wake cue is tied to the shadow killer so Kill can later remove that shadow.
-            Cue(new Cue(GameEvent.EnemyWake), this, Element.MapLocation, true, _eggShadowKiller);
+            Cue(new Cue(GameEvent.ShadowCast), this, Element.MapLocation, true, _eggShadowKiller);
         }
 
         protected override void OnAnimationEnded(AnimationEndedEventArgs e)
         {
-            if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.EggCryToIdleRight)
+            if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.Crying)
             {
-                Cue(new Cue(GameEvent.EggIdle), this, Element.MapLocation, true);
+                Cue(new Cue(GameEvent.Idle), this, Element.MapLocation, true);
                 // Counts down before the next cry, not the cry's length.
                 _hatchedEggTimeLeft = _cryingTime;
             }
@@ -180,7 +180,7 @@ namespace Render.Actors
             if (e.MovingToTile.Elements.OfType<Nest>().Count() > 0)
             {
                 SortModifier = -1;
-                Hop(Direction.Null);
+                Hop(Direction.None);
             }
             else
             {
@@ -191,7 +191,7 @@ namespace Render.Actors
         void Egg_Nested(object sender, EventArgs e)
         {
             _eggShadowKiller.Kill();
-            Cue(new Cue(GameEvent.EggLand), this, Element.MapLocation, true);
+            Cue(new Cue(GameEvent.Nested), this, Element.MapLocation, true);
         }
         void Egg_Hatching(object sender, int e)
         {
@@ -199,12 +199,12 @@ namespace Render.Actors
             GameEvent gameEvent = HatchingIntervalToHatchingLevelEvent.HatchingEventFromHatchingInterval(e);
 
             Cue(new Cue(gameEvent), this, Element.MapLocation, true);
-            Cue(new Cue(GameEvent.EggShake), this, Element.MapLocation, true);
+            Cue(new Cue(GameEvent.Cracking), this, Element.MapLocation, true);
         }
         void Egg_Hatched(object sender, EventArgs e)
         {
-            Cue(new Cue(GameEvent.EggCryStartRight), this, Element.MapLocation, true);
-            Cue(new Cue(GameEvent.EggCryToIdleRight), this, Element.MapLocation, true);
+            Cue(new Cue(GameEvent.CryingStarted), this, Element.MapLocation, true);
+            Cue(new Cue(GameEvent.Crying), this, Element.MapLocation, true);
         }
 
         void PlayerDestroyed(PlayerDestroyedEventArgs e)
@@ -212,7 +212,7 @@ namespace Render.Actors
             // Only a hatched egg reacts to the player dying. Its horror lasts a fixed time.
             if (Egg.IsHatched)
             {
-                Cue(new Cue(GameEvent.EggHorrifyStartLeft), this, Element.MapLocation, true);
+                Cue(new Cue(GameEvent.Horrified), this, Element.MapLocation, true);
                 _hatchedEggTimeLeft = _horrifiedTime;
             }
         }

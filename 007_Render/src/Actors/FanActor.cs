@@ -55,7 +55,7 @@ namespace Render.Actors
         {
             base.OnObjectiveStatusChanged();
 
-            if (Fan.ObjectiveStatus == ObjectiveStatus.Completed)
+            if (Fan.ObjectiveStatus == ObjectiveStatus.Complete)
             {
                 IsFlat = false;
                 ShakeScreenEventArgs.Raise(ScreenShakeType.Light);

@@ -26,7 +26,7 @@ namespace Render.Actors
         {
             // Uses the burned element's visual. The particle is cued on that visual, not on the
             // fireball.
-            VisualManager.CueParticle(GameEvent.FireballBurn, e.VisualData as PaintableObject);
+            VisualManager.CueParticle(GameEvent.Burned, e.VisualData as PaintableObject);
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace Render.Actors
 
         protected override void RaiseInitializationCue()
         {
-            Cue(new Cue(GameEvent.FireballIdle), new Cue(GameEvent.FireballIdle), new Cue(GameEvent.Null),
+            Cue(new Cue(GameEvent.Idle), new Cue(GameEvent.Idle), new Cue(GameEvent.Nothing),
                 this, Element.MapLocation, true);
             // Resets tint both on init and on undo, so a pooled or rewound fireball doesn't keep a
             // tint.

@@ -32,11 +32,11 @@ namespace Render.Actors
 
         protected override void OnAnimationEnded(AnimationEndedEventArgs e)
         {
-            if (e.Cue.Category == GameEvent.FireAirEnd)
+            if (e.Cue.Category == GameEvent.Firing)
             {
                 // Restarts the flame toward the current look direction, so the flame loops for as
                 // long as this turret is shown.
-                VisualManager.CueAnimation(new Cue(GameEvent.FireAirStart, TurretLookRingInstance.Direction), false);
+                VisualManager.CueAnimation(new Cue(GameEvent.Firing, TurretLookRingInstance.Direction), false);
             }
         }
 

@@ -40,7 +40,7 @@ namespace Render.Actors
             base.OnInitialized();
         }
 
-        public override void Hop(Direction direction = Direction.Null)
+        public override void Hop(Direction direction = Direction.None)
         {
             // Ignores hops while airborne so repeated events don't re-launch it mid-hop.
             if (Position.Z <= 0)
@@ -56,14 +56,14 @@ namespace Render.Actors
         void Food_EatingStarted(object sender, Food e)
         {
             Hop();
-            VisualManager.CueAnimation(new Cue(GameEvent.FoodEatStart), true);
-            VisualManager.CueParticle(GameEvent.FoodEatStart, this);
+            VisualManager.CueAnimation(new Cue(GameEvent.BeingEatenStarted), true);
+            VisualManager.CueParticle(GameEvent.BeingEatenStarted, this);
         }
 
         void Food_Eaten(object sender, Food e)
         {
-            VisualManager.CueAnimation(new Cue(GameEvent.FoodEatEnd), true);
-            VisualManager.CueParticle(GameEvent.FoodEatEnd, this);
+            VisualManager.CueAnimation(new Cue(GameEvent.BeingEatenEnded), true);
+            VisualManager.CueParticle(GameEvent.BeingEatenEnded, this);
         }
 
         void PlayerAttemptingToFinishLevel(PlayerAttemptingToFinishLevel e)

@@ -51,9 +51,9 @@ namespace Render.Actors
         protected override void OnAnimationEnded(AnimationEndedEventArgs e)
         {
             // Returns to idle after the release animation instead of using the default handling.
-            if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.GribReleaseStart)
+            if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.GrabEnded)
             {
-                VisualManager.CueAnimation(new Cue(GameEvent.EnemyIdle, Element.Facing), true);
+                VisualManager.CueAnimation(new Cue(GameEvent.Idle, Element.Facing), true);
             }
             else
             {
@@ -72,26 +72,26 @@ namespace Render.Actors
 
         void Grib_Released(object sender, System.EventArgs e)
         {
-            VisualManager.CueAnimation(new Cue(GameEvent.GribReleaseStart, Element.Facing), true);
-            Tongue.VisualManager.CueAnimation(new Cue(GameEvent.GribReleaseStart, Element.Facing), true);
+            VisualManager.CueAnimation(new Cue(GameEvent.GrabEnded, Element.Facing), true);
+            Tongue.VisualManager.CueAnimation(new Cue(GameEvent.GrabEnded, Element.Facing), true);
         }
 
         void Grib_Grabbed(object sender, World.Elements.Element e)
         {
-            VisualManager.CueAnimation(new Cue(GameEvent.GribGrabStart, Element.Facing), true);
+            VisualManager.CueAnimation(new Cue(GameEvent.GrabStarted, Element.Facing), true);
             PaintableObject target = e.VisualData as PaintableObject;
             Tongue.SetTargets(this, target);
         }
 
         void VisualManager_Loaded(object sender, System.EventArgs e)
         {
-            VisualManager.CueAnimation(new Cue(GameEvent.EnemyIdle, Element.Facing), true);
+            VisualManager.CueAnimation(new Cue(GameEvent.Idle, Element.Facing), true);
         }
 
         void GribTongue_AnimationEnded(object sender, System.EventArgs e)
         {
             // Expires the tongue only when release has finished and nothing is still grabbed.
-            if (Tongue.VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.GribReleaseStart && Grib.GrabbedElement == null)
+            if (Tongue.VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.GrabEnded && Grib.GrabbedElement == null)
             {
                 Tongue.Expire();
             }

@@ -31,34 +31,34 @@ namespace Render.Actors
             {
                 Floor = int.MinValue;
                 Hop();
-                Cue(new Cue(GameEvent.EggHorrifyStartLeft), true);
+                Cue(new Cue(GameEvent.Horrified), true);
             }
-            else if (!Guard.IsSleeping && e.MovementType == MovementType.Standard)
+            else if (!Guard.IsSleeping && e.MovementType == MovementType.Voluntary)
             {
-                VisualManager.CueEventResponse(new Cue(GameEvent.EnemyLook, e.DirectionMoving), this, SuppressSounds);
+                VisualManager.CueEventResponse(new Cue(GameEvent.Look, e.DirectionMoving), this, SuppressSounds);
             }
             else if (Guard.IsSleeping || Guard.Grabber != null)
             {
-                VisualManager.CueEventResponse(new Cue(GameEvent.EnemyMove, e.DirectionMoving), this, SuppressSounds);
-                Cue(new Cue(GameEvent.EnemyMove, e.DirectionMoving), new Cue(GameEvent.EnemyMove, e.DirectionMoving), new Cue(GameEvent.EnemyMove, e.DirectionMoving), this, e.MovingToTile.MapLocation, true);
+                VisualManager.CueEventResponse(new Cue(GameEvent.SlideStarted, e.DirectionMoving), this, SuppressSounds);
+                Cue(new Cue(GameEvent.SlideStarted, e.DirectionMoving), new Cue(GameEvent.SlideStarted, e.DirectionMoving), new Cue(GameEvent.SlideStarted, e.DirectionMoving), this, e.MovingToTile.MapLocation, true);
                 Cue(new Cue(GameEvent.EnemyTransition, e.DirectionMoving), new Cue(GameEvent.EnemyTransition, e.DirectionMoving), new Cue(GameEvent.EnemyTransition, e.DirectionMoving), this, e.MovingFromTile.MapLocation, true);
 
                 // Only an awake guard being carried shows the grabbed pose.
                 if (!Guard.IsSleeping)
                 {
-                    Cue(new Cue(GameEvent.EnemyGrabbed, e.DirectionMoving), new Cue(GameEvent.EnemyGrabbed, e.DirectionMoving), new Cue(GameEvent.EnemyGrabbed, e.DirectionMoving), this, e.MovingToTile.MapLocation, true);
+                    Cue(new Cue(GameEvent.GrabStarted, e.DirectionMoving), new Cue(GameEvent.GrabStarted, e.DirectionMoving), new Cue(GameEvent.GrabStarted, e.DirectionMoving), this, e.MovingToTile.MapLocation, true);
                 }
             }
             else
             {
-                Cue(new Cue(GameEvent.EnemySlide, e.DirectionMoving), new Cue(GameEvent.EnemySlide, e.DirectionMoving), new Cue(GameEvent.EnemySlide, e.DirectionMoving), this, e.MovingToTile.MapLocation, true);
+                Cue(new Cue(GameEvent.Sliding, e.DirectionMoving), new Cue(GameEvent.Sliding, e.DirectionMoving), new Cue(GameEvent.Sliding, e.DirectionMoving), this, e.MovingToTile.MapLocation, true);
             }
         }
         public override void OnInitialized()
         {
             base.OnInitialized();
 
-            VisualManager.CueAnimation(new Cue(GameEvent.EnemySleep, Element.Facing), true);
+            VisualManager.CueAnimation(new Cue(GameEvent.Sleeping, Element.Facing), true);
             Invalidate();
         }
 
@@ -68,20 +68,20 @@ namespace Render.Actors
 
             if (Guard.IsSleeping)
             {
-                Cue(new Cue(GameEvent.EnemySleep), true);
+                Cue(new Cue(GameEvent.Sleeping), true);
             }
             else
             {
-                Cue(new Cue(GameEvent.EnemyIdle), true);
+                Cue(new Cue(GameEvent.Idle), true);
             }
         }
 
         protected override void OnAnimationEnded(AnimationEndedEventArgs e)
         {
-            if (e.Cue.Category == GameEvent.EnemyIdle)
+            if (e.Cue.Category == GameEvent.Idle)
             {
                 // Loops idle with no direction.
-                VisualManager.CueAnimation(new Cue(GameEvent.EnemyIdle, Direction.Null), true);
+                VisualManager.CueAnimation(new Cue(GameEvent.Idle, Direction.None), true);
             }
         }
 
@@ -89,27 +89,27 @@ namespace Render.Actors
         {
             if (e.MovedToTile.TileProperties.IsLiquid)
             {
-                Cue(new Cue(GameEvent.EnemyDrown, Element.Facing), this, Element.MapLocation, true);
+                Cue(new Cue(GameEvent.Sunken, Element.Facing), this, Element.MapLocation, true);
             }
             else if (Guard.IsSleeping || Guard.Grabber != null)
             {
                 // Finishes only the dragged moves. Normal steps and slides have no end cue here.
-                Cue(new Cue(GameEvent.EnemyMoveCompleted, e.DirectionMovedFrom), true);
+                Cue(new Cue(GameEvent.SlideEnded, e.DirectionMovedFrom), true);
             }
         }
 
         void Guard_Waking(object sender, System.EventArgs e)
         {
-            Cue(new Cue(GameEvent.EnemyGrabbed), true);
+            Cue(new Cue(GameEvent.GrabStarted), true);
         }
 
         void Guard_Trapped(object sender, System.EventArgs e)
         {
-            Cue(new Cue(GameEvent.EnemyIdle), true);
+            Cue(new Cue(GameEvent.Idle), true);
         }
         void Guard_Attacking(object sender, System.EventArgs e)
         {
-            Cue(new Cue(GameEvent.EnemyAttackStart, Guard.Facing), true);
+            Cue(new Cue(GameEvent.Attacking, Guard.Facing), true);
         }
 
         protected override void Dispose(bool disposing)

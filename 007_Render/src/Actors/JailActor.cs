@@ -50,9 +50,9 @@ namespace Render.Actors
         {
             // Re-raises the captive's visual before it is shown leaving.
             PaintableCollectionObjectCreatedEventArgs.Raise(_jailedTalteroActor, true, null, true);
-            _jailedTalteroActor.VisualManager.SetToAnimation(new Cue(GameEvent.EnemyIdle, _jailedTalteroActor.Element.Facing), true);
+            _jailedTalteroActor.VisualManager.SetToAnimation(new Cue(GameEvent.Idle, _jailedTalteroActor.Element.Facing), true);
             _jailedTalteroActor.Hop();
-            Cue(new Cue(GameEvent.JailRetract), this, Jail.MapLocation, true);
+            Cue(new Cue(GameEvent.Retracting), this, Jail.MapLocation, true);
             _jailedTalteroActor.IsJailed = false;
         }
         #region Overrides

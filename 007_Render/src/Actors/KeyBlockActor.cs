@@ -31,38 +31,38 @@ namespace Render.Actors
         {
             base.OnRecycled();
 
-            this.Cue(new Cue(GameEvent.Stand), true);
+            this.Cue(new Cue(GameEvent.Idle), true);
         }
 
         /// <summary>
-        /// Each activate animation is followed by its partner. An ended ActivateIdle cues
-        /// DeactivateIdle, and an ended ActivateStart cues ActivateEnd.
+        /// Each activate animation is followed by its partner. An ended Activating cues
+        /// Activated, and an ended Deactivating cues Deactivated.
         /// </summary>
         protected override void OnAnimationEnded(AnimationEndedEventArgs e)
         {
             base.OnAnimationEnded(e);
-            if (base.VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.ActivateIdle)
-                this.Cue(new Cue(GameEvent.DeactivateIdle), true);
-            if (base.VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.ActivateStart)
-                this.Cue(new Cue(GameEvent.ActivateEnd), true);
+            if (base.VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.Activating)
+                this.Cue(new Cue(GameEvent.Activated), true);
+            if (base.VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.Deactivating)
+                this.Cue(new Cue(GameEvent.Deactivated), true);
         }
 
         protected override void OnUndoing()
         {
             base.OnUndoing();
-            // Undo only cues DeactivateIdle for a block that is still activated.
+            // Undo only cues Activated for a block that is still activated.
             if (KeyBlockBase.IsActivated)
-                this.Cue(new Cue(GameEvent.DeactivateIdle), true);
+                this.Cue(new Cue(GameEvent.Activated), true);
         }
 
         void KeyBlockBase_ActivatedChanged(object sender, EventArgs e)
         {
-            // When the block becomes activated, ActivateIdle is cued; when it is deactivated,
-            // ActivateStart is cued.
+            // When the block becomes activated, Activating is cued; when it is deactivated,
+            // Deactivating is cued.
             if (KeyBlockBase.IsActivated)
-                this.Cue(new Cue(GameEvent.ActivateIdle), true);
+                this.Cue(new Cue(GameEvent.Activating), true);
             else
-                this.Cue(new Cue(GameEvent.ActivateStart), true);
+                this.Cue(new Cue(GameEvent.Deactivating), true);
         }
 
         protected override void Dispose(bool disposing)

@@ -44,7 +44,7 @@ namespace Render.Actors
             Veltatia target = Turret.Level.GetTile(e.TargetLocation).Elements.OfType<Veltatia>().FirstOrDefault();
             if (target != null)
             {
-                VisualManager.CueParticle(GameEvent.ConnectingJack, target.VisualData as PaintableObject, null);
+                VisualManager.CueParticle(GameEvent.TargetHit, target.VisualData as PaintableObject, null);
                 end = (Positionable)target.VisualData;
             }
             else

@@ -33,7 +33,7 @@ namespace Render.Actors
         ////   === ============== ===   \\\\
         void Nest_Nested(object sender, EventArgs e)
         {
-            this.Cue(new Cue(GameEvent.ElementNested), true);
+            this.Cue(new Cue(GameEvent.Nested), true);
         }
 
         protected override void Dispose(bool disposing)

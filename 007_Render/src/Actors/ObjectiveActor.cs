@@ -38,12 +38,12 @@ namespace Render.Actors
                 IsShowingObjectives = true;
                 // _particleKiller keeps hold of the reminder particles so they can be removed
                 // later.
-                this.Cue(new Cue(GameEvent.ObjectiveReminderStarted), this, this.Element.MapLocation, false, _particleKiller);
+                this.Cue(new Cue(GameEvent.ShowObjectives), this, this.Element.MapLocation, false, _particleKiller);
             }
             else if (IsShowingObjectives)
             {
                 IsShowingObjectives = false;
-                this.Cue(new Cue(GameEvent.ObjectiveReminderEnded), true);
+                this.Cue(new Cue(GameEvent.HideObjectives), true);
                 _particleKiller.Kill();
             }
         }
@@ -57,9 +57,9 @@ namespace Render.Actors
                 IsShowingObjectives = false;
             }
 
-            if (Objective.ObjectiveStatus == ObjectiveStatus.ProblemFixed)
+            if (Objective.ObjectiveStatus == ObjectiveStatus.Complete)
             {
-                this.Cue(new Cue(GameEvent.ProblemFixedEnded), this, this.Element.MapLocation, true, null);
+                this.Cue(new Cue(GameEvent.Complete), this, this.Element.MapLocation, true, null);
             }
         }
 

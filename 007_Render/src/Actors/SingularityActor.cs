@@ -8,7 +8,7 @@ using World.Elements.Enemies;
 namespace Render.Actors
 {
     /// <summary>
-    /// Objective actor drawn flat. It plays the send effect and clears the teleported Albodo.
+    /// Objective actor drawn flat. It plays the send effect and clears the teleported Veltatia.
     /// </summary>
     public class SingularityActor : ObjectiveActor
     {
@@ -25,24 +25,24 @@ namespace Render.Actors
         protected override void OnObjectiveStatusChanged()
         {
             base.OnObjectiveStatusChanged();
-            // A fixed problem cues the ProblemFixedEnded animation on this actor, in addition to
+            // A fixed problem cues the Complete animation on this actor, in addition to
             // the cue made by the base class.
-            if (Singularity.ObjectiveStatus == ObjectiveStatus.ProblemFixed)
+            if (Singularity.ObjectiveStatus == ObjectiveStatus.Complete)
             {
-                this.Cue(new Cue(GameEvent.ProblemFixedEnded), true);
+                this.Cue(new Cue(GameEvent.Complete), true);
             }
         }
 
         public void Send()
         {
-            this.Cue(new Cue(GameEvent.ElementTeleported), true);
+            this.Cue(new Cue(GameEvent.TeleportSendingSucceeded), true);
 
-            // Only the first Albodo on the singularity's tile is removed.
-            Element teleportedElement = Singularity.Level[Singularity.MapLocation].Elements.Where(t => t.Category == GameObjectKind.Albodo).FirstOrDefault();
+            // Only the first Veltatia on the singularity's tile is removed.
+            Element teleportedElement = Singularity.Level[Singularity.MapLocation].Elements.Where(t => t.Category == GameObjectKind.Veltatia).FirstOrDefault();
             if (teleportedElement != null)
             {
                 PaintableObject po = teleportedElement.VisualData as PaintableObject;
-                this.VisualManager.CueParticle(GameEvent.ActiveSprite, po, null);
+                this.VisualManager.CueParticle(GameEvent.TeleportElementMoved, po, null);
                 // The particle is cued on the sprite before the sprite expires.
                 po.Expire();
             }

@@ -25,7 +25,7 @@ namespace Render.Actors
 
         void SnapTrap_Awake(object sender, EventArgs e)
         {
-            this.Cue(new Cue(GameEvent.Stand), true);
+            this.Cue(new Cue(GameEvent.Idle), true);
         }
 
         public override void OnActivated()
@@ -35,7 +35,7 @@ namespace Render.Actors
             // Changes how the trap sorts against other sprites.
             base.SortModifier = 1;
 
-            this.Cue(new Cue(GameEvent.Sleep), true);
+            this.Cue(new Cue(GameEvent.Sleeping), true);
         }
 
         protected override void OnAnimationEnded(AnimationEndedEventArgs e)
@@ -44,7 +44,7 @@ namespace Render.Actors
 
             // Snap animations loop into their Unsnap animation, so the trap keeps resetting after
             // each snap.
-            if (e.Cue.Category == GameEvent.Snap || e.Cue.Category == GameEvent.Unsnap)
+            if (e.Cue.Category == GameEvent.SnapTrapped || e.Cue.Category == GameEvent.Unsnap)
             {
                 this.Cue(new Cue(GameEvent.Unsnap), true);
             }
@@ -56,17 +56,17 @@ namespace Render.Actors
 
         void SnapTrap_Snapping(object sender, Element e)
         {
-            // Crates, crawlers and squabs trigger the big snap. Everything else triggers the small
+            // Stone blocks, guards and squabs trigger the big snap. Everything else triggers the small
             // one.
-            if (e.Category == GameObjectKind.Crate || e.Category == GameObjectKind.Crawler || e.Category == GameObjectKind.Squab)
+            if (e.Category == GameObjectKind.StoneBlock || e.Category == GameObjectKind.Guard || e.Category == GameObjectKind.Squab)
                 this.Cue(new Cue(GameEvent.SnapBig), true);
             else
-                this.Cue(new Cue(GameEvent.Snap), true);
+                this.Cue(new Cue(GameEvent.SnapTrapped), true);
         }
 
         void SnapTrap_Waking(object sender, EventArgs e)
         {
-            this.Cue(new Cue(GameEvent.Wake), true);
+            this.Cue(new Cue(GameEvent.Waking), true);
         }
     }
 }

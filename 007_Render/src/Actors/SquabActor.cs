@@ -30,20 +30,20 @@ namespace Render.Actors
 
             // The animation is cued directly and the actor invalidated, so it is drawn asleep from
             // the first frame.
-            this.VisualManager.CueAnimation(new Cue(GameEvent.Sleep, this.Element.Facing), true);
+            this.VisualManager.CueAnimation(new Cue(GameEvent.Sleeping, this.Element.Facing), true);
             this.Invalidate();
         }
 
         public override void OnActivated()
         {
             base.OnActivated();
-            this.Cue(new Cue(GameEvent.Sleep, this.Element.Facing), true);
+            this.Cue(new Cue(GameEvent.Sleeping, this.Element.Facing), true);
         }
 
         void Squab_Waking(object sender, EventArgs e)
         {
-            Hop(Direction.Up);
-            this.Cue(new Cue(GameEvent.Wake, this.Element.Facing), true);
+            Hop(Direction.North);
+            this.Cue(new Cue(GameEvent.Waking, this.Element.Facing), true);
         }
 
         protected override void OnElementMovingStarted(World.Elements.ElementMovingStartedEventArgs e)
@@ -53,8 +53,8 @@ namespace Render.Actors
                 // Removing the floor lets the squab fall into the liquid instead of landing on the
                 // tile.
                 base.Floor = int.MinValue;
-                Hop(Direction.Up);
-                this.Cue(new Cue(GameEvent.Enter, this.Element.Facing), true);
+                Hop(Direction.North);
+                this.Cue(new Cue(GameEvent.WaterEntered, this.Element.Facing), true);
             }
             else
             {
@@ -66,9 +66,9 @@ namespace Render.Actors
         {
             // Only a kill plays the hit animation. Other destroy reasons go straight to the base
             // class.
-            if (e.Reason == DestroyReason.Killed)
+            if (e.Reason == DestroyReason.SnapTrapped)
             {
-                this.Cue(new Cue(GameEvent.CrawlerHit, this.Element.Facing), true);
+                this.Cue(new Cue(GameEvent.Whacked, this.Element.Facing), true);
             }
 
             base.OnElementDestroyed(e);

@@ -66,7 +66,7 @@ namespace Render.Actors
             if (IsJailed)
                 SetJailStuff();
 
-            this.Cue(new Cue(GameEvent.Stand, Direction.Up), true);
+            this.Cue(new Cue(GameEvent.Idle, Direction.North), true);
         }
 
         protected override void OnElementMovingStarted(World.Elements.ElementMovingStartedEventArgs e)
@@ -74,8 +74,8 @@ namespace Render.Actors
             // Start and Go
             base.OnElementMovingStarted(e);
             // The actor hops while it walks, overriding the empty move handling in PropActor.
-            this.Cue(new Cue(GameEvent.Go, e.DirectionMoving), true);
-            Hop(Direction.Up);
+            this.Cue(new Cue(GameEvent.WalkStarted, e.DirectionMoving), true);
+            Hop(Direction.North);
         }
 
         void SetJailStuff()
@@ -93,7 +93,7 @@ namespace Render.Actors
 
         void JailedTaltero_FacingChanged(object sender, System.EventArgs e)
         {
-            this.Cue(new Cue(GameEvent.Stand, TalteroNPC.Facing), true);
+            this.Cue(new Cue(GameEvent.Idle, TalteroNPC.Facing), true);
         }
 
         protected override void OnAnimationEnded(AnimationEndedEventArgs e)
@@ -102,7 +102,7 @@ namespace Render.Actors
             // and facing up, so the base follow-up never runs.
             if (TalteroNPC.IsWatchingPlayer)
             {
-                this.Cue(new Cue(GameEvent.Stand, Direction.Up), true);
+                this.Cue(new Cue(GameEvent.Idle, Direction.North), true);
             }
             else
             {

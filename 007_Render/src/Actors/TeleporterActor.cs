@@ -33,7 +33,7 @@ namespace Render.Actors
         {
             base.OnActivated();
             if (Teleporter.IsFirst)
-                this.Cue(new Cue(GameEvent.GateIdle), true);
+                this.Cue(new Cue(GameEvent.TeleporterPulse), true);
         }
 
         protected override void OnAnimationEnded(AnimationEndedEventArgs e)
@@ -42,10 +42,10 @@ namespace Render.Actors
 
             // When the gate animation ends, the next teleporter starts its own, so the animation
             // moves down the chain.
-            if (e.Cue.Category == GameEvent.GateIdle && Teleporter.Next != null)
+            if (e.Cue.Category == GameEvent.TeleporterPulse && Teleporter.Next != null)
             {
                 // Start the gate animation on the next teleporter
-                (Teleporter.Next.VisualData as TeleporterActor).Cue(new Cue(GameEvent.GateIdle), true);
+                (Teleporter.Next.VisualData as TeleporterActor).Cue(new Cue(GameEvent.TeleporterPulse), true);
             }
         }
 
@@ -55,9 +55,9 @@ namespace Render.Actors
             // On undo, only the first teleporter restarts the chain; the others go back to
             // standing.
             if (Teleporter.IsFirst)
-                this.Cue(new Cue(GameEvent.GateIdle), true);
+                this.Cue(new Cue(GameEvent.TeleporterPulse), true);
             else
-                this.Cue(new Cue(GameEvent.Stand), true);
+                this.Cue(new Cue(GameEvent.Idle), true);
         }
 
         void Teleporter_TeleportReceivingFailed(object sender, EventArgs e)
@@ -70,32 +70,32 @@ namespace Render.Actors
             {
                 Element t = Teleporter.Level[Teleporter.MapLocation].Elements[i];
 
-                // Every element on the tile except a cauldron is thrown up at half the hop
+                // Every element on the tile except a teleporter is thrown up at half the hop
                 // momentum.
-                if (t.Category != GameObjectKind.Cauldron) // Super Hard-Coded!
+                if (t.Category != GameObjectKind.Teleporter) // Super Hard-Coded!
                 {
                     (t.VisualData as PaintableObject).Momentum = new Vector3(0, 0, RenderUtilities.HopMomentum.Z / 2);
                 }
             }
 
-            this.Cue(new Cue(GameEvent.ShootingPoop), true);
+            this.Cue(new Cue(GameEvent.TeleportReceivingFailed), true);
         }
 
         void Teleporter_TeleportReceivingSucceeded(object sender, Element e)
         {
-            this.Cue(new Cue(GameEvent.ElementReceived), true);
-            this.VisualManager.CueParticle(GameEvent.ActiveSprite, e.VisualData as PaintableObject, null);
+            this.Cue(new Cue(GameEvent.TeleportReceivingSucceeded), true);
+            this.VisualManager.CueParticle(GameEvent.TeleportElementMoved, e.VisualData as PaintableObject, null);
         }
 
         void Teleporter_TeleportSendingFailed(object sender, EventArgs e)
         {
-            this.Cue(new Cue(GameEvent.TeleportFailed), true);
+            this.Cue(new Cue(GameEvent.TeleportSendingFailed), true);
         }
 
         void Teleporter_TeleportSendingSucceeded(object sender, Element e)
         {
-            this.Cue(new Cue(GameEvent.ElementTeleported), true);
-            this.VisualManager.CueParticle(GameEvent.ActiveSprite, e.VisualData as PaintableObject, null);
+            this.Cue(new Cue(GameEvent.TeleportSendingSucceeded), true);
+            this.VisualManager.CueParticle(GameEvent.TeleportElementMoved, e.VisualData as PaintableObject, null);
         }
     }
 }

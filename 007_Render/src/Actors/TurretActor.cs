@@ -80,7 +80,7 @@ namespace Render.Actors
       Turret.TurretFiring += Turret_TurretFiring;
       
 
-      if (Turret.TurretBaseKind == TurretBaseKind.StaticBase)
+      if (Turret.TurretBaseKind == TurretBaseKind.Stationary)
       {
         Base = new TurretBaseActor(Turret, "TurretBase");
       }
@@ -106,7 +106,7 @@ namespace Render.Actors
         return;
       }
 
-      Cue(new Cue(GameEvent.TurretExplodes), this, Element.MapLocation, true);
+      Cue(new Cue(GameEvent.Exploded), this, Element.MapLocation, true);
       // Pushing the base floor to int.MinValue drops the wheels out of view along with the turret.
       Base.Floor = int.MinValue; // Remove turret wheels
       Expire();
@@ -159,7 +159,7 @@ namespace Render.Actors
       if (IsTurretMovingEnabled)
       {
         //if were in the middle of the firing anim dont do any movement.
-        if (VisualManager.CurrentAnimation.Definition.Cue.Category != GameEvent.TurretFires && !_isLookingAtTarget)
+        if (VisualManager.CurrentAnimation.Definition.Cue.Category != GameEvent.Firing && !_isLookingAtTarget)
         {
           _turretTimeTilRotate -= gameTime.ElapsedGameTime;
 
@@ -168,7 +168,7 @@ namespace Render.Actors
             if (_rotatingToTarget)
             {
               _isLookingAtTarget = true;
-              Cue(new Cue(GameEvent.TurretTargetSighted, TurretLookRingInstance.Direction), this, Element.MapLocation);
+              Cue(new Cue(GameEvent.ChargingUp, TurretLookRingInstance.Direction), this, Element.MapLocation);
             }
             else
             {
@@ -195,7 +195,7 @@ namespace Render.Actors
             }
 
             TurretLookRingInstance.Move(_rotationDirection);
-            VisualManager.CueAnimation(new Cue(TurretLookRingInstance.GameEvent, TurretLookRingInstance.Direction));
+            VisualManager.CueAnimation(new Cue(TurretLookRingInstance.GameEvent, TurretLookRingInstance.Direction), true);
           }
         }
       }
@@ -204,7 +204,7 @@ namespace Render.Actors
 
     protected override void RaiseInitializationCue()
     {
-      Cue(new Cue(GameEvent.TurretEnters), new Cue(GameEvent.TurretEnters), new Cue(GameEvent.Idle), this, Element.MapLocation, true);
+      Cue(new Cue(GameEvent.Initialized), new Cue(GameEvent.Initialized), new Cue(GameEvent.Idle), this, Element.MapLocation, true);
     }
 
     /// <summary>
@@ -213,9 +213,9 @@ namespace Render.Actors
     /// </summary>
     protected override void OnAnimationEnded(AnimationEndedEventArgs e)
     {
-      if (e.Cue.Category == GameEvent.TurretFires)
+      if (e.Cue.Category == GameEvent.Firing)
       {
-        VisualManager.CueAnimation(new Cue(TurretLookRingInstance.GameEvent, TurretLookRingInstance.Direction));
+        VisualManager.CueAnimation(new Cue(TurretLookRingInstance.GameEvent, TurretLookRingInstance.Direction), true);
       }
     }
 
@@ -229,7 +229,7 @@ namespace Render.Actors
     /// </summary>
     public void DryFire(Direction direction)
     {
-      OnTurretFiring(new TurretTargetState { TargetSightState = TargetSightState.SeekingTurretFire, DirectionToTarget = direction, DistanceToTarget = Element.Level.SizeX });
+      OnTurretFiring(new TurretTargetState { TargetSightState = TargetSightState.Sighted, DirectionToTarget = direction, DistanceToTarget = Element.Level.SizeX });
     }
 
     /// <summary>
@@ -241,7 +241,7 @@ namespace Render.Actors
       TurretLookRingInstance.MoveTo(CardinalDirectionToTurretLookRingDirection[e.DirectionToTarget]);
 
 
-      Cue(new Cue(GameEvent.TurretFires, e.DirectionToTarget), true);
+      Cue(new Cue(GameEvent.Firing, e.DirectionToTarget), true);
       _isLookingAtTarget = false;
       _rotatingToTarget = false;
 
@@ -276,13 +276,13 @@ namespace Render.Actors
     {
       // Target changes are ignored while the fire animation plays; firing resets the tracking
       // state when it happens.
-      if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.TurretFires)
+      if (VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.Firing)
       {
         return;
       }
 
 
-      if (e.TargetSightState == TargetSightState.TargetSpotted)
+      if (e.TargetSightState == TargetSightState.OneTileAway)
       {
         //Need to spin the turret to the right
         _turretTimeTilRotate = TurretFastRotateSpeed;
@@ -311,15 +311,15 @@ namespace Render.Actors
         {
           _rotatingToTarget = false;
           _isLookingAtTarget = true;
-          Cue(new Cue(GameEvent.TurretTargetSighted, TurretLookRingInstance.Direction), this, Element.MapLocation);
+          Cue(new Cue(GameEvent.ChargingUp, TurretLookRingInstance.Direction), this, Element.MapLocation);
         }
       }
-      else if (e.TargetSightState == TargetSightState.NoTargetSpotted)
+      else if (e.TargetSightState == TargetSightState.NotSeen)
       {
         //if we were tracking, go back to the idle cue
         if (_isLookingAtTarget || _rotatingToTarget)
         {
-          VisualManager.CueAnimation(new Cue(TurretLookRingInstance.GameEvent, TurretLookRingInstance.Direction));
+          VisualManager.CueAnimation(new Cue(TurretLookRingInstance.GameEvent, TurretLookRingInstance.Direction), true);
         }
 
         _rotatingToTarget = false;

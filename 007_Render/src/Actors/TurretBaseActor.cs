@@ -15,7 +15,7 @@ namespace Render.Actors
       SuppressSounds = true;
     }
 
-    public override void Hop(Direction direction = Direction.Forward)
+    public override void Hop(Direction direction = Direction.None)
     {
       base.Hop(direction);
     }

@@ -11,7 +11,6 @@ using VisualCore.Definitions;
 using VisualCore.Events;
 using VisualCore.Particles;
 using VisualCore.Random;
-using VisualCore.Rendering;
 using World;
 using World.Elements;
 using World.Elements.Events;
@@ -77,9 +76,9 @@ namespace Render.Actors
                 return;
             }
 
-            if (!Veltatia.IsDestroyed && Veltatia.SurfaceStatus == SurfaceStatus.Grounded)
+            if (!Veltatia.IsDestroyed && Veltatia.SurfaceStatus == SurfaceStatus.Landed)
             {
-                Cue(new Cue(GameEvent.VeltatiaLevelFailed, Veltatia.Facing), true);
+                Cue(new Cue(GameEvent.Horrified, Veltatia.Facing), true);
             }
         }
 
@@ -128,7 +127,7 @@ namespace Render.Actors
 
                 ParticleDefinition pukeParticleDefinition = new ParticleDefinition(ParticleKind.Static, definition);
                 pukeParticleDefinition.Name = paintableObject.Name;
-                pukeParticleDefinition.Cue = new Cue(GameEvent.VeltatiaProjectileWrong);
+                pukeParticleDefinition.Cue = new Cue(GameEvent.BeingPuked);
                 // One sort step below the actor, so the food draws behind Veltatia.
                 pukeParticleDefinition.SortModifier = SortModifier - 1;
                 pukeParticleDefinition.Momentum = new RandomTileSizeScaledVector3XZOnly(new Vector3(World.DirectionXNAInterop.PointFromDirection(Veltatia.Facing).X, 0f, 2));
@@ -143,20 +142,20 @@ namespace Render.Actors
                 VisualManager.CueParticle(pukeParticleDefinition, new Cue(), this, null);
             }
 
-            Cue(new Cue(GameEvent.VeltatiaGaggingStart, Veltatia.Facing), this, Element.MapLocation, true);
+            Cue(new Cue(GameEvent.PukeStarted, Veltatia.Facing), this, Element.MapLocation, true);
 
             return pukeStart + new TimeSpan(0, 0, 0, 0, 500);
         }
 
         public void FinishPuke()
         {
-            Cue(new Cue(GameEvent.VeltatiaGaggingStop, Veltatia.Facing), this, Element.MapLocation, true);
+            Cue(new Cue(GameEvent.PukeFinished, Veltatia.Facing), this, Element.MapLocation, true);
         }
 
         public override void Update(GameTime gameTime)
         {
             // veltatia is always ON TOP of the water
-            if (Veltatia.SurfaceStatus == SurfaceStatus.Swimming &&
+            if (Veltatia.SurfaceStatus == SurfaceStatus.Submerged &&
                _timeTilEmerge == TimeSpan.Zero && !Veltatia.IsDestroyed)
             {
                 // Bob up and down around one offset below the surface, ranging from 0 to twice
@@ -182,7 +181,7 @@ namespace Render.Actors
                 if (_drippingTimeNextInterval < TimeSpan.Zero)
                 {
                     _drippingTimeNextInterval = GlobalTimeSpans.DrippingInterval;
-                    Cue(new Cue(GameEvent.VeltatiaWaterShakeOffWaterUpdate), this, Element.MapLocation, true);
+                    Cue(new Cue(GameEvent.Dripped), this, Element.MapLocation, true);
                 }
 
                 if (_drippingTimeNextInterval < TimeSpan.Zero)
@@ -194,7 +193,7 @@ namespace Render.Actors
 
             if (!Veltatia.IsMoving)
             {
-                if (Veltatia.SurfaceStatus == SurfaceStatus.Swimming)
+                if (Veltatia.SurfaceStatus == SurfaceStatus.Submerged)
                 {
                     if (_timeTilEmerge > TimeSpan.Zero)
                     {
@@ -210,12 +209,12 @@ namespace Render.Actors
 
                             Position = new Vector3(Position.X, Position.Y, 0);
 
-                            Cue(new Cue(GameEvent.VeltatiaSurfaceSwim, Veltatia.Facing), this, Element.MapLocation, true, _waterlineParticleKiller);
+                            Cue(new Cue(GameEvent.SwimmingEmerged, Veltatia.Facing), this, Element.MapLocation, true, _waterlineParticleKiller);
                         }
                     }
                     else if (_moveFinishedWhileSwimming && Veltatia.IsIdle)
                     {
-                        Cue(new Cue(GameEvent.VeltatiaSurfaceSwimStop, Veltatia.Facing), this, Element.MapLocation, true);
+                        Cue(new Cue(GameEvent.SwimmingEnded, Veltatia.Facing), this, Element.MapLocation, true);
                         _moveFinishedWhileSwimming = false;
                     }
                 }
@@ -237,7 +236,7 @@ namespace Render.Actors
 
             // Kept in step with the bobbing condition in Update: a surfaced swimmer is drawn half
             // a tile higher on screen.
-            if (Veltatia.SurfaceStatus == SurfaceStatus.Swimming &&
+            if (Veltatia.SurfaceStatus == SurfaceStatus.Submerged &&
                  _timeTilEmerge == TimeSpan.Zero && !Veltatia.IsDestroyed)
             {
                 Position += new Vector3(0, -RenderUtilities.TileHalfSize, 0);
@@ -259,30 +258,30 @@ namespace Render.Actors
 
         protected override void OnAnimationEnded(AnimationEndedEventArgs e)
         {
-            if (Veltatia.SurfaceStatus != SurfaceStatus.Swimming && !Veltatia.IsDestroyed)
+            if (Veltatia.SurfaceStatus != SurfaceStatus.Submerged && !Veltatia.IsDestroyed)
             {
                 //immediately switch off chewing animation when the chew stops
                 if (_isChewing)
                 {
-                    if (e.Cue.Category == GameEvent.VeltatiaChewEnd)
+                    if (e.Cue.Category == GameEvent.EatingEnded)
                     {
                         VisualManager.CueAnimation(new Cue(GameEvent.Idle, Veltatia.Facing), true);
                         _isChewing = false;
                     }
                     else
                     {
-                        VisualManager.CueAnimation(new Cue(GameEvent.VeltatiaChewEnd, Veltatia.Facing), true);
+                        VisualManager.CueAnimation(new Cue(GameEvent.EatingEnded, Veltatia.Facing), true);
                     }
                 }
                 else if (_isImpatient)
                 {
-                    VisualManager.CueAnimation(new Cue(GameEvent.VeltatiaImpatient, Veltatia.Facing), true);
+                    VisualManager.CueAnimation(new Cue(GameEvent.Impatient, Veltatia.Facing), true);
                     ResetIdleTime();
                 }
                 else if (!Veltatia.IsBeingPushed)
                 {
                     // After gagging starts, the gag animation is left running until FinishPuke.
-                    if (e.Cue.Category != GameEvent.VeltatiaGaggingStart)
+                    if (e.Cue.Category != GameEvent.PukeStarted)
                     {
                         // While still dripping, there is a coin flip between shaking off water and
                         // going idle.
@@ -305,8 +304,8 @@ namespace Render.Actors
             // The killer is unlocked so the shake-off particles can be tracked. OnAnimationChanged
             // kills and relocks it when another animation starts.
             _waterShakeOffParticleKiller.IsLocked = false;
-            Cue(new Cue(GameEvent.VeltatiaWaterShakeOff), this, Element.MapLocation, true, _waterShakeOffParticleKiller);
-            VisualManager.CueAnimation(new Cue(GameEvent.VeltatiaWaterShakeOff, Veltatia.Facing), true);
+            Cue(new Cue(GameEvent.ShakeWaterOff), this, Element.MapLocation, true, _waterShakeOffParticleKiller);
+            VisualManager.CueAnimation(new Cue(GameEvent.ShakeWaterOff, Veltatia.Facing), true);
 
             _drippingTimeRemaining = TimeSpan.Zero;
             _drippingTimeNextInterval = TimeSpan.Zero;
@@ -315,7 +314,7 @@ namespace Render.Actors
         protected override void OnAnimationChanged()
         {
             base.OnAnimationChanged();
-            if (VisualManager.CurrentAnimation.Definition.Cue.Category != GameEvent.VeltatiaWaterShakeOff)
+            if (VisualManager.CurrentAnimation.Definition.Cue.Category != GameEvent.ShakeWaterOff)
             {
                 _waterShakeOffParticleKiller.Kill();
                 _waterShakeOffParticleKiller.IsLocked = true;
@@ -331,18 +330,18 @@ namespace Render.Actors
             _timeTilEmerge = TimeSpan.Zero;
             _isChewing = false;
             _waterlineParticleKiller.Kill();
-            Cue(new Cue(GameEvent.VeltatiaSwimStop), true);
-            Cue(new Cue(GameEvent.VeltatiaResetEffects), true);
+            Cue(new Cue(GameEvent.SwimmingEnded), true);
+            Cue(new Cue(GameEvent.UndoMoved), true);
 
             base.OnUndoing();
-            if (Veltatia.SurfaceStatus == SurfaceStatus.Swimming)
+            if (Veltatia.SurfaceStatus == SurfaceStatus.Submerged)
             {
                 var pixelLocation = RenderUtilities.GetPixelLocationFromTileLocation(Veltatia.MapLocation);
                 // A swimmer is placed at the tile's horizontal centre, one pixel up, on the
                 // waterline, matching the surfaced state.
                 Position = new Vector3(pixelLocation.X + (RenderUtilities.TileHalfSize), pixelLocation.Y - 1, 0);
                 FindDestinationRectangle();
-                Cue(new Cue(GameEvent.VeltatiaSurfaceSwim, Veltatia.Facing), this, Veltatia.MapLocation, true, _waterlineParticleKiller);
+                Cue(new Cue(GameEvent.SwimmingEmerged, Veltatia.Facing), this, Veltatia.MapLocation, true, _waterlineParticleKiller);
             }
             else
             {
@@ -354,7 +353,7 @@ namespace Render.Actors
 
         private void Veltatia_MoveAttemptFailed(object sender, EventArgs e)
         {
-            if (Veltatia.SurfaceStatus != SurfaceStatus.Swimming)
+            if (Veltatia.SurfaceStatus != SurfaceStatus.Submerged)
             {
                 VisualManager.CueAnimation(new Cue(GameEvent.Idle, Veltatia.Facing), false);
             }
@@ -362,7 +361,7 @@ namespace Render.Actors
 
         private void Veltatia_IsSwimmingChanged(object sender, EventArgs e)
         {
-            if (Veltatia.SurfaceStatus == SurfaceStatus.Swimming)
+            if (Veltatia.SurfaceStatus == SurfaceStatus.Submerged)
             {
                 _drippingTimeRemaining = TimeSpan.Zero;
                 _drippingTimeNextInterval = TimeSpan.Zero;
@@ -374,7 +373,7 @@ namespace Render.Actors
                 // dripping for DrippingTime.
                 FindPosition();
 
-                Cue(new Cue(GameEvent.VeltatiaWaterShakeOffLand, Element.Facing), this, Element.MapLocation, true);
+                Cue(new Cue(GameEvent.WaterExited, Element.Facing), this, Element.MapLocation, true);
                 Floor = 0;
 
                 _drippingTimeRemaining = GlobalTimeSpans.DrippingTime;
@@ -395,13 +394,13 @@ namespace Render.Actors
             if (e.Character == Veltatia.Character && Position.Z == 0)
             {
                 Momentum = RenderUtilities.HopMomentum / 2;
-                Cue(new Cue(GameEvent.CharacterSwitched), true);
+                Cue(new Cue(GameEvent.Selected), true);
             }
         }
 
         private void OnGlobalEvent(GlobalEventArgs e)
         {
-            if (e.Cue.Category == GameEvent.VeltatiaRain)
+            if (e.Cue.Category == GameEvent.SoakPlayer)
             {
                 _drippingTimeRemaining = GlobalTimeSpans.DrippingTime;
                 _drippingTimeNextInterval = GlobalTimeSpans.DrippingInterval;
@@ -417,18 +416,18 @@ namespace Render.Actors
             // direction, it is recued and jumped to its end so it turns without replaying.
             if (e.MovingFromTile.TileProperties.IsLiquid && e.MovingToTile.TileProperties.IsLiquid)
             {
-                base.VisualManager.CueParticle(GameEvent.VeltatiaSwim, this);
-                if (base.VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.VeltatiaSwim)
+                base.VisualManager.CueParticle(GameEvent.SwimmingStarted, this);
+                if (base.VisualManager.CurrentAnimation.Definition.Cue.Category == GameEvent.SwimmingStarted)
                 {
                     if (base.VisualManager.CurrentAnimation.Definition.Cue.Direction != Veltatia.Facing)
                     {
-                        VisualManager.CueAnimation(new Cue(GameEvent.VeltatiaSwim, Veltatia.Facing), true);
+                        VisualManager.CueAnimation(new Cue(GameEvent.SwimmingStarted, Veltatia.Facing), true);
                         base.VisualManager.CurrentAnimation.GoToEnd();
                     }
                 }
                 else
                 {
-                    VisualManager.CueAnimation(new Cue(GameEvent.VeltatiaSwim, Veltatia.Facing), true);
+                    VisualManager.CueAnimation(new Cue(GameEvent.SwimmingStarted, Veltatia.Facing), true);
                 }
             }
             else
@@ -436,9 +435,9 @@ namespace Render.Actors
                 if (e.MovingToTile.TileProperties.IsLiquid)
                 {
                     Momentum = RenderUtilities.HopMomentum;
-                    if (e.MovingToTile.FlowType == FlowType.Waterfall)
+                    if (e.MovingToTile.FlowType == FlowType.Lava)
                     {
-                        // A waterfall removes the floor, so the Veltatia falls through.
+                        // A Lava flow removes the floor, so the Veltatia falls through.
                         Floor = int.MinValue;
                     }
                 }
@@ -447,15 +446,15 @@ namespace Render.Actors
                 {
                     Hop(Veltatia.Facing);
 
-                    Cue(new Cue(GameEvent.VeltatiaChewStart, e.DirectionMoving), this, e.MovingToTile.MapLocation, true);
+                    Cue(new Cue(GameEvent.EatingStarted, e.DirectionMoving), this, e.MovingToTile.MapLocation, true);
 
                     _isChewing = true;
                 }
                 else if (Veltatia.IsBeingPushed)
                 {
                     _isChewing = false;
-                    Cue(new Cue(GameEvent.VeltatiaPushStart, e.DirectionMoving), this, e.MovingToTile.MapLocation, true);
-                    Cue(new Cue(GameEvent.VeltatiaPushWoosh, Element.Facing), new Cue(GameEvent.VeltatiaPushWoosh, e.DirectionMoving), new Cue(GameEvent.VeltatiaPushWoosh, e.DirectionMoving), this, e.MovingFromTile.MapLocation, true);
+                    Cue(new Cue(GameEvent.Pushing, e.DirectionMoving), this, e.MovingToTile.MapLocation, true);
+                    Cue(new Cue(GameEvent.Wind, Element.Facing), new Cue(GameEvent.Wind, e.DirectionMoving), new Cue(GameEvent.Wind, e.DirectionMoving), this, e.MovingFromTile.MapLocation, true);
                 }
                 else
                 {
@@ -463,7 +462,7 @@ namespace Render.Actors
 
                     if (_isChewing)
                     {
-                        Cue(new Cue(GameEvent.VeltatiaJump, e.DirectionMoving), this, e.MovingToTile.MapLocation, true);
+                        Cue(new Cue(GameEvent.HoppingWithFood, e.DirectionMoving), this, e.MovingToTile.MapLocation, true);
 
                     }
                 }
@@ -474,10 +473,10 @@ namespace Render.Actors
         {
             if (e.MovedToTile.TileProperties.IsLiquid && !e.MovedFromTile.TileProperties.IsLiquid)
             {
-                Cue(new Cue(GameEvent.VeltatiaWaterSplash, Element.Facing), this, Element.MapLocation, true);
+                Cue(new Cue(GameEvent.WaterEntered, Element.Facing), this, Element.MapLocation, true);
             }
 
-            if (Veltatia.SurfaceStatus == SurfaceStatus.Swimming)
+            if (Veltatia.SurfaceStatus == SurfaceStatus.Submerged)
             {
                 if (e.MovedFromTile.TileProperties.IsLiquid)
                 {
@@ -485,7 +484,7 @@ namespace Render.Actors
                 }
                 else
                 {
-                    var animationInstance = base.VisualManager.GetAnimation(new Cue(GameEvent.VeltatiaSurfaceSwim, Veltatia.Facing));
+                    var animationInstance = base.VisualManager.GetAnimation(new Cue(GameEvent.SwimmingEmerged, Veltatia.Facing));
                     if (animationInstance != null)
                     {
                         // Surfacing is timed so the surface-swim animation finishes when the water
@@ -500,13 +499,13 @@ namespace Render.Actors
             }
             else if (Veltatia.IsBeingPushed)
             {
-                Cue(new Cue(GameEvent.VeltatiaPushEnd, e.DirectionMovedFrom), this, e.MovedToTile.MapLocation, true);
+                Cue(new Cue(GameEvent.Pushed, e.DirectionMovedFrom), this, e.MovedToTile.MapLocation, true);
 
                 if (!Element.IsDestroyed)
                 {
                     if (_isChewing)
                     {
-                        VisualManager.CueAnimation(new Cue(GameEvent.VeltatiaChewEnd, Element.Facing), true);
+                        VisualManager.CueAnimation(new Cue(GameEvent.EatingEnded, Element.Facing), true);
                     }
                     else
                     {
@@ -520,35 +519,35 @@ namespace Render.Actors
         {
             _isChewing = false;
 
-            if (e.Reason == DestroyReason.Ice)
+            if (e.Reason == DestroyReason.Liquid)
             {
-                // Gravity and Collision skip the base handling and play their own effects. Every
+                // Gravity and Burned skip the base handling and play their own effects. Every
                 // other reason runs the base first.
                 base.OnElementDestroyed(e);
 
-                Cue(new Cue(GameEvent.VeltatiaDrown), this, Element.MapLocation, true);
+                Cue(new Cue(GameEvent.Sunken), this, Element.MapLocation, true);
             }
             else if (e.Reason == DestroyReason.Gravity)
             {
                 Hop(Direction.None);
-                Cue(new Cue(GameEvent.VeltatiaFallHole, Veltatia.Facing), this, Element.MapLocation, true);
+                Cue(new Cue(GameEvent.Fall, Veltatia.Facing), this, Element.MapLocation, true);
             }
-            else if (e.Reason == DestroyReason.Collision)
+            else if (e.Reason == DestroyReason.Burned)
             {
                 Floor = 0;
-                Cue(new Cue(GameEvent.VeltatiaFireBurstEvent, Veltatia.Facing), this, Element.MapLocation, true);
+                Cue(new Cue(GameEvent.Burned, Veltatia.Facing), this, Element.MapLocation, true);
             }
-            else if (e.Reason == DestroyReason.Electric)
+            else if (e.Reason == DestroyReason.Electrocuted)
             {
                 base.OnElementDestroyed(e);
 
-                Cue(new Cue(GameEvent.VeltatiaZapBurstEvent, Element.Facing), this, Element.MapLocation, true);
+                Cue(new Cue(GameEvent.Electrocuted, Element.Facing), this, Element.MapLocation, true);
             }
-            else if (e.Reason == DestroyReason.Enemy)
+            else if (e.Reason == DestroyReason.SnapTrapped)
             {
                 base.OnElementDestroyed(e);
 
-                Cue(new Cue(GameEvent.VeltatiaEatBurstEvent, Element.Facing), this, Element.MapLocation, true);
+                Cue(new Cue(GameEvent.SnapTrapped, Element.Facing), this, Element.MapLocation, true);
             }
             else
             {
@@ -559,7 +558,7 @@ namespace Render.Actors
         internal override void OnElementScriptedCommandOccurred(ScriptedCommand command)
         {
             ResetIdleTime();
-            if(command.CommandKind == CommandKind.RainCommand)
+            if(command.CommandKind == CommandKind.Shake)
             {
                 ShakeWater();
             }
@@ -569,9 +568,9 @@ namespace Render.Actors
         private void ObjectiveFailed(World.Elements.Events.ObjectiveFailedEventArgs e)
         {
             if (!Veltatia.IsDestroyed && !Veltatia.Level.IsLevelCompleted 
-                && Veltatia.SurfaceStatus == SurfaceStatus.Grounded)
+                && Veltatia.SurfaceStatus == SurfaceStatus.Landed)
             {
-                Cue(new Cue(GameEvent.VeltatiaLevelFailed), true);
+                Cue(new Cue(GameEvent.Horrified), true);
             }
         }
         

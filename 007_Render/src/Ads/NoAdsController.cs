@@ -8,7 +8,7 @@ namespace Render.Ads
         /// <summary>
         /// Reports ads as enabled even though nothing is ever shown.
         /// </summary>
-        public AdsStatus AdsStatus => AdsStatus.AdsEnabled;
+        public AdsStatus AdsStatus => AdsStatus.Active;
 
         /// <summary>
         /// Always false, so callers should not offer a restore option.

@@ -34,7 +34,7 @@ namespace Render.IOControllers
 			// leaves the touch states as they were.
 			switch (_gameSettings.TouchControl)
 			{
-				case Settings.TouchControl.Joystick:
+				case Settings.TouchControl.Swipe:
 					TouchMovement.IsEnabled = true;
 					FourButtonMovement.IsEnabled = false;
 					break;

@@ -1,5 +1,4 @@
 using GalraLin.Events;
-using GalraLin.Geometry;
 using FenraTro;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;

@@ -62,14 +62,14 @@ namespace Render.Read
         /// <summary>
         /// Picks tunes by substrings of the pack name. Menu, UI and Intro are exclusive, and the
         /// first match wins. For example, a name containing both "Menu" and "UI" gets only the Menu
-        /// tune. A Gameplay tune is always tried as well, so a pack can hold two tunes.
+        /// tune. A Level tune is always tried as well, so a pack can hold two tunes.
         /// </summary>
         private void LoadMusic(ContentDictionary contentDictionary)
         {
             FmodTune fmodTune = null;
             if (contentDictionary.Name.Contains("Menu"))
             {
-                // Menu and Gameplay tunes are keyed by the pack name. UI and Intro tunes are keyed
+                // Menu and Level tunes are keyed by the pack name. UI and Intro tunes are keyed
                 // by the kind name, so they are shared across packs.
                 fmodTune = ContentLibrary.GetFModTune(MusicKind.Menu, contentDictionary.Name);
                 if (fmodTune != null)
@@ -79,10 +79,10 @@ namespace Render.Read
             }
             else if (contentDictionary.Name.Contains("UI"))
             {
-                fmodTune = ContentLibrary.GetFModTune(MusicKind.UI, MusicKind.UI.ToString());
+                fmodTune = ContentLibrary.GetFModTune(MusicKind.Menu, MusicKind.Menu.ToString());
                 if (fmodTune != null)
                 {
-                    contentDictionary.Add(fmodTune, MusicKind.UI.ToString());
+                    contentDictionary.Add(fmodTune, MusicKind.Menu.ToString());
                 }
             }
             else if (contentDictionary.Name.Contains("Intro"))
@@ -94,10 +94,10 @@ namespace Render.Read
                 }
             }
 
-            fmodTune = ContentLibrary.GetFModTune(MusicKind.Gameplay, contentDictionary.Name);
+            fmodTune = ContentLibrary.GetFModTune(MusicKind.Level, contentDictionary.Name);
             if (fmodTune != null)
             {
-                contentDictionary.Add(fmodTune, MusicKind.Gameplay.ToString());
+                contentDictionary.Add(fmodTune, MusicKind.Level.ToString());
             }
         }
 
@@ -233,7 +233,7 @@ namespace Render.Read
                         continue;
                     }
 
-                    if (category == GameObjectCategory.SFX)
+                    if (category == GameObjectCategory.Sounds)
                     {
                         // The SFX name doubles as the audio event path.
                         var fmodSoundSet = new FmodSoundSet(FmodEngine.GetEventDescription(name), 1, GameSettings.Instance.SFXVolumeSettings);
@@ -241,7 +241,7 @@ namespace Render.Read
                         continue;
                     }
 
-                    if (category == GameObjectCategory.Flow)
+                    if (category == GameObjectCategory.Flows)
                     {
                         var animationBehavior = element.ReadAttribute<AnimationBehavior>("AnimationBehavior");
                         // DurationPerFrame is in milliseconds.

@@ -2,7 +2,6 @@ using GalraLin;
 using GalraLin.XML;
 using Microsoft.Xna.Framework;
 using System.Xml.Linq;
-using VisualCore.Extensions;
 using VisualCore.Functions;
 using VisualCore.Particles;
 

@@ -213,7 +213,7 @@ namespace Render.Scenes
             var transition = new PointTileTransition();
             // The reveal starts at the player tile, or else at a food tile, or else at the
             // transition's default start.
-            var levelElementToStartTransitionAt = LevelPainter.Level.Elements.Where(t => t.Category == GameObjectKind.Player).FirstOrDefault();
+            var levelElementToStartTransitionAt = LevelPainter.Level.Elements.Where(t => t.Category == GameObjectKind.Veltatia).FirstOrDefault();
             if (levelElementToStartTransitionAt == null)
                 levelElementToStartTransitionAt = LevelPainter.Level.Elements.Where(t => t.Category == GameObjectKind.Food).FirstOrDefault();
 
@@ -264,8 +264,8 @@ namespace Render.Scenes
 
         private void PlayerDestroyed(PlayerDestroyedEventArgs e)
         {
-            if (e.Reason != DestroyReason.None)
-                MusicCueRequest.Raise(MusicKind.SadTheme, false);
+            if (e.Reason != DestroyReason.CleanUp)
+                MusicCueRequest.Raise(MusicKind.Crickets, false);
         }
 
         /// <summary>
@@ -305,12 +305,12 @@ namespace Render.Scenes
         /// </summary>
         private void ObjectiveFailed(ObjectiveFailedEventArgs e)
         {
-            if (e.Reason != DestroyReason.None)
+            if (e.Reason != DestroyReason.CleanUp)
             {
                 if (_failedObjectiveSpotlight == null)
                     ShowSpotlight(e.Objective as Element);
 
-                MusicCueRequest.Raise(MusicKind.SadTheme, false);
+                MusicCueRequest.Raise(MusicKind.Crickets, false);
             }
         }
 
@@ -339,7 +339,7 @@ namespace Render.Scenes
                     LevelPainter.PaintableCollectionOverride = null;
                     LevelPainter.IsDrawingTiles = true;
 
-                    oldTransition.TransitionDrawingFinished -= Transition_TransitionDrawingBegun;
+                    oldTransition.TransitionDrawingBegun -= Transition_TransitionDrawingBegun;
                 }
             }
             else
@@ -354,7 +354,7 @@ namespace Render.Scenes
             oldTransition.Dispose();
             if (_activeSceneState == ActiveSceneState.Normal)
             {
-                MusicCueRequest.Raise(MusicKind.BuzzLoop, false);
+                MusicCueRequest.Raise(MusicKind.Level, false);
             }
             else if (_activeSceneState == ActiveSceneState.Resetting)
             {
@@ -368,14 +368,14 @@ namespace Render.Scenes
             }
             else if (_activeSceneState == ActiveSceneState.Skipping)
             {
-                MusicCueRequest.Raise(MusicKind.SadTheme, false);
+                MusicCueRequest.Raise(MusicKind.Crickets, false);
                 ClearColor = Color.Black;
                 LevelPainter.PaintableLevel.Level.LevelCompleted -= Level_LevelCompleted;
                 RequestNewScene(SceneType.Skip);
             }
             else if (_activeSceneState == ActiveSceneState.ReturnToMainMenu)
             {
-                MusicCueRequest.Raise(MusicKind.SadTheme, false);
+                MusicCueRequest.Raise(MusicKind.Crickets, false);
                 ClearColor = Color.Black;
                 LevelPainter.PaintableLevel.Level.LevelCompleted -= Level_LevelCompleted;
                 RequestNewScene(SceneType.MainMenu);
@@ -424,7 +424,7 @@ namespace Render.Scenes
 
             ForceDrawScene();
 
-            MusicCueRequest.Raise(MusicKind.SadTheme, false);
+            MusicCueRequest.Raise(MusicKind.Crickets, false);
             var transition = new SwipeTileTransition();
             StartTransition(transition, GlobalTimeSpans.SwipeTransitionTime, TransitionKind.Out, Color.Black);
             _activeSceneState = ActiveSceneState.Skipping;
@@ -459,7 +459,7 @@ namespace Render.Scenes
 
             _timeTilShowObjectivesRemaining = _timeTilShowObjectives;
 
-            MusicCueRequest.Raise(MusicKind.BuzzLoop, false);
+            MusicCueRequest.Raise(MusicKind.Level, false);
         }
 
         #region Dispose

@@ -125,7 +125,7 @@ namespace Render.Scenes
         {
             if (AnyInputListener != null)
             {
-                AnyInputListener.InputOccurred -= AnyInputListener_InputReleased;
+                AnyInputListener.InputReleased -= AnyInputListener_InputReleased;
                 AnyInputListener = null;
             }
             base.Dispose(disposing);

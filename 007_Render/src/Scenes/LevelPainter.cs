@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using VisualCore;
 using VisualCore.Animation;
-using VisualCore.Damage;
 using VisualCore.Definitions;
 using VisualCore.Particles;
 using VisualCore.Painting;
@@ -133,7 +132,7 @@ namespace Render.Scenes
             LightingManager = new LightingManager();
             _screenShaker = new ScreenShaker();
             _contentLoader = contentLoader;
-            ParticleManager = new ParticleManager(VisualLayer.InGamePlay);
+            ParticleManager = new ParticleManager(VisualLayer.Game);
             PaintableCollection = new PaintableCollection();
             PaintableLevel = new PaintableLevel(level,contentLoader.ContentLibrary, contentLoader.ContentLibrary);
             OverlayCollection = new OverlayCollection();
@@ -236,7 +235,7 @@ namespace Render.Scenes
             else
                 DrawPaintableCollection(PaintableCollectionOverride);
 
-            DrawOverlay(SortLayer.Overlay);
+            DrawOverlay(SortLayer.Foreground);
 
             // Reopens the batch with no transform and default rasterizer state, so shake,
             // centering and scissoring do not carry into the caller's later draws.
@@ -252,17 +251,17 @@ namespace Render.Scenes
         /// <param name="level"></param>
         public void DrawLevel(IPaintableLevel level)
         {
-            // Paint order is all tiles, the _1 overlay, all flows, then the _0 overlay. Objects
-            // and the top Overlay layer are drawn after this in Draw.
+            // Paint order is all tiles, the Background overlay, all flows, then the Middle overlay. Objects
+            // and the top Foreground overlay are drawn after this in Draw.
             for (int i = 0; i < level.Tiles.Count; i++)
                 DrawTile(level.Tiles[i]);
 
-            DrawOverlay(SortLayer._1);
+            DrawOverlay(SortLayer.Background);
 
             for (int i = 0; i < level.Tiles.Count; i++)
                 DrawFlow(level.Tiles[i]);
 
-            DrawOverlay(SortLayer._0);
+            DrawOverlay(SortLayer.Middle);
         }
 
         /// <summary>
@@ -502,8 +501,8 @@ namespace Render.Scenes
         /// <returns></returns>
         private Color GetFlowTint(PaintableTile tile)
         {
-            // AlwaysOn flows ignore lighting and tile tint: white scaled only by Alpha.
-            if (tile.Tile.FlowType == FlowType.AlwaysOn)
+            // Lava flows ignore lighting and tile tint: white scaled only by Alpha.
+            if (tile.Tile.FlowType == FlowType.Lava)
                 return RenderUtilities.ScaleColorByAlpha(Color.White, Alpha);
 
             return GetPaintableTint(tile);

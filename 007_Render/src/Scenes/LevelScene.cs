@@ -3,7 +3,6 @@ using GalraLin;
 using GalraLin.Maps;
 using Microsoft.Xna.Framework;
 using Render.Actors;
-using Render.Drawables;
 using VisualCore.Events;
 using World.Elements;
 using World.Elements.Enemies;
@@ -53,9 +52,9 @@ public abstract class LevelScene : Scene
         Director.Update(gameTime.ElapsedGameTime);
     }
 
-    protected Actor CreateActor(string name, int locationX, int locationY, Direction facing, string stageName, bool suppressSounds=false)
+    protected Actor CreateActor(string name, int locationX, int locationY, Direction facing, string stageName = null, bool suppressSounds=false)
     {
-        var element = CutSceneElementStore.GetFreshElement(new ElementMarker(name, locationX, locationY, GameObjectKind.Prop, facing, 0, stageName));
+        var element = CutSceneElementStore.GetFreshElement(new ElementMarker(name, locationX, locationY, GameObjectKind.Generic, facing, 0, stageName));
 
         // The prop joins the level as a temporary element so the level knows about it alongside
         // its own elements.
@@ -63,7 +62,7 @@ public abstract class LevelScene : Scene
         PropActor actor = new PropActor(element, name) {SuppressSounds = suppressSounds, IsBouncy=false};
 
         PaintableCollectionObjectCreatedEventArgs.Raise(actor);
-        actor.Cue(new(GameEvent.VeltatiaHighFive));
+        actor.Cue(new(GameEvent.Idle));
         actor.Initialize();
         actor.Activate();
         // Sorting after the new actor is raised lets it take its correct draw position among the
@@ -86,7 +85,7 @@ public abstract class LevelScene : Scene
         LaserTurretActor actor = new LaserTurretActor(turret, "Turret") {IsTurretMovingEnabled = false};
 
         PaintableCollectionObjectCreatedEventArgs.Raise(actor);
-        actor.Cue(new(GameEvent.VeltatiaHighFive));
+        actor.Cue(new(GameEvent.Idle));
         actor.Initialize();
         actor.Activate();
 

@@ -17,7 +17,7 @@ public class LevelSkipScene : LevelFinishScene
     /// </summary>
     public override void Start()
     {
-        LevelSelectionMenu.FlyIn(GalraLin.Direction.Left);
+        LevelSelectionMenu.FlyIn(GalraLin.Direction.West);
         ShowLevelSelectionMenu();
         // Passing false marks the level finished without the normal completion flag.
         LevelSelectionMenu.CompleteCurrentLevel(false);

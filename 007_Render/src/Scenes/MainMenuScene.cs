@@ -55,11 +55,11 @@ namespace Render.Scenes
             _menuContainer = new BasicPanel()
             {
                 HorizontalJustification = HorizontalJustification.Center,
-                VerticalJustification = VerticalJustification.Middle
+                VerticalJustification = VerticalJustification.Center
             };
 
             _titleScreenMenu = new TitleScreenMenu(_levelGroupCollection);
-            _titleScreenMenu.VerticalJustification = VerticalJustification.Middle;
+            _titleScreenMenu.VerticalJustification = VerticalJustification.Center;
             _titleScreenMenu.HorizontalJustification = HorizontalJustification.Center;
             _menuContainer.AddChild(_titleScreenMenu);
 
@@ -171,7 +171,7 @@ namespace Render.Scenes
             _menuContainer.AddChild(_optionsMenu);
             LayoutManager.Arrange();
             // Focus starts on the node below the cancel button rather than on cancel itself.
-            ButtonNavigator.Instance.Focus(_optionsMenu.CancelButtonNavigationNode.Travel(Direction.Down));
+            ButtonNavigator.Instance.Focus(_optionsMenu.CancelButtonNavigationNode.Travel(Direction.South));
         }
 
         private void OptionsMenu_Closed(object sender, EventArgs e)
@@ -227,7 +227,7 @@ namespace Render.Scenes
             if (oldTransition.Kind == TransitionKind.In)
             {
                 // Menu music and background scrolling start only once the fade-in has finished.
-                MusicCueRequest.Raise(MusicKind.MainMenu, false);
+                MusicCueRequest.Raise(MusicKind.Menu, false);
                 _tileBackground.ScrollSpeed = TileBackground.StandardScrollSpeed;
             }
             else if (oldTransition.Kind == TransitionKind.Out)

@@ -49,12 +49,12 @@ namespace Render.Scenes
                 existing.Dispose();
             }
 
-            var overlay = new BasicPaintable(name, VisualLayer.DEFAULT);
+            var overlay = new BasicPaintable(name, VisualLayer.Game);
             overlay.DestinationRectangle = new Rectangle(0, 0, RenderUtilities.CurrentEnvironment.MapWidth, RenderUtilities.CurrentEnvironment.MapHeight);
             // With integer division, an 801x600 map gives the position (400, 600), which is the
             // horizontal centre and the bottom edge.
             overlay.Position = new Vector3(RenderUtilities.CurrentEnvironment.MapWidth / 2, RenderUtilities.CurrentEnvironment.MapHeight, 0);
-            overlay.Cue(new Cue(GameEvent.Default));
+            overlay.Cue(new Cue(GameEvent.Idle));
 
             _overlayMap[layer] = overlay;
         }
@@ -77,7 +77,7 @@ namespace Render.Scenes
             {
                 var paintableBase = (PaintableBase)paintable;
 
-                paintableBase.Cue(new Cue(GameEvent.Default));
+                paintableBase.Cue(new Cue(GameEvent.Idle));
 
                 paintableBase.VisualManager.ResetCurrentAnimation();
             }

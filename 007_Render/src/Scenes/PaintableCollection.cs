@@ -230,7 +230,7 @@ namespace Render.Scenes
                 return;
             }
 
-            if (paintableObjectAddedEventArgs.Paintable.VisualLayer != VisualLayer.DEFAULT)
+            if (paintableObjectAddedEventArgs.Paintable.VisualLayer != VisualLayer.Game)
             {
                 return;
             }

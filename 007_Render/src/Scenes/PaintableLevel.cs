@@ -103,11 +103,11 @@ namespace Render.Scenes
 
 		public void AddSticker(StickerMarker stickerMarker)
 		{
-			// Only StickerKind.Solid markers produce solid stickers.
-			var stickerToAdd = new Render.Stickers.TileSticker(stickerMarker.Name, stickerMarker.Facing, GetStickerSortLayer(stickerMarker), stickerMarker.Kind == StickerKind.Solid);
+			// Only StickerKind.TileSticker markers produce solid stickers.
+			var stickerToAdd = new Render.Stickers.TileSticker(stickerMarker.Name, stickerMarker.Facing, GetStickerSortLayer(stickerMarker), stickerMarker.Kind == StickerKind.TileSticker);
 			PaintableCollectionObjectCreatedEventArgs.Raise(stickerToAdd, true);
 			// The default animation is set before the sticker is placed on its tile.
-			stickerToAdd.VisualManager.SetToAnimation(new Cue(GameEvent.Default), true);
+			stickerToAdd.VisualManager.SetToAnimation(new Cue(GameEvent.Idle), true);
 			stickerToAdd.SetToTile(new Point(stickerMarker.X, stickerMarker.Y), stickerMarker.HorizontalJustification, stickerMarker.VerticalJustification);
 			stickerToAdd.SortModifier = 100;
 			stickerToAdd.Initialize();
@@ -122,13 +122,13 @@ namespace Render.Scenes
 		{
 			if(tileStickerMarker.Name == "TrimLeft" || tileStickerMarker.Name == "TrimRight")
 			{
-				return SortLayer.Set;
+				return SortLayer.Middle;
 			}
 			if(tileStickerMarker.Name == "TileBorderSticker")
 			{
-				return SortLayer.Border;
+				return SortLayer.Foreground;
 			}
-			return SortLayer.Sticker;
+			return SortLayer.Background;
 		}
 
 		private void Level_AlarmRaised(object sender, EventArgs e)
@@ -194,11 +194,11 @@ namespace Render.Scenes
 			if (pTile.Tile.FlowType != FlowType.None)
 			{
 				// A liquid flow on a tile whose properties are not liquid only reacts to
-				// EntityLocationCheck cues. It ignores every other cue, including the aggregated
+				// WalkEnded cues. It ignores every other cue, including the aggregated
 				// world response.
 				if(FlowUtilities.IsFlowLiquid(pTile.Tile.FlowType) && !pTile.Tile.TileProperties.IsLiquid)
 				{
-					if(cueTileAnimationEventArgs.Cue.Category != GameEvent.EntityLocationCheck)
+					if(cueTileAnimationEventArgs.Cue.Category != GameEvent.WalkEnded)
 					{
 						return;
 					}

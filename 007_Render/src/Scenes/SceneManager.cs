@@ -19,7 +19,6 @@ namespace Render.Scenes
     using Render.Scenes.UIs;
     using Render.Scenes.VictoryScenes;
     using Render.Settings;
-    using Render.SpriteAnimations;
     using Render.TextWriter;
     using World.Elements.Player;
     using World.Maps;
@@ -123,7 +122,7 @@ namespace Render.Scenes
                 // player can still find it after the switch.
                 if (this.contentLoader != null && this.currentTileSet != "TitleScreen")
                 {
-                    tune = this.contentLoader.ContentLibrary.RemoveResource<ITune>(MusicKind.MainMenu.ToString());
+                    tune = this.contentLoader.ContentLibrary.RemoveResource<ITune>(MusicKind.Menu.ToString());
                     this.contentLoader.Dispose();
                     this.contentLoader = null;
                     this.xnaContentManager.Unload();
@@ -135,7 +134,7 @@ namespace Render.Scenes
                 if (tune != null)
                 {
                     var dictionary = new ContentDictionary("BGMusic");
-                    dictionary.Add(tune, MusicKind.MainMenu.ToString());
+                    dictionary.Add(tune, MusicKind.Menu.ToString());
                     this.contentLoader.ContentLibrary.AddDictionary(dictionary);
                 }
 
@@ -206,11 +205,11 @@ namespace Render.Scenes
                     // victory scene whatever its goal.
                     if (this.CurrentScene is EndingScene)
                         newScene = new EndingVictoryScene(this.CurrentScene as LevelScene, this.levelGroups);
-                    else if (((LevelScene)this.CurrentScene).LevelPainter.Level.LevelGoal == LevelGoal.FindEggs)
+                    else if (((LevelScene)this.CurrentScene).LevelPainter.Level.LevelGoal == LevelGoal.Egg)
                         newScene = new EggVictoryScene(this.CurrentScene as LevelScene, this.levelGroups);
-                    else if (((LevelScene)this.CurrentScene).LevelPainter.Level.LevelGoal == LevelGoal.CompleteSecurityDashes)
+                    else if (((LevelScene)this.CurrentScene).LevelPainter.Level.LevelGoal == LevelGoal.Jailbreak)
                         newScene = new JailbreakVictoryScene(this.CurrentScene as LevelScene, this.levelGroups);
-                    else if (((LevelScene)this.CurrentScene).LevelPainter.Level.LevelGoal == LevelGoal.CompleteTestWithBigBoy)
+                    else if (((LevelScene)this.CurrentScene).LevelPainter.Level.LevelGoal == LevelGoal.Sabotage)
                         newScene = new SabotageVictoryScene(this.CurrentScene as LevelScene, this.levelGroups);
                     else
                         newScene = new LastLevelFinishScene(this.CurrentScene as LevelScene, this.levelGroups);
@@ -363,6 +362,13 @@ namespace Render.Scenes
                 {
                     this.tunePlayer.Dispose();
                     this.tunePlayer = null;
+                }
+
+                // The loader stays subscribed to content requests until it is disposed.
+                if (this.contentLoader != null)
+                {
+                    this.contentLoader.Dispose();
+                    this.contentLoader = null;
                 }
 
                 if (this.levelGroups != null)

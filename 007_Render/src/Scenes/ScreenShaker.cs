@@ -74,7 +74,7 @@ namespace Render.Scenes
 
         float GetScreenShake(ScreenShakeType screenShakeType)
         {
-            if (screenShakeType == ScreenShakeType.Big)
+            if (screenShakeType == ScreenShakeType.Heavy)
                 return 10.0f;
             else
                 return 5.0f;

@@ -18,7 +18,7 @@ namespace Render.Actors.StretchPaintables
     public override void OnInitialized()
     {
       base.OnInitialized();
-      VisualManager.CueAnimation(new Cue(GameEvent.GribTongueLicks, Direction), true);
+      VisualManager.CueAnimation(new Cue(GameEvent.Extending, Direction), true);
       Gravity = Vector3.Zero;
 
       SortModifier = -100;
@@ -33,12 +33,12 @@ namespace Render.Actors.StretchPaintables
       base.FindLength(origin, destination);
 
       //if its going up, we want to tack on half a tile
-      if (Direction == Direction.Up)
+      if (Direction == Direction.North)
       {
         Length += RenderUtilities.TileHalfSize;
       }
       //if its going down, we want to tack off half a tile
-      else if (Direction == Direction.Down)
+      else if (Direction == Direction.South)
       {
         Length -= RenderUtilities.TileHalfSize;
       }
@@ -48,7 +48,7 @@ namespace Render.Actors.StretchPaintables
     {
       base.FindPosition();
 
-      if (Direction == Direction.Down)
+      if (Direction == Direction.South)
       {
         // Shifts the tongue up by half a tile so it lines up with the shortened downward length.
         Position -= new Vector3(0, RenderUtilities.TileHalfSize, 0);

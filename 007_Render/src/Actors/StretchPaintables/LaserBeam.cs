@@ -29,7 +29,7 @@ namespace Render.Actors.StretchPaintables
     public override void OnInitialized()
     {
       base.OnInitialized();
-      VisualManager.CueAnimation(new Cue(GameEvent.LaserFires, Direction), true);
+      VisualManager.CueAnimation(new Cue(GameEvent.Firing, Direction), true);
 
       Gravity = Vector3.Zero;
       Tint = Color.White;

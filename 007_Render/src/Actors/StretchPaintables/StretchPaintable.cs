@@ -50,11 +50,11 @@ namespace Render.Actors.StretchPaintables
       Orientation = DirectionUtilities.GetOrientationFromDirection(direction);
       if (Orientation == Orientation.Horizontal)
       {
-        Direction = Direction.Left;
+        Direction = Direction.West;
       }
       else
       {
-        Direction = Direction.Up;
+        Direction = Direction.North;
       }
 
       VisualManager.Loaded += VisualManager_Loaded;
@@ -66,7 +66,7 @@ namespace Render.Actors.StretchPaintables
     {
       base.OnInitialized();
       // Stretching runs horizontally only.
-      WarpingOptions.Stretch = Stretch.HorizontalOnly;
+      WarpingOptions.Stretch = Stretch.Fill;
     }
 
 
@@ -83,12 +83,12 @@ namespace Render.Actors.StretchPaintables
 
         if (Length >= 0)
         {
-          Direction = Direction.Right;
+          Direction = Direction.East;
           HorizontalJustification = HorizontalJustification.Left;
         }
         else
         {
-          Direction = Direction.Left;
+          Direction = Direction.West;
           HorizontalJustification = HorizontalJustification.Right;
         }
       }
@@ -98,11 +98,11 @@ namespace Render.Actors.StretchPaintables
 
         if (Length >= 0)
         {
-          Direction = Direction.Down;
+          Direction = Direction.South;
         }
         else
         {
-          Direction = Direction.Up;
+          Direction = Direction.North;
         }
 
         // Vertical sprites are always bottom-justified, whichever way they point.
@@ -120,7 +120,7 @@ namespace Render.Actors.StretchPaintables
     /// </summary>
     private void VisualManager_Loaded(object sender, EventArgs e)
     {
-      VisualManager.CueAnimation(new Cue(GameEvent.LaserFires, Direction), true);
+      VisualManager.CueAnimation(new Cue(GameEvent.Firing, Direction), true);
     }
 
     protected override void Dispose(bool disposing)

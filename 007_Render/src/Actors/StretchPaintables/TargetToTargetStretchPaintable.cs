@@ -74,7 +74,7 @@ namespace Render.Actors.StretchPaintables
 
       // A downward sprite is anchored at the lower target so its bottom-justified span covers the
       // gap.
-      if (Direction == Direction.Down)
+      if (Direction == Direction.South)
       {
         Position = new Vector3(Position.X, Target2.Position.Y, Position.Z);
       }
@@ -83,7 +83,7 @@ namespace Render.Actors.StretchPaintables
 
       base.FindPosition();
 
-      if (Direction == Direction.Down)
+      if (Direction == Direction.South)
       {
         // A quarter-tile lift is applied after the base positioning, so it is not overwritten.
         Position = new Vector3(Position.X, Position.Y - RenderUtilities.TileQuarterSize, Position.Z);

@@ -1,29 +1,21 @@
 using System;
 using System.Linq;
 using GalraLin;
-using GalraLin.Directory;
 using GalraLin.Kinds;
-using GalraLin.Rendering;
-using GalraLin.Tiles;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using TalteroAudio;
 using Render.Actors;
-using Render.Directory;
-using Render.Painters.Backgrounds;
 using Render.Scenes.LevelSelection;
 using Render.Scenes.Transitions;
 using VisualCore;
 using World;
 using World.Elements;
-using World.Elements.Activators;
 using World.Elements.Blocks;
 using World.Elements.Player;
-using World.Elements.Turrets;
 using World.Maps;
 using World.Scripting;
-using World.Scripting.Commands;
 
 namespace Render.Scenes.Cutscenes
 {
@@ -149,7 +141,7 @@ namespace Render.Scenes.Cutscenes
                 var flowsCollections = _contentLoader.ContentLibrary.GetDictionaryNames().Where(t => t.Contains("Flows")).ToList();
                 for (int i = 0; i < flowsCollections.Count; i++) _contentLoader.Unload(flowsCollections[i]);
             }
-            Level level = new Level(_levelRetriever.LoadMapDataForCutScene("EndingMontage" + _montageCount), PlayerController.Instance, PreferredCharacter.Wimble, LevelGoal.ThruCutspace);
+            Level level = new Level(_levelRetriever.LoadMapDataForCutScene("EndingMontage" + _montageCount), PlayerController.Instance, PreferredCharacter.Wimble, LevelGoal.None);
             _contentLoader.Load(level.LevelDefinition.MapData.TilesetName, false);
             _contentLoader.Recompile();
             // The presenter drops its reference before the old painter is disposed, so it never
@@ -208,16 +200,16 @@ namespace Render.Scenes.Cutscenes
                 CreateTaltero("Green", block.MapLocation.Y - 2, block.MapLocation.X - 3);
                 CreateTaltero("Purple", block.MapLocation.Y - 1, block.MapLocation.X - 2);
                 CreateTaltero("Red", block.MapLocation.Y + 2, block.MapLocation.X - 1);
-                var wimbleActor = CreateActor("Wimble", block.MapLocation.X + 1, block.MapLocation.Y, Direction.Left);
+                var wimbleActor = CreateActor("Wimble", block.MapLocation.X + 1, block.MapLocation.Y, Direction.West);
                 var wimble = wimbleActor.Element;
                 ElementCommander wimbleCommander = new ElementCommander(wimble);
                 Director.AddCommander(wimbleCommander);
                 // Each of the 5 iterations pushes the block left one tile while Wimble bounces and
                 // steps after it, as if Wimble is pushing it.
                 for (int i = 0; i < 5; i ++) {
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
-                    blockCommander.Move(Direction.Left);
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+                    blockCommander.Move(Direction.West);
                 }
                 // These rows are read from block.MapLocation.Y when the line runs, so they use the
                 // block's starting row. The queued moves have not run yet. The same applies to the
@@ -227,9 +219,9 @@ namespace Render.Scenes.Cutscenes
                 BabyLine(block.MapLocation.Y, TimeSpan.FromSeconds(3.5));
                 BabyLine(block.MapLocation.Y, TimeSpan.FromSeconds(5.0));
                 ShowTaltero("Gray", block.MapLocation.Y,  TimeSpan.FromSeconds(7.0), () => ShowEgg(block.MapLocation.Y));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Up, CommandKind.BounceArm));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Up, CommandKind.MoveForward));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Turn));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.WalkMove));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Move));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.ChangeFacing));
                 wimbleCommander.Wait(TimeSpan.FromSeconds(4.0), TransitionToNextLevel);
             }
             if (_montageCount == 4) {
@@ -243,7 +235,7 @@ namespace Render.Scenes.Cutscenes
                 ShowTaltero("Green", 3, TimeSpan.FromSeconds(9));
                 ShowTaltero("Gray", 3, TimeSpan.FromSeconds(11));
                 ShowTaltero("Yellow", 6, TimeSpan.FromSeconds(12), () => ShowEgg(6));
-                var wimbleActor = CreateActor("Wimble", 10, 5, Direction.Left);
+                var wimbleActor = CreateActor("Wimble", 10, 5, Direction.West);
                 var wimble = wimbleActor.Element;
                 ElementCommander wimbleCommander = new ElementCommander(wimble);
                 Director.AddCommander(wimbleCommander);
@@ -251,30 +243,30 @@ namespace Render.Scenes.Cutscenes
                 // in step with Wimble for five moves.
                 var fallingTaltero = CreateTaltero("Teal", wimble.MapLocation.Y, wimble.MapLocation.X + 2);
                 for (int i = 0; i < 5; i ++) {
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
-                    fallingTaltero.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-                    fallingTaltero.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+                    fallingTaltero.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+                    fallingTaltero.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
                 }
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
                 // After its fifth step the creature turns its action off while Wimble takes a
                 // sixth step, then stumbles, waits and walks back right.
-                fallingTaltero.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.ActionOff));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Stumble));
+                fallingTaltero.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Idle));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Fall));
                 wimbleCommander.Wait(TimeSpan.FromSeconds(2.5));
                 for (int i = 0; i < 4; i ++) {
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.BounceArm));
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.MoveForward));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.WalkMove));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
                 }
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
                 // The creature's exit is queued only when this final step completes. The
                 // creature's queue is therefore built later than its first part, and it stays idle
                 // until Wimble returns.
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward, () => {
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move, () => {
                     ((Actor)fallingTaltero.Element.VisualData).Momentum = RenderUtilities.HopMomentum;
-                    fallingTaltero.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Stumble));
-                    fallingTaltero.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+                    fallingTaltero.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Fall));
+                    fallingTaltero.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
                     fallingTaltero.Wait(TimeSpan.FromSeconds(0.5));
                     MoveTalteroOffScreen(fallingTaltero);
                 }));
@@ -285,15 +277,15 @@ namespace Render.Scenes.Cutscenes
                 MoveTalteroOffScreen(wimbleCommander);
             }
             if (_montageCount == 5) {
-                var wimbleActor = CreateActor("Wimble", 6, 2, Direction.Right);
+                var wimbleActor = CreateActor("Wimble", 6, 2, Direction.East);
                 var wimble = wimbleActor.Element;
                 ElementCommander wimbleCommander = new ElementCommander(wimble);
                 Director.AddCommander(wimbleCommander);
                 // Each Turn carries a 4 s delay, so Wimble looks down, left and right 4 s apart.
                 // With the final Wait, the fade starts about 16 s into the scene.
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(4.0), Direction.Down, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(4.0), Direction.Left, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(4.0), Direction.Right, CommandKind.Turn));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(4.0), Direction.South, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(4.0), Direction.West, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(4.0), Direction.East, CommandKind.ChangeFacing));
                 wimbleCommander.Wait(TimeSpan.FromSeconds(4.0), TransitionToNextLevel);
                 ShowTaltero("Green", 5, TimeSpan.FromSeconds(0.5));
                 ShowTaltero("Yellow", 6, TimeSpan.FromSeconds(1.0));
@@ -311,34 +303,34 @@ namespace Render.Scenes.Cutscenes
                 ShowTaltero("Red", 5, TimeSpan.FromSeconds(15.5));
             }
             if (_montageCount == 6) {
-                var wimbleActor = CreateActor("Wimble", 2, 4, Direction.Right);
+                var wimbleActor = CreateActor("Wimble", 2, 4, Direction.East);
                 var wimble = wimbleActor.Element;
                 ElementCommander wimbleCommander = new ElementCommander(wimble);
                 Director.AddCommander(wimbleCommander);
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2.0), Direction.Down, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.Right, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.Left, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.Right, CommandKind.Turn));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2.0), Direction.South, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.East, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.West, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.East, CommandKind.ChangeFacing));
                 for (int i = 0; i < 4; i ++) {
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.BounceArm));
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.MoveForward));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.WalkMove));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
                 }
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.Down, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.Left, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2.0), Direction.Right, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.Left, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.Right, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.Left, CommandKind.Turn));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.South, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.West, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2.0), Direction.East, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.West, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.East, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.West, CommandKind.ChangeFacing));
                 for (int i = 0; i < 4; i ++) {
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.BounceArm));
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.MoveForward));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.WalkMove));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
                 }
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.Down, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.Left, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2.0), Direction.Right, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.Left, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.Right, CommandKind.Turn));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.Left, CommandKind.Turn));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.South, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.West, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2.0), Direction.East, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.West, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.East, CommandKind.ChangeFacing));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.0), Direction.West, CommandKind.ChangeFacing));
                 wimbleCommander.Wait(TimeSpan.FromSeconds(2.0), TransitionToNextLevel);
                 var talteroGreenCommander = CreateTaltero("Green", 6, 3);
                 var talteroTealCommander = CreateTaltero("Teal", 3, 4);
@@ -383,21 +375,21 @@ namespace Render.Scenes.Cutscenes
                 ShowTaltero("Pink", 3, TimeSpan.FromSeconds(23.0));
             }
             if (_montageCount == 7) {
-                var wimbleActor = CreateActor("Wimble", 6, 4, Direction.Right);
+                var wimbleActor = CreateActor("Wimble", 6, 4, Direction.East);
                 var wimble = wimbleActor.Element;
                 ElementCommander wimbleCommander = new ElementCommander(wimble);
                 Director.AddCommander(wimbleCommander);
                 wimbleCommander.Wait(TimeSpan.FromSeconds(12.0));
                 for (int i = 0; i < 2; i ++) {
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
                 }
                 // A zero wait starts the 3 s fade to the ending in the middle of Wimble's walk.
                 // Wimble keeps walking 8 more tiles while the screen darkens.
                 wimbleCommander.Wait(TimeSpan.FromSeconds(0.0), TransitionToEnding);
                 for (int i = 0; i < 8; i ++) {
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+                    wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
                 }
                 var talteroGreenCommander = CreateTaltero("Green", 6, 3);
                 var talteroTealCommander = CreateTaltero("Teal", 3, 4);
@@ -420,44 +412,44 @@ namespace Render.Scenes.Cutscenes
         /// That ends it at X = -1, just off the left edge.
         /// </summary>
         private void GuardFlee(int yPosition, TimeSpan waitTime) {
-            var guardActor = CreateActor("Guard", 13, yPosition, Direction.Left, null);
+            var guardActor = CreateActor("Guard", 13, yPosition, Direction.West, null);
             guardActor.Element.MoveTime = GlobalTimeSpans.FastMoveTime;
             var guardCommander = new ElementCommander(guardActor.Element);
             Director.AddCommander(guardCommander);
-            guardCommander.Add(new ScriptedCommand(waitTime, Direction.Left, CommandKind.Move));
-            for (int i = 0; i < 13; i ++) guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.Left, CommandKind.Move));
+            guardCommander.Add(new ScriptedCommand(waitTime, Direction.West, CommandKind.Move));
+            for (int i = 0; i < 13; i ++) guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.West, CommandKind.Move));
         }
 
         private void Turrets(TimeSpan waitTime) {
-            var turretActorTop = CreateTurret(13, 3, Direction.Left);
+            var turretActorTop = CreateTurret(13, 3, Direction.West);
             var turretCommanderTop = new ElementCommander(turretActorTop.Element);
             Director.AddCommander(turretCommanderTop);
-            var turretActorBottom = CreateTurret(13, 6, Direction.Left);
+            var turretActorBottom = CreateTurret(13, 6, Direction.West);
             var turretCommanderBottom = new ElementCommander(turretActorBottom.Element);
             Director.AddCommander(turretCommanderBottom);
-            turretCommanderTop.Add(new ScriptedCommand(waitTime, Direction.Left, CommandKind.MoveForward));
+            turretCommanderTop.Add(new ScriptedCommand(waitTime, Direction.West, CommandKind.Move));
             // The bottom turret starts 0.1 s after the top one, so the two do not move in perfect
             // unison.
-            turretCommanderBottom.Add(new ScriptedCommand(waitTime + TimeSpan.FromSeconds(0.1), Direction.Left, CommandKind.MoveForward));
+            turretCommanderBottom.Add(new ScriptedCommand(waitTime + TimeSpan.FromSeconds(0.1), Direction.West, CommandKind.Move));
             for (int i = 0; i < 5; i++) {
-                turretCommanderTop.Walk(Direction.Left);
-                turretCommanderBottom.Walk(Direction.Left);
+                turretCommanderTop.Walk(Direction.West);
+                turretCommanderBottom.Walk(Direction.West);
             }
-            turretCommanderTop.Walk(Direction.Up);
-            turretCommanderBottom.Walk(Direction.Down);
-            turretCommanderTop.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.FireLaser));
-            turretCommanderBottom.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.FireLaser));
+            turretCommanderTop.Walk(Direction.North);
+            turretCommanderBottom.Walk(Direction.South);
+            turretCommanderTop.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Attack));
+            turretCommanderBottom.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Attack));
             // PorblesEmerge is a Wait callback on the top turret. The creature stream in scene 1
             // therefore starts only after that turret has walked into place and fired.
             turretCommanderTop.Wait(TimeSpan.FromSeconds(0), PorblesEmerge);
             // Each Wait is queued after the one before it. The laser toggles run in sequence after
             // the fire: on at +2 s, off 8 s later, then on again 3 s after that. The bottom turret
             // turns off at 9 s instead of 8 s.
-            turretCommanderTop.Wait(TimeSpan.FromSeconds(2), () => turretActorTop.Cue(new Cue(GameEvent.LaserTurn_On), true));
-            turretCommanderBottom.Wait(TimeSpan.FromSeconds(2), () => turretActorBottom.Cue(new Cue(GameEvent.LaserTurn_On), true));
-            turretCommanderTop.Wait(TimeSpan.FromSeconds(8), () => turretActorTop.Cue(new Cue(GameEvent.LaserTurn_Off), true));
-            turretCommanderBottom.Wait(TimeSpan.FromSeconds(9), () => turretActorBottom.Cue(new Cue(GameEvent.LaserTurn_Off), true));
-            turretCommanderTop.Wait(TimeSpan.FromSeconds(3), () => turretActorTop.Cue(new Cue(GameEvent.LaserTurn_On), true));
+            turretCommanderTop.Wait(TimeSpan.FromSeconds(2), () => turretActorTop.Cue(new Cue(GameEvent.Activated), true));
+            turretCommanderBottom.Wait(TimeSpan.FromSeconds(2), () => turretActorBottom.Cue(new Cue(GameEvent.Activated), true));
+            turretCommanderTop.Wait(TimeSpan.FromSeconds(8), () => turretActorTop.Cue(new Cue(GameEvent.Deactivated), true));
+            turretCommanderBottom.Wait(TimeSpan.FromSeconds(9), () => turretActorBottom.Cue(new Cue(GameEvent.Deactivated), true));
+            turretCommanderTop.Wait(TimeSpan.FromSeconds(3), () => turretActorTop.Cue(new Cue(GameEvent.Activated), true));
         }
 
         /// <summary>
@@ -466,63 +458,63 @@ namespace Render.Scenes.Cutscenes
         /// plus "TalteroNPC".
         /// </summary>
         private ElementCommander CreateTaltero(string color, int yPosition, int xPosition = 14) {
-            var talteroNPCActor = CreateActor(color + "TalteroNPC", xPosition, yPosition, Direction.Left, color + "TalteroNPC");
+            var talteroNPCActor = CreateActor(color + "TalteroNPC", xPosition, yPosition, Direction.West, color + "TalteroNPC");
             var talteroNPCCommander = new ElementCommander(talteroNPCActor.Element);
             Director.AddCommander(talteroNPCCommander);
             return talteroNPCCommander;
         }
 
         private ElementCommander CreateBaby(string color, int yPosition) {
-            var babyActor = CreateActor(color + "Baby", 13, yPosition, Direction.Left);
+            var babyActor = CreateActor(color + "Baby", 13, yPosition, Direction.West);
             var babyCommander = new ElementCommander(babyActor.Element);
             Director.AddCommander(babyCommander);
             return babyCommander;
         }
 
         private void WimbleEmerge(TimeSpan timeSpan) {
-            var wimbleActor = CreateActor("Wimble", 13, 5, Direction.Left);
+            var wimbleActor = CreateActor("Wimble", 13, 5, Direction.West);
             var wimble = wimbleActor.Element;
             ElementCommander wimbleCommander = new ElementCommander(wimble);
             Director.AddCommander(wimbleCommander);
             wimbleCommander.Wait(timeSpan);
             for (int i = 0; i < 6; i ++) {
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             }
             wimbleCommander.Wait(TimeSpan.FromSeconds(0.0));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.Right, CommandKind.Turn));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.ChangeFacing));
             wimbleCommander.Wait(TimeSpan.FromSeconds(3));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             // The fade to the next scene starts here, and 13 more steps are queued after it.
             // Wimble keeps walking left during the fade instead of freezing in place.
             wimbleCommander.Wait(TimeSpan.Zero, TransitionToNextLevel);
             for (int i = 0; i < 13; i ++) {
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             }
         }
 
         private void PorblesEmerge() {
             var talteroNPCRedCommander = CreateTaltero("Red", 5, 13);
-            talteroNPCRedCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-            talteroNPCRedCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
-            talteroNPCRedCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-            talteroNPCRedCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+            talteroNPCRedCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+            talteroNPCRedCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+            talteroNPCRedCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+            talteroNPCRedCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             // The Red creature's babies start 3 s after its two steps, not at a fixed scene time,
             // because a zero delay is passed to BabyLine.
             talteroNPCRedCommander.Wait(TimeSpan.FromSeconds(3), () => BabyLine(5, TimeSpan.FromSeconds(0)));
             MoveTalteroOffScreen(talteroNPCRedCommander);
             var talteroNPCTealCommander = CreateTaltero("Teal", 3, 13);
             talteroNPCTealCommander.Wait(TimeSpan.FromSeconds(1));
-            talteroNPCTealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-            talteroNPCTealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+            talteroNPCTealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+            talteroNPCTealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             talteroNPCTealCommander.Wait(TimeSpan.FromSeconds(3.5));
             MoveTalteroOffScreen(talteroNPCTealCommander);
             var talteroNPCPinkCommander = CreateTaltero("Pink", 6, 13);
             talteroNPCPinkCommander.Wait(TimeSpan.FromSeconds(1.5));
-            talteroNPCPinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-            talteroNPCPinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+            talteroNPCPinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+            talteroNPCPinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             talteroNPCPinkCommander.Wait(TimeSpan.FromSeconds(3.8));
             MoveTalteroOffScreen(talteroNPCPinkCommander);
             ShowTaltero("Purple", 1, TimeSpan.FromSeconds(6));
@@ -547,7 +539,7 @@ namespace Render.Scenes.Cutscenes
             eggActor.Element.IsPushable = true;
             var eggCommander = new ElementCommander(eggActor.Element);
             Director.AddCommander(eggCommander);
-            for (int i = 0; i < 18; i ++) eggCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+            for (int i = 0; i < 18; i ++) eggCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
         }
 
         /// <summary>
@@ -564,13 +556,13 @@ namespace Render.Scenes.Cutscenes
             // Wimble is always placed at row 5 and column 13; the yPosition and timeSpan arguments
             // are not used for placement or timing. It walks until it is at X = -1, and the fade
             // is triggered by the step that lands there.
-            var wimbleActor = CreateActor("Wimble", 13, 5, Direction.Left);
+            var wimbleActor = CreateActor("Wimble", 13, 5, Direction.West);
             var wimble = wimbleActor.Element;
             ElementCommander wimbleCommander = new ElementCommander(wimble);
             Director.AddCommander(wimbleCommander);
             for (int i = 0; i < 18; i ++) {
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm));
-                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward, () => {
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove));
+                wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move, () => {
                     // The next scene starts when Wimble's X reaches -1. If a blocked move keeps it
                     // from reaching -1, the scene never advances.
                     if (wimbleActor.Element.MapLocation.X == -1) TransitionToNextLevel();
@@ -601,9 +593,9 @@ namespace Render.Scenes.Cutscenes
         /// </summary>
         private void MoveTalteroOffScreen(ElementCommander elementCommander) {
             for (int i = 0; i < 18; i ++) {
-                elementCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.BounceArm,
-                   () => elementCommander.Element.Level.GetTile(new Point(elementCommander.Element.MapLocation.X - 1, elementCommander.Element.MapLocation.Y)).Push(elementCommander.Element, Direction.Left)));
-                elementCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.MoveForward));
+                elementCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove,
+                   () => elementCommander.Element.Level.GetTile(new Point(elementCommander.Element.MapLocation.X - 1, elementCommander.Element.MapLocation.Y)).Push(elementCommander.Element, Direction.West)));
+                elementCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             }
         }
 

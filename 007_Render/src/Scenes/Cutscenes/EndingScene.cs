@@ -3,7 +3,6 @@ using GalraLin.Kinds;
 using Microsoft.Xna.Framework;
 using TalteroAudio;
 using Render.Actors;
-using Render.Camera;
 using Render.Scenes.LevelSelection;
 using Render.Scenes.Transitions;
 using System;
@@ -40,7 +39,7 @@ namespace Render.Scenes.Cutscenes
 
 		public override void Start()
 		{
-			MusicCueRequest.Raise(MusicKind.Victory, looping: false);
+			MusicCueRequest.Raise(MusicKind.Fanfare, reset: false);
 
 			base.Start();
 			StartIntroTransition();
@@ -52,8 +51,8 @@ namespace Render.Scenes.Cutscenes
 
 			_wimbleCommander = new ElementCommander(wimble.Element);
 			Director.AddCommander(_wimbleCommander);
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Forward, CommandKind.Turn, null!));
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Forward, CommandKind.HoldWeapon, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.ChangeFacing, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.ChargingUp, null!));
 			// This wait is the only trigger for the rest of the cutscene: CreateTurrets wakes the
 			// porbles, brings in the turrets and chains on to WarkArrives and Reunite.
 			_wimbleCommander.Wait(TimeSpan.FromSeconds(7), CreateTurrets);
@@ -61,10 +60,10 @@ namespace Render.Scenes.Cutscenes
 			// The walk target is two tiles to the right of Wark's current position, on the same
 			// row.
 			Point walkTo = new Point(wark.Element.MapLocation.X + 2, wark.Element.MapLocation.Y);
-			wark.Element.MoveLocation(walkTo, walkTo, MovementType.Walk);
+			wark.Element.MoveLocation(walkTo, walkTo, MovementType.Scripted);
 			_warkCommander = new ElementCommander(wark.Element);
 			Director.AddCommander(_warkCommander);
-			_warkCommander.Element.Facing = Direction.Forward;
+			_warkCommander.Element.Facing = Direction.East;
 
 			_talteroCommanders.Add(CreateSleepingTaltero("Gray", 2, 4));
 			_talteroCommanders.Add(CreateSleepingTaltero("Pink", 3, 4));
@@ -82,13 +81,13 @@ namespace Render.Scenes.Cutscenes
 				ElementCommander talteroCommander = _talteroCommanders[i];
 				// Each burst is scheduled with the delay accumulated so far, so the first taltero
 				// bursts at once and each later one 75 ms after the previous.
-				talteroCommander.Add(new ScriptedCommand(wait, Direction.Backward, CommandKind.Burst, null!));
+				talteroCommander.Add(new ScriptedCommand(wait, Direction.East, CommandKind.Shake, null!));
 
 				// Only six sleeping porbles are created in Start, so indices run 0 to 5; i == 6 is
 				// never reached and only the last taltero gets the extra backward Select.
 				if (i == 5 || i == 6)
 				{
-					talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Backward, CommandKind.Select, null!));
+					talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.WalkMove, null!));
 				}
 
 				// The delay grows by 75 ms per taltero before use in the wait, so the first waits
@@ -99,10 +98,10 @@ namespace Render.Scenes.Cutscenes
 				// hidden.
 				for (int s = 0; s < 2; s++)
 				{
-					talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Forward, CommandKind.Select, null!));
-					talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Forward, CommandKind.Walk, null!));
+					talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove, null!));
+					talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move, null!));
 				}
-				talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Backward, CommandKind.Hide, null!));
+				talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.RemoveFloor, null!));
 			}
 		}
 
@@ -111,30 +110,30 @@ namespace Render.Scenes.Cutscenes
 			MusicFadeOutRequest.Raise(TimeSpan.FromSeconds(1));
 			WakePorbles();
 
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5f), Direction.Backward, CommandKind.Burst, null!));
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1f), Direction.Forward, CommandKind.Run, null!));
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.Forward, CommandKind.Run, null!));
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.Forward, CommandKind.Run, null!));
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.Backward, CommandKind.HoldWeapon, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5f), Direction.East, CommandKind.Shake, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1f), Direction.West, CommandKind.Move, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.West, CommandKind.Move, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.West, CommandKind.Move, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.East, CommandKind.ChargingUp, null!));
 
 			// Both turrets start at the map's right edge, one row above and three rows below the
 			// hero, then walk four steps forward before shooting.
-			_turretTop = CreateTurret(LevelPainter.Level.SizeX, _wimbleCommander.Element.MapLocation.Y - 1, Direction.Forward);
+			_turretTop = CreateTurret(LevelPainter.Level.SizeX, _wimbleCommander.Element.MapLocation.Y - 1, Direction.West);
 			_turretTopCommander = new ElementCommander(_turretTop.Element);
 			Director.AddCommander(_turretTopCommander);
 
-			_turretBottom = CreateTurret(LevelPainter.Level.SizeX, _wimbleCommander.Element.MapLocation.Y + 3, Direction.Forward);
+			_turretBottom = CreateTurret(LevelPainter.Level.SizeX, _wimbleCommander.Element.MapLocation.Y + 3, Direction.West);
 			_turretBottomCommander = new ElementCommander(_turretBottom.Element);
 			Director.AddCommander(_turretBottomCommander);
 
 			for (int i = 0; i < 4; i++)
 			{
-				_turretTopCommander.Walk(Direction.Forward, null!);
-				_turretBottomCommander.Walk(Direction.Forward, null!);
+				_turretTopCommander.Walk(Direction.West, null!);
+				_turretBottomCommander.Walk(Direction.West, null!);
 			}
 
-			_turretTopCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Backward, CommandKind.Shoot, null!));
-			_turretBottomCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Backward, CommandKind.Shoot, null!));
+			_turretTopCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Attack, null!));
+			_turretBottomCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Attack, null!));
 			// Only the top turret's wait drives the next step, so the bottom turret's queue has no
 			// bearing on when Wark arrives.
 			_turretTopCommander.Wait(TimeSpan.FromSeconds(3), WarkArrives);
@@ -142,45 +141,45 @@ namespace Render.Scenes.Cutscenes
 
 		private void TurretsLeave()
 		{
-			_turretTop.Cue(new Cue(GameEvent.Pounce), true);
-			_turretBottom.Cue(new Cue(GameEvent.Pounce), true);
+			_turretTop.Cue(new Cue(GameEvent.Attacking), true);
+			_turretBottom.Cue(new Cue(GameEvent.Attacking), true);
 			_turretTopCommander.Wait(TimeSpan.FromSeconds(0.8f), null!);
 			_turretBottomCommander.Wait(TimeSpan.FromSeconds(0.8f), null!);
 			// Hide is queued after the 0.8 s wait, so the turrets vanish only after the pounce cue
 			// has had time to play.
-			_turretTopCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Backward, CommandKind.Hide, null!));
-			_turretBottomCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Backward, CommandKind.Hide, null!));
+			_turretTopCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.RemoveFloor, null!));
+			_turretBottomCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.RemoveFloor, null!));
 
 			// Five backward steps take each turret one tile further back than the four it walked
 			// in.
 			for (int i = 0; i < 5; i++)
 			{
-				_turretTopCommander.Walk(Direction.Backward, null!);
-				_turretBottomCommander.Walk(Direction.Backward, null!);
+				_turretTopCommander.Walk(Direction.East, null!);
+				_turretBottomCommander.Walk(Direction.East, null!);
 			}
 		}
 
 		private void WarkArrives()
 		{
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1f), Direction.Backward, CommandKind.Burst, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1f), Direction.East, CommandKind.Shake, null!));
 			for (int i = 0; i < 7; i++)
 			{
-				_warkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Forward, CommandKind.Walk, null!));
+				_warkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move, null!));
 			}
 
-			_warkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.Forward, CommandKind.Shoot, null!));
+			_warkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.East, CommandKind.Attack, null!));
 			_warkCommander.Wait(TimeSpan.FromSeconds(1), Reunite);
 		}
 
 		private void Reunite()
 		{
 			TurretsLeave();
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2f), Direction.Backward, CommandKind.FadeOut, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2f), Direction.East, CommandKind.RemoveFloor, null!));
 
 			_wimbleCommander.Wait(TimeSpan.FromSeconds(1f), null!);
-			_wimbleCommander.Move(Direction.Backward, null!);
+			_wimbleCommander.Move(Direction.East, null!);
 
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.Backward, CommandKind.FadeOut, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.East, CommandKind.RemoveFloor, null!));
 			_wimbleCommander.Wait(TimeSpan.FromSeconds(1f), null!);
 			// A zero-length wait is used only for its callback, which runs after the fade, move
 			// and one-second wait queued before it.
@@ -215,13 +214,13 @@ namespace Render.Scenes.Cutscenes
 
 		protected override void OnTransitionEnded(Transition oldTransition)
 		{
-			// The level, main menu or skip handling runs only when the intro fade-in ends, never
-			// when another transition ends.
-			if (oldTransition.Kind == TransitionKind.In)
+			// The level, main menu or skip handling runs only when the closing fade of a skip
+			// ends, never when the intro fade-in ends.
+			if (oldTransition.Kind == TransitionKind.Out)
 			{
 				ClearColor = Color.Black;
 
-				MusicCueRequest.Raise(MusicKind.Title, looping: false);
+				MusicCueRequest.Raise(MusicKind.Menu, reset: false);
 
 				if (IsSkipping)
 				{
@@ -244,7 +243,7 @@ namespace Render.Scenes.Cutscenes
 
 		private ElementCommander CreateSleepingTaltero(string color, int xPosition, int yPosition)
 		{
-			var actor = CreateActor(color + "TalteroNPC", xPosition, yPosition, Direction.Forward, color + "TalteroNPC", isInteractable: false);
+			var actor = CreateActor(color + "TalteroNPC", xPosition, yPosition, Direction.West, color + "TalteroNPC", suppressSounds: false);
 			actor.Cue(new Cue(GameEvent.Idle), true);
 
 			ElementCommander commander = new ElementCommander(actor.Element);

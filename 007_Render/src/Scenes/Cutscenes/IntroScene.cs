@@ -72,7 +72,7 @@ namespace Render.Scenes.Cutscenes
             // Column -1 is just off the left edge. Wimble waits there hidden, keeping its row,
             // until WimbleStart steps it east onto the map.
             var oldMapLocation = new Point(-1, _wimble.Element.MapLocation.Y);
-            _wimble.Element.MoveLocation(oldMapLocation, oldMapLocation, MovementType.Gracefully);
+            _wimble.Element.MoveLocation(oldMapLocation, oldMapLocation, MovementType.Scripted);
 
             this._wark = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "Wark").First();
             // Wark is not pushable, so the creatures walking past cannot shove it out of its spot.
@@ -85,7 +85,7 @@ namespace Render.Scenes.Cutscenes
             // beat with its own delay; the others are reached through callbacks.
             base.Start();
             StartIntroTransition();
-            MusicCueRequest.Raise(MusicKind.Cutscene);
+            MusicCueRequest.Raise(MusicKind.Intro);
             MusicVolumeMultiplierChangeRequest.Raise(1.0f);
 
             GreenVeltatiaStart();
@@ -105,16 +105,17 @@ namespace Render.Scenes.Cutscenes
         }
 
         /// <summary>
-        /// Decides where the scene goes once the fade that StartIntroTransition began has ended.
+        /// Decides where the scene goes once the closing fade of TransitionOut has ended, at the end
+        /// of the script or on a skip.
         /// </summary>
         protected override void OnTransitionEnded(Transition oldTransition)
         {
-            if (oldTransition.Kind == TransitionKind.In)
+            if (oldTransition.Kind == TransitionKind.Out)
             {
                 // Black clear color, so nothing from the level shows behind the next scene while
                 // it loads.
                 ClearColor = Color.Black;
-                MusicCueRequest.Raise(MusicKind.MainMenu);
+                MusicCueRequest.Raise(MusicKind.Menu);
                 // A forced intro goes straight into the first level. The flag is cleared so the
                 // next run falls back to the main menu.
                 if (_levelGroupCollection.ForceShowIntro)
@@ -139,24 +140,24 @@ namespace Render.Scenes.Cutscenes
         {
             var wimbleCommander = new ElementCommander(this._wimble.Element);
             this.Director.AddCommander(wimbleCommander);
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step, WarkStart));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.South, CommandKind.Step));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move, WarkStart));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.South, CommandKind.Move));
             // The second south step is where Wimble passes Wark, so Wark turns east to keep
             // looking at it.
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.South, CommandKind.Step, WarkLookAtWimble));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Gasp));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.South, CommandKind.Move, WarkLookAtWimble));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Horrified));
             // StartPacing leaves Wimble busy until BobosFlee and WarkAndWimbleComeOut queue more
             // on the same commander.
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.StartPacing));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Worry));
         }
 
         /// <summary>
@@ -167,7 +168,7 @@ namespace Render.Scenes.Cutscenes
         {
             var wimbleCommander = new ElementCommander(this._wark.Element);
             this.Director.AddCommander(wimbleCommander);
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.LookAt));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
         }
 
         private void TealVeltatiaStart()
@@ -177,7 +178,7 @@ namespace Render.Scenes.Cutscenes
             var teal = CreateActor("TealTalteroNPC", this._wark.Element.MapLocation.X + 2, this._wark.Element.MapLocation.Y + 2, Direction.East, "TealTalteroNPC", false);
             var tealCommander = new ElementCommander(teal.Element);
             this.Director.AddCommander(tealCommander);
-            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkTo));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
         }
 
         /// <summary>
@@ -187,7 +188,7 @@ namespace Render.Scenes.Cutscenes
         private void WarkLookAtWimble()
         {
             var p = Director.FindCommander(this._wark.Element);
-            p.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.LookAt));
+            p.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Look));
         }
 
         /// <summary>
@@ -203,65 +204,65 @@ namespace Render.Scenes.Cutscenes
             yCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Panic));
             // The different delays on the Angry and Stop steps stagger the reactions, so the
             // creatures do not all turn at once.
-            yCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Stop));
-            yCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.Happy));
+            yCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Idle));
+            yCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.HappyIdle));
             // Twenty queued runs keep yellow moving west for the rest of the scene.
             for (int i = 0; i < 20; i++)
-                yCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Run));
+                yCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
 
             var p = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "PinkTalteroNPC").First();
 
             var pCommander = Director.FindCommander(p.Element);
-            pCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Angry));
-            pCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Happy));
+            pCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Stomp));
+            pCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HappyIdle));
             // Each step is preceded by a StopPanicking command, so pink alternates the two for
             // twenty rounds.
             for (int i = 0; i < 20; i++)
             {
-                pCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.StopPanicking));
-                pCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Step));
+                pCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Content));
+                pCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             }
 
             var g = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "GreenTalteroNPC").First();
 
             var gCommander = Director.FindCommander(g.Element);
-            gCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.8), Direction.West, CommandKind.Angry));
-            gCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Happy));
+            gCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.8), Direction.West, CommandKind.Stomp));
+            gCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HappyIdle));
             for (int i = 0; i < 20; i++)
             {
-                gCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.StopPanicking));
-                gCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Step));
+                gCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Content));
+                gCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             }
 
             var gr = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "GrayTalteroNPC").First();
 
             var grCommander = Director.FindCommander(gr.Element);
-            grCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2.5f), Direction.West, CommandKind.Angry));
-            grCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Happy));
+            grCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2.5f), Direction.West, CommandKind.Stomp));
+            grCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HappyIdle));
             for (int i = 0; i < 20; i++)
             {
-                grCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Step));
+                grCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             }
             
             // Wark's commander comes from WarkStart. Its steps here are queued behind anything
             // Wark still has pending.
             var wCommander = Director.FindCommander(_wark.Element);
 
-            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2), Direction.West, CommandKind.Step));
-            wCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Step));
-            wCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Step));
-            wCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
+            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2), Direction.West, CommandKind.Move));
+            wCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Move));
+            wCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Move));
+            wCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
 
             var wimbleCommander = Director.FindCommander(this._wimble.Element);
 
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.8), Direction.West, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.8), Direction.West, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
         }
 
         /// <summary>
@@ -276,10 +277,10 @@ namespace Render.Scenes.Cutscenes
 
             var commander = new ElementCommander(yellow.Element);
             this.Director.AddCommander(commander);
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Ascend));
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Happy));
-            commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.Happy));
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Ascend));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Hop));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.HappyIdle));
+            commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.HappyIdle));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Hop));
         }
 
         private void GrayVeltatiaStart()
@@ -298,12 +299,12 @@ namespace Render.Scenes.Cutscenes
             // guard captain arrives.
             for (int i = 0; i < 20; i++)
             {
-                commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Walk));
-                commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Walk));
+                commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+                commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
             }
             // Freeze ends gray's pacing and starts the guard captain, which begins the second half
             // of the scene.
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Freeze, GaurdCaptainStart));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Idle, GaurdCaptainStart));
         }
 
         private void RedVeltatiaStart()
@@ -317,9 +318,9 @@ namespace Render.Scenes.Cutscenes
 
             var commander = new ElementCommander(red.Element);
             this.Director.AddCommander(commander);
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Ascend));
-            commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2), Direction.West, CommandKind.Happy));
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Ascend));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Hop));
+            commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2), Direction.West, CommandKind.HappyIdle));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Hop));
         }
 
         /// <summary>
@@ -340,16 +341,16 @@ namespace Render.Scenes.Cutscenes
             var foodCommander = new ElementCommander(food.Element);
             this.Director.AddCommander(foodCommander);
 
-            pinkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.StopPanicking));
-            pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Walk));
-            pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.StopPanicking));
-            pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Walk));
-            pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.StopPanicking));
-            pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Walk));
+            pinkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Content));
+            pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Content));
+            pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Content));
+            pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
             // BeginEatFood reacts the food, the Wait starts Wimble's entrance, and the Eat makes
             // the food disappear. Reordering these three commands changes when Wimble arrives
             // relative to the food.
-            pinkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.StopPanicking, BeginEatFood));
+            pinkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Content, BeginEatFood));
             pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Wait, WimbleStart));
             pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Eat, EatFood));
         }
@@ -369,16 +370,16 @@ namespace Render.Scenes.Cutscenes
             this.Director.AddCommander(foodCommander);
 
             // A two-second delay makes green the first entrance of the scene.
-            greenCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2), Direction.East, CommandKind.StopPanicking));
-            greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Walk, PinkVeltatiaStart));
+            greenCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2), Direction.East, CommandKind.Content));
+            greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move, PinkVeltatiaStart));
             for (int i = 0; i < 5; i++)
             {
-                greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.StopPanicking));
-                greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Walk));
+                greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Content));
+                greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
             }
-            greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Ascend));
-            greenCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(.5f), Direction.West, CommandKind.Happy));
-            greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Ascend));
+            greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Hop));
+            greenCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(.5f), Direction.West, CommandKind.HappyIdle));
+            greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Hop));
         }
         
         /// <summary>
@@ -405,14 +406,14 @@ namespace Render.Scenes.Cutscenes
         {
             var food = LevelPainter.PaintableCollection.Find<FoodActor>();
             var commander = Director.FindCommander(food.Element);
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.StopPanicking));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Content));
         }
 
         private void EatFood()
         {
             var food = LevelPainter.PaintableCollection.Find<FoodActor>();
             var commander = Director.FindCommander(food.Element);
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Disappear));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Remove));
         }
 
         /// <summary>
@@ -430,8 +431,8 @@ namespace Render.Scenes.Cutscenes
             // The captain's second step brings in guard one. The captain then freezes and turns on
             // its light.
             guardCommander.Walk(Direction.West, GuardOneStart);
-            guardCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.None, CommandKind.Freeze));
-            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.None, CommandKind.TurnOnLight));
+            guardCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.None, CommandKind.Idle));
+            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.None, CommandKind.Look));
         }
 
         /// <summary>
@@ -447,9 +448,9 @@ namespace Render.Scenes.Cutscenes
             commander.Walk(Direction.West);
             commander.Walk(Direction.West);
             commander.Walk(Direction.West);
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.None, CommandKind.Freeze));
-            commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.None, CommandKind.TurnOnLight));
-            commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2), Direction.None, CommandKind.Freeze));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.None, CommandKind.Idle));
+            commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.None, CommandKind.Look));
+            commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2), Direction.None, CommandKind.Idle));
             commander.Walk(Direction.West);
             commander.Walk(Direction.West);
             commander.Walk(Direction.West);
@@ -473,11 +474,11 @@ namespace Render.Scenes.Cutscenes
             guardCommander.Walk(Direction.West, GuardTwoStart);
             guardCommander.Walk(Direction.West, WibleLookBack);
 
-            guardCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.LookAt));
+            guardCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
             // This command electrocutes red, and through HorrifyAll it also frightens the others
             // and sets them fleeing.
-            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.SpecialCutsceneCommand, RedVeltatiaElectrocute));
-            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(.5f), Direction.West, CommandKind.LookAt));
+            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Attack, RedVeltatiaElectrocute));
+            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(.5f), Direction.West, CommandKind.Look));
             guardCommander.Wait(TimeSpan.FromSeconds(.5f));
             guardCommander.Walk(Direction.West);
             // Stepping back east gives red room. Red then steps east four times behind the
@@ -501,12 +502,12 @@ namespace Render.Scenes.Cutscenes
             this.Director.AddCommander(guardCommander);
             guardCommander.Walk(Direction.West);
             guardCommander.Walk(Direction.West);
-            guardCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.LookAt));
-            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.LookAt));
+            guardCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
+            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.Look));
             guardCommander.Walk(Direction.West);
             guardCommander.Walk(Direction.West);
-            guardCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.SpecialCutsceneCommand, TealVeltatiaElectrocute));
-            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(.5f), Direction.West, CommandKind.LookAt));
+            guardCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Attack, TealVeltatiaElectrocute));
+            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(.5f), Direction.West, CommandKind.Look));
             guardCommander.Wait(TimeSpan.FromSeconds(.5f));
             guardCommander.Walk(Direction.West);
             guardCommander.Walk(Direction.East, TealVeltatiaPushAway);
@@ -565,7 +566,7 @@ namespace Render.Scenes.Cutscenes
             var turret = new LaserTurret();
             turret.IsAIEnabled = false;
             turret.RegisterLevel(LevelPainter.Level);
-            turret.SetFromMarker(new ElementMarker("Turret", LevelPainter.Level.SizeX, 4, GameObjectKind.PlasmaEmitter, Direction.West, 0));
+            turret.SetFromMarker(new ElementMarker("Turret", LevelPainter.Level.SizeX, 4, GameObjectKind.Turret, Direction.West, 0));
             LevelPainter.Level.AddTemporaryElement(turret);
 
             var turretCommander = new ElementCommander(turret);
@@ -576,7 +577,7 @@ namespace Render.Scenes.Cutscenes
             // fire.
             _turret1.IsTurretMovingEnabled = false;
             PaintableCollectionObjectCreatedEventArgs.Raise(_turret1);
-            _turret1.Cue(new Cue(GameEvent.Greeted));
+            _turret1.Cue(new Cue(GameEvent.Look));
             _turret1.Initialize();
             _turret1.Activate();
 
@@ -607,7 +608,7 @@ namespace Render.Scenes.Cutscenes
             var turret = new LaserTurret();
             turret.IsAIEnabled = false;
             turret.RegisterLevel(LevelPainter.Level);
-            turret.SetFromMarker(new ElementMarker("Turret", LevelPainter.Level.SizeX, 7, GameObjectKind.PlasmaEmitter, Direction.West, 0));
+            turret.SetFromMarker(new ElementMarker("Turret", LevelPainter.Level.SizeX, 7, GameObjectKind.Turret, Direction.West, 0));
             LevelPainter.Level.AddTemporaryElement(turret);
 
             var turretCommander = new ElementCommander(turret);
@@ -616,7 +617,7 @@ namespace Render.Scenes.Cutscenes
             _turret2 = new LaserTurretActor(turret, "Turret");
             _turret2.IsTurretMovingEnabled = false;
             PaintableCollectionObjectCreatedEventArgs.Raise(_turret2);
-            _turret2.Cue(new Cue(GameEvent.Greeted));
+            _turret2.Cue(new Cue(GameEvent.Look));
             _turret2.Initialize();
             _turret2.Activate();
 
@@ -718,11 +719,11 @@ namespace Render.Scenes.Cutscenes
             wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Panic));
             wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Panic));
             //Both start running once gaurd captain is done
-            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.LookAt));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.LookUp));
+            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Look));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Look));
             wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Scream));
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.Shriek));
-            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(4), Direction.East, CommandKind.LookAt));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.Scream));
+            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(4), Direction.East, CommandKind.Look));
 
             wCommander.Wait(TimeSpan.FromSeconds(1));
             wCommander.Move(Direction.West);
@@ -812,38 +813,38 @@ namespace Render.Scenes.Cutscenes
         {
             // The collection is re-sorted after every sticker, so the new track takes its draw
             // order at once.
-            this.LevelPainter.PaintableLevel.AddSticker(new StickerMarker("TracksEndRight", GameObjectKind.DirtTrack, _dozer1.Element.MapLocation.X, _dozer1.Element.MapLocation.Y, Direction.None, HorizontalJustification.Right, VerticalJustification.Bottom));
+            this.LevelPainter.PaintableLevel.AddSticker(new StickerMarker("TracksEndRight", GameObjectKind.FlatSticker, _dozer1.Element.MapLocation.X, _dozer1.Element.MapLocation.Y, Direction.None, HorizontalJustification.Right, VerticalJustification.Bottom));
             this.LevelPainter.PaintableCollection.Sort();
         }
         private void DozerOneMakeTracksEnd()
         {
-            this.LevelPainter.PaintableLevel.AddSticker(new StickerMarker("TracksEndLeft", GameObjectKind.DirtTrack, _dozer1.Element.MapLocation.X, _dozer1.Element.MapLocation.Y, Direction.None, HorizontalJustification.Left, VerticalJustification.Bottom));
+            this.LevelPainter.PaintableLevel.AddSticker(new StickerMarker("TracksEndLeft", GameObjectKind.FlatSticker, _dozer1.Element.MapLocation.X, _dozer1.Element.MapLocation.Y, Direction.None, HorizontalJustification.Left, VerticalJustification.Bottom));
             this.LevelPainter.PaintableCollection.Sort();
         }
         private void DozerOneMakeTracks()
         {
-            this.LevelPainter.PaintableLevel.AddSticker(new StickerMarker("TracksHorizontal", GameObjectKind.DirtTrack, _dozer1.Element.MapLocation.X, _dozer1.Element.MapLocation.Y, Direction.None, HorizontalJustification.Center, VerticalJustification.Bottom));
+            this.LevelPainter.PaintableLevel.AddSticker(new StickerMarker("TracksHorizontal", GameObjectKind.FlatSticker, _dozer1.Element.MapLocation.X, _dozer1.Element.MapLocation.Y, Direction.None, HorizontalJustification.Center, VerticalJustification.Bottom));
             this.LevelPainter.PaintableCollection.Sort();
         }
         private void DozerTwoMakeTracksStart()
         {
-            this.LevelPainter.PaintableLevel.AddSticker(new StickerMarker("TracksEndRight", GameObjectKind.DirtTrack, _dozer2.Element.MapLocation.X, _dozer2.Element.MapLocation.Y, Direction.None, HorizontalJustification.Right, VerticalJustification.Bottom));
+            this.LevelPainter.PaintableLevel.AddSticker(new StickerMarker("TracksEndRight", GameObjectKind.FlatSticker, _dozer2.Element.MapLocation.X, _dozer2.Element.MapLocation.Y, Direction.None, HorizontalJustification.Right, VerticalJustification.Bottom));
             this.LevelPainter.PaintableCollection.Sort();
         }
         private void DozerTwoMakeTracksEnd()
         {
-            this.LevelPainter.PaintableLevel.AddSticker(new StickerMarker("TracksEndLeft", GameObjectKind.DirtTrack, _dozer2.Element.MapLocation.X, _dozer2.Element.MapLocation.Y, Direction.None, HorizontalJustification.Left, VerticalJustification.Bottom));
+            this.LevelPainter.PaintableLevel.AddSticker(new StickerMarker("TracksEndLeft", GameObjectKind.FlatSticker, _dozer2.Element.MapLocation.X, _dozer2.Element.MapLocation.Y, Direction.None, HorizontalJustification.Left, VerticalJustification.Bottom));
             this.LevelPainter.PaintableCollection.Sort();
         }
         private void DozerTwoMakeTracks()
         {
-            this.LevelPainter.PaintableLevel.AddSticker(new StickerMarker("TracksHorizontal", GameObjectKind.DirtTrack, _dozer2.Element.MapLocation.X, _dozer2.Element.MapLocation.Y, Direction.None, HorizontalJustification.Center, VerticalJustification.Bottom));
+            this.LevelPainter.PaintableLevel.AddSticker(new StickerMarker("TracksHorizontal", GameObjectKind.FlatSticker, _dozer2.Element.MapLocation.X, _dozer2.Element.MapLocation.Y, Direction.None, HorizontalJustification.Center, VerticalJustification.Bottom));
             this.LevelPainter.PaintableCollection.Sort();
         }
 
         private void WibleLookBack()
         {
-            this._wimble.Cue(new Cue(GameEvent.Greeted, Direction.East));
+            this._wimble.Cue(new Cue(GameEvent.Look, Direction.East));
         }
 
         /// <summary>
@@ -857,7 +858,7 @@ namespace Render.Scenes.Cutscenes
             var redCommander = Director.FindCommander(red.Element);
             red.Element.IsPushable = true;
             LevelPainter.Level.GetTile(red.Element.MapLocation).UpdateTileStates(false);
-            red.Cue(new Cue(GameEvent.DyingStunned, red.Element.Facing));
+            red.Cue(new Cue(GameEvent.Electrocuted, red.Element.Facing));
         }
 
         /// <summary>
@@ -870,7 +871,7 @@ namespace Render.Scenes.Cutscenes
             var redCommander = Director.FindCommander(red.Element);
             red.Element.IsPushable = true;
             LevelPainter.Level.GetTile(red.Element.MapLocation).UpdateTileStates(false);
-            red.Cue(new Cue(GameEvent.DyingStunned, red.Element.Facing));
+            red.Cue(new Cue(GameEvent.Electrocuted, red.Element.Facing));
         }
 
         /// <summary>
@@ -880,18 +881,18 @@ namespace Render.Scenes.Cutscenes
         {
             var red = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "RedTalteroNPC").First();
             var redCommander = Director.FindCommander(red.Element);
-            redCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            redCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            redCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            redCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
+            redCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            redCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            redCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            redCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
         }
 
         private void RedLookBack()
         {
             var red = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "RedTalteroNPC").First();
-            red.Cue(new Cue(GameEvent.Greeted, Direction.East));
+            red.Cue(new Cue(GameEvent.Look, Direction.East));
             var yellow = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "YellowTalteroNPC").First();
-            yellow.Cue(new Cue(GameEvent.Greeted, Direction.East));
+            yellow.Cue(new Cue(GameEvent.Look, Direction.East));
         }
 
         /// <summary>
@@ -902,24 +903,24 @@ namespace Render.Scenes.Cutscenes
         {
             var teal = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "TealTalteroNPC").First();
             var tealCommander = Director.FindCommander(teal.Element);
-            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step, TurretOneStart));
-            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step, GuardThreeStart));
-            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step, TurretTwoStart));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move, TurretOneStart));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move, GuardThreeStart));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move, TurretTwoStart));
         }
 
         private void TealVeltatiaScream()
         {
             var teal = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "TealTalteroNPC").First();
             var tealCommander = Director.FindCommander(teal.Element);
-            tealCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.StopPanicking));
-            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.StopPanicking));
-            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Step));
-            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.StopPanicking));
-            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Step));
-            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Stop));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Content));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Content));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Content));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            tealCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Idle));
         }
 
         /// <summary>
@@ -932,7 +933,7 @@ namespace Render.Scenes.Cutscenes
             var eggCommander = new ElementCommander(((Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "Egg").First()).Element); //cracked egg
             Director.AddCommander(eggCommander);
             for (int i = 0; i < 20; i++)
-                eggCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Step));
+                eggCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
         }
 
         /// <summary>

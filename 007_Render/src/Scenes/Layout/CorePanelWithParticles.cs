@@ -22,7 +22,7 @@ namespace Render.Scenes.Layout
 
         public CorePanelWithParticles() : base()
         {
-            _particleManager = new ParticleManager(VisualLayer.HUD);
+            _particleManager = new ParticleManager(VisualLayer.UI);
 
             // Matching unsubscribe is in Dispose. Without it the aggregator would keep calling
             // into a disposed panel.
@@ -69,7 +69,7 @@ namespace Render.Scenes.Layout
         {
             // Paintables on other layers are ignored. A paintable that is not a PaintableObject is
             // added as null.
-            if (paintableObjectAddedEventArgs.Paintable.VisualLayer != VisualLayer.HUD)
+            if (paintableObjectAddedEventArgs.Paintable.VisualLayer != VisualLayer.UI)
             {
                 return;
             }

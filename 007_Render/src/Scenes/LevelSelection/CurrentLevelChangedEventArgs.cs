@@ -1,5 +1,4 @@
 using GalraLin.Events;
-using Render.Input;
 
 namespace Render.Scenes.LevelSelection
 {

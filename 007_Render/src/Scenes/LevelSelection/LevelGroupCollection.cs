@@ -31,7 +31,7 @@ namespace Render.Scenes.LevelSelection
         public LevelGroupCollection(IXMLLoader xmlLoader)
         {
             _xmlLoader = xmlLoader;
-            PreferredCharacter defaultPlayerCharacter = PreferredCharacter.A;
+            PreferredCharacter defaultPlayerCharacter = PreferredCharacter.Wark;
             List<LevelGroup> levelGroups = new List<LevelGroup>();
             for (int i = 0; i < 9; ++i)
             {

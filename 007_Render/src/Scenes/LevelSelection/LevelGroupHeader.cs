@@ -60,7 +60,7 @@ namespace Render.Scenes.LevelSelection
             _bigPipPresenter.VerticalJustification = VerticalJustification.Center;
             _bigPipPanel.AddChild(_bigPipPresenter);
 
-            _levelGroupNumberDigitPresenter = new DigitPresenter(FontSize.Large);
+            _levelGroupNumberDigitPresenter = new DigitPresenter(FontSize.Big);
             _levelGroupNumberDigitPresenter.Paintable.Tint = Color.White;
             _levelGroupNumberDigitPresenter.HorizontalJustification = HorizontalJustification.Center;
             _levelGroupNumberDigitPresenter.VerticalJustification = VerticalJustification.Center;

@@ -86,7 +86,7 @@ namespace Render.Scenes.LevelSelection
 
             // Built after Content and Command are set, so any Translation assignment before this
             // line would hit a null digit.
-            _buttonDigit = new DigitPresenter(FontSize.Regular24);
+            _buttonDigit = new DigitPresenter(FontSize.Small);
             _buttonDigit.UseAlpha = useAlpha;
             _buttonDigit.VerticalJustification = VerticalJustification.Center;
             _buttonDigit.HorizontalJustification = HorizontalJustification.Center;
@@ -175,7 +175,7 @@ namespace Render.Scenes.LevelSelection
             else if (Level.LevelState == LevelState.Disabled)
             {
                 _paintablePresenter.Foreground.LoadPaintable("Minus");
-                _paintablePresenter.Cue(new Cue(GameEvent.LevelSelection_Disabled));
+                _paintablePresenter.Cue(new Cue(GameEvent.Disabled));
                 IsEnabled = false;
             }
 
@@ -236,7 +236,7 @@ namespace Render.Scenes.LevelSelection
                 particleDefinition = _ribbonLoadedParticle;
             }
 
-            ParticleCuedEventArgs.Raise(_paintablePresenter.Background.Paintable, new Cue(GameEvent.System_ButtonClicked), new System.Collections.Generic.List<ParticleDefinition>(1)
+            ParticleCuedEventArgs.Raise(_paintablePresenter.Background.Paintable, new Cue(GameEvent.Pressed), new System.Collections.Generic.List<ParticleDefinition>(1)
             {
                 particleDefinition
             }, _particleKiller);
@@ -248,7 +248,7 @@ namespace Render.Scenes.LevelSelection
         /// </summary>
         private void Level_Unlocked(object sender, EventArgs e)
         {
-            Cue(new Cue(GameEvent.LevelSelection_Unlocked));
+            Cue(new Cue(GameEvent.Unlock));
 
             if (Level.IsBonusLevel)
             {

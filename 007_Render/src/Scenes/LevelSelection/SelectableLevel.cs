@@ -35,7 +35,7 @@ namespace Render.Scenes.LevelSelection
             // level.
             if (levelIndex == 0 && groupIndex == 0 && isBonusLevel == false)
             {
-                GameUIBehavior = GameUIBehavior.IntroductionLevel;
+                GameUIBehavior = GameUIBehavior.Hide;
             }
         }
 
@@ -52,7 +52,7 @@ namespace Render.Scenes.LevelSelection
                 return;
             }
 
-            PreferredCharacter = PreferredCharacter.None;
+            PreferredCharacter = PreferredCharacter.GenericPlayer;
 
             // Rewinds the stream so it can be read again after earlier reads. This needs a
             // seekable stream.
@@ -62,12 +62,12 @@ namespace Render.Scenes.LevelSelection
 
             reader.MoveToContent();
 
-            while (reader.Read())
+            while (!reader.EOF)
             {
                 if (reader.NodeType == XmlNodeType.Element && reader.Name == "MapMarker")
                 {
-                    // ReadFrom consumes the element, so the reader has already moved past it when
-                    // Read is called next.
+                    // ReadFrom consumes the element and leaves the reader on the node after it,
+                    // so Read is only called for other nodes.
                     string name = (XNode.ReadFrom(reader) as XElement).ReadAttribute("Name");
 
                     PreferredCharacter = PreferredCharacter.AddPlayerCharacterAvailability(name.GetPlayerCharacterFromName());
@@ -79,12 +79,12 @@ namespace Render.Scenes.LevelSelection
 
                     else if (name == "BlueKeyBlock")
                     {
-                        LevelGoal = LevelGoal.Key;
+                        LevelGoal = LevelGoal.Jailbreak;
                     }
 
                     else if (name == "Fan")
                     {
-                        LevelGoal = LevelGoal.Fan;
+                        LevelGoal = LevelGoal.Sabotage;
                     }
 
                     else if (name == "Singularity")
@@ -92,10 +92,14 @@ namespace Render.Scenes.LevelSelection
                         LevelGoal = LevelGoal.Singularity;
                     }
                 }
+                else
+                {
+                    reader.Read();
+                }
             }
 
             // Falls back to the default character when no marker made any character available.
-            if (PreferredCharacter == PreferredCharacter.None)
+            if (PreferredCharacter == PreferredCharacter.GenericPlayer)
             {
                 //Godsent for level editor levels that are missing spawn points
 

@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
 using GalraLin;
-using GalraLin.Scenes;
-using Render.Input;
 using VisualCore;
 
 namespace Render.Scenes.Transitions

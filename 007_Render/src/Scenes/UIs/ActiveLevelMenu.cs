@@ -1,12 +1,11 @@
 namespace Render.Scenes.UIs
 {
     using GalraLin;
-    using Layout;
+    using global::Layout;
     using LevelSelection;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Input;
     using TalteroAudio;
-    using StringResources;
     using System;
     using VisualCore;
     using World.Elements;
@@ -101,25 +100,25 @@ namespace Render.Scenes.UIs
 
             // Controller navigation graph: resume sits to the right, home to the left, and options
             // above both. Pressing down from options returns to resume.
-            ResumeNavigationNode.Attach(HomeNavigationNode, GalraLin.Direction.Left);
-            ResumeNavigationNode.Attach(OptionNavigationNode, GalraLin.Direction.Up);
-            HomeNavigationNode.Attach(ResumeNavigationNode, GalraLin.Direction.Right);
-            HomeNavigationNode.Attach(OptionNavigationNode, GalraLin.Direction.Up);
-            OptionNavigationNode.Attach(ResumeNavigationNode, GalraLin.Direction.Right);
-            OptionNavigationNode.Attach(HomeNavigationNode, GalraLin.Direction.Left);
-            OptionNavigationNode.Attach(ResumeNavigationNode, GalraLin.Direction.Down);
+            ResumeNavigationNode.Attach(HomeNavigationNode, GalraLin.Direction.West);
+            ResumeNavigationNode.Attach(OptionNavigationNode, GalraLin.Direction.North);
+            HomeNavigationNode.Attach(ResumeNavigationNode, GalraLin.Direction.East);
+            HomeNavigationNode.Attach(OptionNavigationNode, GalraLin.Direction.North);
+            OptionNavigationNode.Attach(ResumeNavigationNode, GalraLin.Direction.East);
+            OptionNavigationNode.Attach(HomeNavigationNode, GalraLin.Direction.West);
+            OptionNavigationNode.Attach(ResumeNavigationNode, GalraLin.Direction.South);
 
             // When skip is shown, it sits below both home and resume. Pressing up from skip goes
             // back to resume.
             if (_skipButton != null)
             {
                 LevelSkipNavigationNode = new ButtonNavigationNode(_skipButton);
-                LevelSkipNavigationNode.Attach(ResumeNavigationNode, GalraLin.Direction.Right);
-                LevelSkipNavigationNode.Attach(HomeNavigationNode, GalraLin.Direction.Left);
-                LevelSkipNavigationNode.Attach(ResumeNavigationNode, GalraLin.Direction.Up);
+                LevelSkipNavigationNode.Attach(ResumeNavigationNode, GalraLin.Direction.East);
+                LevelSkipNavigationNode.Attach(HomeNavigationNode, GalraLin.Direction.West);
+                LevelSkipNavigationNode.Attach(ResumeNavigationNode, GalraLin.Direction.North);
 
-                ResumeNavigationNode.Attach(LevelSkipNavigationNode, GalraLin.Direction.Down);
-                HomeNavigationNode.Attach(LevelSkipNavigationNode, GalraLin.Direction.Down);
+                ResumeNavigationNode.Attach(LevelSkipNavigationNode, GalraLin.Direction.South);
+                HomeNavigationNode.Attach(LevelSkipNavigationNode, GalraLin.Direction.South);
             }
         }
 

@@ -59,9 +59,9 @@ namespace Render.Scenes.UIs
       this.DPadStack.Translation = new Point(0, RenderUtilities.CurrentEnvironment.YClipped);
       LayoutManager.CorePanel.AddChild(this.DPadStack);
 
-      // In ReadyGo mode the reset and undo buttons are never created and stay null. The show, hide
+      // In Hide mode the reset and undo buttons are never created and stay null. The show, hide
       // and close paths check the mode before touching them.
-      if (_gameUIBehavior != GameUIBehavior.ReadyGo)
+      if (_gameUIBehavior != GameUIBehavior.Hide)
       {
         this.ResetButton = new Button("MiniCircleButton", "ResetButton");
         this.ResetButton.Hotkey = Keys.R;
@@ -83,9 +83,9 @@ namespace Render.Scenes.UIs
         this.UndoButton.Translation = new Point(0, RenderUtilities.CurrentEnvironment.YClipped);
         LayoutManager.CorePanel.AddChild(this.UndoButton);
 
-        // Character-switch buttons exist only when the level prefers the Strong character. Wark
+        // Character-switch buttons exist only when the level prefers both characters (WarkAndWimble). Wark
         // and Wimble are always created together.
-        if (levelGroupCollection.CurrentLevel.PreferredCharacter == PreferredCharacter.Strong)
+        if (levelGroupCollection.CurrentLevel.PreferredCharacter == PreferredCharacter.WarkAndWimble)
         {
           WarkButton = new Button("CircleButton", "WarkButton");
           WarkButton.Hotkey = Keys.X;
@@ -138,8 +138,8 @@ namespace Render.Scenes.UIs
       PlayerController.Instance.InputCharacterChanged += Instance_InputCharacterChanged;
 
       _overlayPanel = new BasicPanel();
-      _overlayPanel.VerticalJustification = VerticalJustification.Fill;
-      _overlayPanel.HorizontalJustification = HorizontalJustification.Fill;
+      _overlayPanel.VerticalJustification = VerticalJustification.Stretch;
+      _overlayPanel.HorizontalJustification = HorizontalJustification.Stretch;
       _overlayPanel.Fill = new Color(Color.Black, 0.5f);
 
       _tileBackground = new TileBackground("BackgroundTile");
@@ -151,8 +151,8 @@ namespace Render.Scenes.UIs
       _overlayPanel.AddChild(_tileBackground);
 
       _menuContainer = new BasicPanel();
-      _menuContainer.HorizontalJustification = HorizontalJustification.Fill;
-      _menuContainer.VerticalJustification = VerticalJustification.Fill;
+      _menuContainer.HorizontalJustification = HorizontalJustification.Stretch;
+      _menuContainer.VerticalJustification = VerticalJustification.Stretch;
       _overlayPanel.AddChild(_menuContainer);
 
       // On the last level there is no next level, so the skip path treats it as not locked.
@@ -166,8 +166,8 @@ namespace Render.Scenes.UIs
       }
 
       _activeLevelMenu = new ActiveLevelMenu(levelGroupCollection, nextLevelIsLocked);
-      _activeLevelMenu.HorizontalJustification = HorizontalJustification.Fill;
-      _activeLevelMenu.VerticalJustification = VerticalJustification.Fill;
+      _activeLevelMenu.HorizontalJustification = HorizontalJustification.Stretch;
+      _activeLevelMenu.VerticalJustification = VerticalJustification.Stretch;
       _activeLevelMenu.SkipRequested += _activeLevelMenu_SkipRequested;
       _activeLevelMenu.OptionsRequested += _activeLevelMenu_OptionsRequested;
       _activeLevelMenu.HomeRequested += _activeLevelMenu_HomeRequested;
@@ -222,7 +222,7 @@ namespace Render.Scenes.UIs
       if (WimbleButton != null)
         WimbleButton.IsVisible = false;
 
-      if (_gameUIBehavior != GameUIBehavior.ReadyGo)
+      if (_gameUIBehavior != GameUIBehavior.Hide)
       {
         this.ResetButton.IsVisible = false;
         this.UndoButton.IsVisible = false;
@@ -234,7 +234,7 @@ namespace Render.Scenes.UIs
 
     public void ShowInterface()
     {
-      if (_gameUIBehavior != GameUIBehavior.ReadyGo)
+      if (_gameUIBehavior != GameUIBehavior.Hide)
       {
         this.ResetButton.IsVisible = true;
         this.UndoButton.IsVisible = true;
@@ -281,7 +281,7 @@ namespace Render.Scenes.UIs
       if (WarkButton == null || WimbleButton == null)
         return;
 
-      if (PlayerController.Instance.InputCharacter == World.Elements.Player.PlayerCharacter.Wark)
+      if (PlayerController.Instance.InputCharacter == PreferredCharacter.Wark)
       {
         WarkButton.IsVisible = WarkButton.IsEnabled = true;
         WimbleButton.IsVisible = WimbleButton.IsEnabled = false;
@@ -329,7 +329,7 @@ namespace Render.Scenes.UIs
       LayoutManager.CorePanel.RemoveChild(_overlayPanel);
       LayoutManager.CorePanel.AddChild(this.MenuButton);
 
-      if (_gameUIBehavior != GameUIBehavior.ReadyGo)
+      if (_gameUIBehavior != GameUIBehavior.Hide)
       {
         LayoutManager.CorePanel.AddChild(this.ResetButton);
         LayoutManager.CorePanel.AddChild(this.UndoButton);
@@ -375,7 +375,7 @@ namespace Render.Scenes.UIs
 
       // Focus goes to the node below the options menu's cancel button rather than the cancel
       // button itself.
-      ButtonNavigator.Instance.Focus(_optionsMenu.CancelButtonNavigationNode.Travel(Direction.Down));
+      ButtonNavigator.Instance.Focus(_optionsMenu.CancelButtonNavigationNode.Travel(Direction.South));
     }
 
     /// <summary>
@@ -428,10 +428,10 @@ namespace Render.Scenes.UIs
     private void FlyUIIn()
     {
       _flyoutPointToPoint.Start(_flyoutTime, new Point(- RenderUtilities.CurrentEnvironment.SceneWidth, 0), Point.Zero, ValueOverTimeMovementType.Go, 2);
-      // Switching to Standard makes this a one-time animation. Later ShowInterface calls skip the
+      // Switching to Show makes this a one-time animation. Later ShowInterface calls skip the
       // flight and show the hotkey reminders straight away. The animator itself stays non-null, so
       // Update relies on IsCompleted to stop moving the buttons.
-      _gameUIBehavior = GameUIBehavior.Standard;
+      _gameUIBehavior = GameUIBehavior.Show;
     }
 
     public event EventHandler HomeRequested;

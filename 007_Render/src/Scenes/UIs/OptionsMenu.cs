@@ -169,7 +169,7 @@ namespace Render.Scenes.UIs
 				};
 				_restorePurchasesStackPanel.AddChild(_restorePurchasesButton);
 
-				_restorePurchasesTextBlock = TextWriterFactory.GetTextBlock(VeltatiaStringsGetter.GetString(AdStringsType.RestorePurchases));
+				_restorePurchasesTextBlock = TextWriterFactory.GetTextBlock(VeltatiaStringsGetter.GetString(AdStringsType.Restore));
 				_restorePurchasesTextBlock.VerticalJustification = VerticalJustification.Center;
 				_restorePurchasesTextBlock.TextColor = new Color(73, 35, 18);
 				_restorePurchasesTextBlock.Margin = RenderUtilities.TileQuarterSize;
@@ -228,43 +228,43 @@ namespace Render.Scenes.UIs
 			// directly. Every link is added in both directions so Up and Down reverse each other.
 			if (TouchControlNavigationNode != null)
 			{
-				CancelButtonNavigationNode.Attach(TouchControlNavigationNode, Direction.Down);
-				TouchControlNavigationNode.Attach(CancelButtonNavigationNode, Direction.Up);
+				CancelButtonNavigationNode.Attach(TouchControlNavigationNode, Direction.South);
+				TouchControlNavigationNode.Attach(CancelButtonNavigationNode, Direction.North);
 
 				if (FullscreenOrWindowedNavigationNode != null)
 				{
-					TouchControlNavigationNode.Attach(FullscreenOrWindowedNavigationNode, Direction.Down);
-					FullscreenOrWindowedNavigationNode.Attach(TouchControlNavigationNode, Direction.Up);
-					FullscreenOrWindowedNavigationNode.Attach(SFXSliderNavigationNode, Direction.Down);
-					SFXSliderNavigationNode.Attach(FullscreenOrWindowedNavigationNode, Direction.Up);
+					TouchControlNavigationNode.Attach(FullscreenOrWindowedNavigationNode, Direction.South);
+					FullscreenOrWindowedNavigationNode.Attach(TouchControlNavigationNode, Direction.North);
+					FullscreenOrWindowedNavigationNode.Attach(SFXSliderNavigationNode, Direction.South);
+					SFXSliderNavigationNode.Attach(FullscreenOrWindowedNavigationNode, Direction.North);
 				}
 				else
 				{
-					TouchControlNavigationNode.Attach(SFXSliderNavigationNode, Direction.Down);
-					SFXSliderNavigationNode.Attach(TouchControlNavigationNode, Direction.Up);
+					TouchControlNavigationNode.Attach(SFXSliderNavigationNode, Direction.South);
+					SFXSliderNavigationNode.Attach(TouchControlNavigationNode, Direction.North);
 				}
 			}
 			else if (FullscreenOrWindowedNavigationNode != null)
 			{
-				CancelButtonNavigationNode.Attach(FullscreenOrWindowedNavigationNode, Direction.Down);
-				FullscreenOrWindowedNavigationNode.Attach(CancelButtonNavigationNode, Direction.Up);
-				FullscreenOrWindowedNavigationNode.Attach(SFXSliderNavigationNode, Direction.Down);
-				SFXSliderNavigationNode.Attach(FullscreenOrWindowedNavigationNode, Direction.Up);
+				CancelButtonNavigationNode.Attach(FullscreenOrWindowedNavigationNode, Direction.South);
+				FullscreenOrWindowedNavigationNode.Attach(CancelButtonNavigationNode, Direction.North);
+				FullscreenOrWindowedNavigationNode.Attach(SFXSliderNavigationNode, Direction.South);
+				SFXSliderNavigationNode.Attach(FullscreenOrWindowedNavigationNode, Direction.North);
 			}
 			else
 			{
-				CancelButtonNavigationNode.Attach(SFXSliderNavigationNode, Direction.Down);
-				SFXSliderNavigationNode.Attach(CancelButtonNavigationNode, Direction.Up);
+				CancelButtonNavigationNode.Attach(SFXSliderNavigationNode, Direction.South);
+				SFXSliderNavigationNode.Attach(CancelButtonNavigationNode, Direction.North);
 			}
 
-			SFXSliderNavigationNode.Attach(MusicSliderNavigationNode, Direction.Down);
-			MusicSliderNavigationNode.Attach(SFXSliderNavigationNode, Direction.Up);
+			SFXSliderNavigationNode.Attach(MusicSliderNavigationNode, Direction.South);
+			MusicSliderNavigationNode.Attach(SFXSliderNavigationNode, Direction.North);
 
 			if (_restorePurchasesButton != null)
 			{
 				RestoreNavigationNode = new ButtonNavigationNode(_restorePurchasesButton);
-				MusicSliderNavigationNode.Attach(RestoreNavigationNode, Direction.Down);
-				RestoreNavigationNode.Attach(MusicSliderNavigationNode, Direction.Up);
+				MusicSliderNavigationNode.Attach(RestoreNavigationNode, Direction.South);
+				RestoreNavigationNode.Attach(MusicSliderNavigationNode, Direction.North);
 			}
 		}
 
@@ -276,12 +276,12 @@ namespace Render.Scenes.UIs
 		{
 			if (success)
 			{
-				_restorePurchasesButton.Cue(GameEvent.AudioButton2);
+				_restorePurchasesButton.Cue(new Cue(GameEvent.Finished));
 			}
 			else
 			{
 				_restorePurchasesButton.IsEnabled = true;
-				_restorePurchasesButton.Cue(GameEvent.GenericError);
+				_restorePurchasesButton.Cue(new Cue(GameEvent.GenericError));
 			}
 		}
 
@@ -291,7 +291,7 @@ namespace Render.Scenes.UIs
 		private void AdController_AdsRestoringStarted(object sender, EventArgs e)
 		{
 			_restorePurchasesButton.IsEnabled = false;
-			_restorePurchasesButton.Content.Cue(GameEvent.AudioButton1);
+			_restorePurchasesButton.Content.Cue(new Cue(GameEvent.Busy));
 		}
 
 		private void SetInitialTouchControls()

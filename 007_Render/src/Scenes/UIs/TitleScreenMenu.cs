@@ -71,7 +71,7 @@ namespace Render.Scenes.UIs
 
             _mainStackPanel = new StackPanel();
             _mainStackPanel.VerticalJustification = VerticalJustification.Center;
-            _mainStackPanel.HorizontalJustification = HorizontalJustification.Middle;
+            _mainStackPanel.HorizontalJustification = HorizontalJustification.Center;
             _mainStackPanel.Orientation = Orientation.Horizontal;
             AddChild(_mainStackPanel);
 
@@ -81,8 +81,8 @@ namespace Render.Scenes.UIs
             _mainStackPanel.AddChild(_levelSelectContainer);
 
             _levelSelectButton = new Button("SquareButton", "LevelSelectButton");
-            _levelSelectButton.Cue(new Cue(GameEvent.MenuAppear));
-            _levelSelectButton.HorizontalJustification = HorizontalJustification.Middle;
+            _levelSelectButton.Cue(new Cue(GameEvent.Idle));
+            _levelSelectButton.HorizontalJustification = HorizontalJustification.Center;
             _levelSelectButton.VerticalJustification = VerticalJustification.Center;
             _levelSelectButton.Command = () => LevelSelectRequested?.Invoke(this, EventArgs.Empty);
             _levelSelectContainer.Content = _levelSelectButton;
@@ -95,7 +95,7 @@ namespace Render.Scenes.UIs
             _infoAndOptionsPanel.AddChild(_optionButtonContainer);
 
             _optionsButton = new Button("MiniCircleButton", "OptionsButton");
-            _optionsButton.HorizontalJustification = HorizontalJustification.Middle;
+            _optionsButton.HorizontalJustification = HorizontalJustification.Center;
             _optionsButton.VerticalJustification = VerticalJustification.Center;
             _optionsButton.Command = () => OptionsRequested?.Invoke(this, EventArgs.Empty);
             _optionButtonContainer.Child = _optionsButton;
@@ -113,7 +113,7 @@ namespace Render.Scenes.UIs
             _infoAndOptionsPanel.Margin = -RenderUtilities.TileSize;
 
             _infoButton = new Button("InfoButton");
-            _infoButton.HorizontalJustification = HorizontalJustification.Middle;
+            _infoButton.HorizontalJustification = HorizontalJustification.Center;
             _infoButton.VerticalJustification = VerticalJustification.Center;
             // Pushes the info button down 2.3 tiles below the centre of its column, truncated to
             // whole pixels.
@@ -127,7 +127,7 @@ namespace Render.Scenes.UIs
             _shadedOverlay.Fill = new Color(Color.Black, 0.5f);
 
             _nineSliceBorder = new NineSliceBorder();
-            _nineSliceBorder.HorizontalJustification = HorizontalJustification.Middle;
+            _nineSliceBorder.HorizontalJustification = HorizontalJustification.Center;
             _nineSliceBorder.VerticalJustification = VerticalJustification.Center;
             _nineSliceBorder.IsClickable = false;
             _shadedOverlay.AddChild(_nineSliceBorder);
@@ -141,7 +141,7 @@ namespace Render.Scenes.UIs
             _infoPanel.IsClickable = false;
 
             _creditsMe = new PaintablePresenter("CreditsMe");
-            _creditsMe.HorizontalJustification = HorizontalJustification.Middle;
+            _creditsMe.HorizontalJustification = HorizontalJustification.Center;
             _creditsMe.VerticalJustification = VerticalJustification.Top;
             _creditsMe.IsClickable = false;
             _infoPanel.AddChild(_creditsMe);
@@ -185,29 +185,29 @@ namespace Render.Scenes.UIs
 
             // Navigation graph: resume is the hub. Info and options sit below and above it and
             // lead back to it on Up/Down, while Left/Right move between resume and level select.
-            ResumeNavigationNode.Attach(LevelSelectNavigationNode, Direction.Left);
-            ResumeNavigationNode.Attach(OptionNavigationNode, Direction.Up);
-            ResumeNavigationNode.Attach(InfoNavigationNode, Direction.Down);
+            ResumeNavigationNode.Attach(LevelSelectNavigationNode, Direction.West);
+            ResumeNavigationNode.Attach(OptionNavigationNode, Direction.North);
+            ResumeNavigationNode.Attach(InfoNavigationNode, Direction.South);
 
-            LevelSelectNavigationNode.Attach(ResumeNavigationNode, Direction.Right);
-            LevelSelectNavigationNode.Attach(OptionNavigationNode, Direction.Up);
-            LevelSelectNavigationNode.Attach(InfoNavigationNode, Direction.Down);
+            LevelSelectNavigationNode.Attach(ResumeNavigationNode, Direction.East);
+            LevelSelectNavigationNode.Attach(OptionNavigationNode, Direction.North);
+            LevelSelectNavigationNode.Attach(InfoNavigationNode, Direction.South);
 
-            InfoNavigationNode.Attach(ResumeNavigationNode, Direction.Right);
-            InfoNavigationNode.Attach(LevelSelectNavigationNode, Direction.Left);
-            InfoNavigationNode.Attach(ResumeNavigationNode, Direction.Up);
+            InfoNavigationNode.Attach(ResumeNavigationNode, Direction.East);
+            InfoNavigationNode.Attach(LevelSelectNavigationNode, Direction.West);
+            InfoNavigationNode.Attach(ResumeNavigationNode, Direction.North);
 
-            OptionNavigationNode.Attach(ResumeNavigationNode, Direction.Right);
-            OptionNavigationNode.Attach(LevelSelectNavigationNode, Direction.Left);
-            OptionNavigationNode.Attach(ResumeNavigationNode, Direction.Down);
+            OptionNavigationNode.Attach(ResumeNavigationNode, Direction.East);
+            OptionNavigationNode.Attach(LevelSelectNavigationNode, Direction.West);
+            OptionNavigationNode.Attach(ResumeNavigationNode, Direction.South);
 
             // Resume's Right edge goes to exit only when an exit button exists; otherwise Right
             // from resume leads nowhere.
             if (_exitButton != null)
             {
                 ExitNavigationNode = new ButtonNavigationNode(_exitButton);
-                ResumeNavigationNode.Attach(ExitNavigationNode, Direction.Right);
-                ExitNavigationNode.Attach(ResumeNavigationNode, Direction.Left);
+                ResumeNavigationNode.Attach(ExitNavigationNode, Direction.East);
+                ExitNavigationNode.Attach(ResumeNavigationNode, Direction.West);
             }
         }
 
@@ -236,16 +236,16 @@ namespace Render.Scenes.UIs
         }
 
         /// <summary>
-        /// Called at construction and on every ads status change. NotDisabled builds the panel and
+        /// Called at construction and on every ads status change. Active builds the panel and
         /// subscribes to purchase events; any other known status tears the panel down if it was
-        /// built. Unknown leaves things as they are.
+        /// built. Connecting leaves things as they are.
         /// </summary>
         private void SetAdsButtonVisibility()
         {
-            if (AdDisplayController.Instance.AdController.AdsStatus == GalraLin.AdsStatus.NotDisabled)
+            if (AdDisplayController.Instance.AdController.AdsStatus == GalraLin.AdsStatus.Active)
             {
-                // Each call with NotDisabled builds a new panel and adds its handlers again, so
-                // repeated NotDisabled notifications stack panels and subscriptions.
+                // Each call with Active builds a new panel and adds its handlers again, so
+                // repeated Active notifications stack panels and subscriptions.
                 _disableAdsPanel = new BasicPanel();
                 _disableAdsPanel.Margin = RenderUtilities.TileHalfSize;
                 _disableAdsPanel.HorizontalJustification = HorizontalJustification.Right;
@@ -253,15 +253,15 @@ namespace Render.Scenes.UIs
                 AddChild(_disableAdsPanel);
 
                 _disableAdsPresenter = new PaintablePresenter("NoAds");
-                _disableAdsPresenter.HorizontalJustification = HorizontalJustification.Middle;
+                _disableAdsPresenter.HorizontalJustification = HorizontalJustification.Center;
                 _disableAdsPresenter.VerticalJustification = VerticalJustification.Center;
                 _disableAdsPanel.AddChild(_disableAdsPresenter);
 
-                _disableAdsText = TextWriterFactory.GetTextBlock(VeltatiaStringsGetter.GetString(AdStringsType.DisableAdsString));
+                _disableAdsText = TextWriterFactory.GetTextBlock(VeltatiaStringsGetter.GetString(AdStringsType.Disable));
                 _disableAdsText.Padding = RenderUtilities.TileQuarterSize / 2;
                 _disableAdsText.Fill = new Color(Color.Black, 0.4f);
                 _disableAdsText.TextColor = Color.White;
-                _disableAdsText.HorizontalJustification = HorizontalJustification.Middle;
+                _disableAdsText.HorizontalJustification = HorizontalJustification.Center;
                 _disableAdsText.VerticalJustification = VerticalJustification.Center;
                 _disableAdsText.Clicked += _disableAdsText_Clicked;
                 _disableAdsPanel.AddChild(_disableAdsText);
@@ -270,7 +270,7 @@ namespace Render.Scenes.UIs
                 AdDisplayController.Instance.AdController.AdsPurchasingFinished += AdController_AdsPurchasingFinished;
 
             }
-            else if (AdDisplayController.Instance.AdController.AdsStatus != GalraLin.AdsStatus.Unknown && _disableAdsPresenter != null)
+            else if (AdDisplayController.Instance.AdController.AdsStatus != GalraLin.AdsStatus.Connecting && _disableAdsPresenter != null)
             {
                 // The presenter and text are children of _disableAdsPanel, so they are released by
                 // its Dispose; the fields are cleared so later null checks treat the ads UI as
@@ -289,7 +289,7 @@ namespace Render.Scenes.UIs
         {
             if (_disableAdsPresenter != null)
             {
-                _disableAdsPresenter.Cue(new Cue(GameEvent.MenuAppear));
+                _disableAdsPresenter.Cue(new Cue(GameEvent.Idle));
             }
         }
 
@@ -300,7 +300,7 @@ namespace Render.Scenes.UIs
         {
             if (_disableAdsPresenter != null)
             {
-                _disableAdsPresenter.Cue(new Cue(GameEvent.WarpIn));
+                _disableAdsPresenter.Cue(new Cue(GameEvent.Busy));
             }
         }
 

@@ -73,11 +73,11 @@ namespace Render.Scenes.UIs
 
         public void Move(Direction direction)
         {
-            if (direction == Direction.Left)
+            if (direction == Direction.West)
             {
                 _volumeSlider.DecrementValue();
             }
-            else if (direction == Direction.Right)
+            else if (direction == Direction.East)
             {
                 _volumeSlider.IncrementValue();
             }

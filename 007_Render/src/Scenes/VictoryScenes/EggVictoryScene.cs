@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Render.Actors;
-using Render.Painters;
 using Render.Scenes.LevelSelection;
 using Render.Scenes.Transitions;
 using VisualCore;
@@ -69,10 +68,10 @@ namespace Render.Scenes.VictoryScenes
             // alone.
             if (oldTransition == VictoryTransitionIn)
             {
-                TalteroAudio.MusicCueRequest.Raise(GalraLin.Kinds.MusicKind.Victory, false);
+                TalteroAudio.MusicCueRequest.Raise(GalraLin.Kinds.MusicKind.Fanfare, false);
                 // Takes the first player and egg found; a level without either would fail at the
                 // dereferences below.
-                var player = LevelPainter.Level.Elements.Where(t => t.Category == GalraLin.GameObjectKind.Player).FirstOrDefault();
+                var player = LevelPainter.Level.Elements.Where(t => t.Category == GalraLin.GameObjectKind.Veltatia).FirstOrDefault();
                 var egg = LevelPainter.Level.Elements.Where(t => t.Category == GalraLin.GameObjectKind.Egg).FirstOrDefault();
                 var finalPixelOffset = LevelPainter.PixelOffset;
 

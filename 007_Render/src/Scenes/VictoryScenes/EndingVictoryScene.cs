@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Microsoft.Xna.Framework;
 
 using VisualCore;
@@ -32,7 +33,17 @@ namespace Render.Scenes.VictoryScenes
 		{
 			// The morph and fade sequence is chained off the end of the camera pan.
 			LevelPixelOffset.Completed += new EventHandler(LevelPixelOffset_Completed);
+			_timerTilFade.Elapsed += _timerTilFade_Elapsed;
 			LevelPainter.SetLighting(activeLevelScene.LevelPainter.LightingManager.DefaultLighting);
+
+			var actors = LevelPainter.PaintableCollection.FindAll<VeltatiaActor>();
+			_wimbleActor = actors.Where(t => t.Name == "Wimble").First();
+			_warkActor = actors.Where(t => t.Name == "Wark").First();
+
+			_wimbleCommander = new ElementCommander(_wimbleActor.Element);
+			Director.AddCommander(_wimbleCommander);
+			_warkCommander = new ElementCommander(_warkActor.Element);
+			Director.AddCommander(_warkCommander);
 		}
 		private void _timerTilFade_Elapsed(object sender, EventArgs e)
 		{

@@ -43,7 +43,7 @@ namespace Render.Scenes.VictoryScenes
 					// while it is being iterated.
 					var keyBlockActors = LevelPainter.PaintableCollection.FindAll<KeyBlockActor>().ToList();
 					foreach (KeyBlockActor a in keyBlockActors)
-						a.KeyBlockBase.Destroy(DestroyReason.Vaporized);
+						a.KeyBlockBase.Destroy(DestroyReason.Vaporize);
 				}
 			}
 
@@ -83,22 +83,22 @@ namespace Render.Scenes.VictoryScenes
 						Director.AddCommander(bCommander);
 
 						// The Bobos jump right first, then turn back and leave to the left.
-						bCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.Zero, Direction.Right, World.Scripting.CommandKind.Jump));
+						bCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.Zero, Direction.East, World.Scripting.CommandKind.Hop));
 
-						veltatiaActor.Cue(new Cue(GameEvent.MorphFromIdleToAction, Direction.Right), true);
+						veltatiaActor.Cue(new Cue(GameEvent.MorphFromIdleToAction, Direction.East), true);
 
 						// Wark waits 5 s and the others 5.25 s, so the moves are staggered.
 						if (veltatiaActor.Name == "Wark")
 						{
-							bCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.FromSeconds(5), Direction.Left, World.Scripting.CommandKind.Move));
+							bCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.FromSeconds(5), Direction.West, World.Scripting.CommandKind.Move));
 						}
 						else
 						{
-							bCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.FromSeconds(5.25), Direction.Left, World.Scripting.CommandKind.Move));
+							bCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.FromSeconds(5.25), Direction.West, World.Scripting.CommandKind.Move));
 						}
 						// Twenty moves carry each actor well past the screen edge.
 						for (int i = 0; i < 20; i++)
-							bCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.Zero, Direction.Left, World.Scripting.CommandKind.Move));
+							bCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.Zero, Direction.West, World.Scripting.CommandKind.Move));
 					}
 				}
 			}
@@ -126,17 +126,17 @@ namespace Render.Scenes.VictoryScenes
 		{
 			World.Scripting.ElementCommander jailedTalteroCommander = new World.Scripting.ElementCommander(jailedTaltero);
 			this.Director.AddCommander(jailedTalteroCommander);
-			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.FromSeconds(0.45), Direction.Left, World.Scripting.CommandKind.Hop));
-			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.Right, World.Scripting.CommandKind.Move));
+			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.FromSeconds(0.45), Direction.West, World.Scripting.CommandKind.Hop));
+			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.East, World.Scripting.CommandKind.Move));
 			// Adds X-1 extra right moves, so a taltero at X=5 takes four more steps. If X is 1 or
 			// less, none are added.
 			for (int i = jailedTaltero.MapLocation.X - 1, x = 0; x < i; x++)
-				jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.Zero, Direction.Right, World.Scripting.CommandKind.Move));
-			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.FromSeconds(1), Direction.Left, World.Scripting.CommandKind.Move));
-			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.FromSeconds(2), Direction.Right, World.Scripting.CommandKind.Move));
-			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.Zero, Direction.Right, World.Scripting.CommandKind.Jump));
+				jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.Zero, Direction.East, World.Scripting.CommandKind.Move));
+			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, World.Scripting.CommandKind.Move));
+			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.FromSeconds(2), Direction.East, World.Scripting.CommandKind.Move));
+			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.Zero, Direction.East, World.Scripting.CommandKind.Hop));
 			for (int x = 0; x < 20; x++)
-				jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.Zero, Direction.Right, World.Scripting.CommandKind.Move));
+				jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.Zero, Direction.East, World.Scripting.CommandKind.Move));
 		}
 
 		private void CommandOtherJailedTaltero(World.Elements.Player.TalteroNPC jailedTaltero)
@@ -145,10 +145,10 @@ namespace Render.Scenes.VictoryScenes
 			this.Director.AddCommander(jailedTalteroCommander);
 			// Random delays give each of the other prisoners a different start time, so they don't
 			// hop in unison.
-			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(RandomUtilities.GetRandom(TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(750)), Direction.Left, World.Scripting.CommandKind.Hop));
-			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(RandomUtilities.GetRandom(TimeSpan.FromMilliseconds(750), TimeSpan.FromMilliseconds(1000)), Direction.Right, World.Scripting.CommandKind.Move));
+			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(RandomUtilities.GetRandom(TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(750)), Direction.West, World.Scripting.CommandKind.Hop));
+			jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(RandomUtilities.GetRandom(TimeSpan.FromMilliseconds(750), TimeSpan.FromMilliseconds(1000)), Direction.East, World.Scripting.CommandKind.Move));
 			for (int x = 0; x < 20; x++)
-				jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.Zero, Direction.Right, World.Scripting.CommandKind.Move));
+				jailedTalteroCommander.Add(new World.Scripting.ScriptedCommand(TimeSpan.Zero, Direction.East, World.Scripting.CommandKind.Move));
 		}
 	}
 }

@@ -13,7 +13,6 @@ using VisualCore;
 using VisualCore.Definitions;
 using VisualCore.Particles;
 using VisualCore.Painting;
-using World.Levels;
 using World.Scripting;
 
 namespace Render.Scenes.VictoryScenes
@@ -147,39 +146,39 @@ namespace Render.Scenes.VictoryScenes
 
         private void CreateEnemies()
         {
-            _guardTopLeft = CreateActor("Guard", 0 - _guardStartOffset, _singularityActor.Element.MapLocation.Y + 2, Direction.Left,
+            _guardTopLeft = CreateActor("Guard", 0 - _guardStartOffset, _singularityActor.Element.MapLocation.Y + 2, Direction.West,
                 null, true);
             _guardTopLeftCommander = new ElementCommander(_guardTopLeft.Element);
             Director.AddCommander(_guardTopLeftCommander);
 
-            _guardBottomLeft = CreateActor("Guard", 0 - _guardStartOffset, _singularityActor.Element.MapLocation.Y + 4, Direction.Left,
+            _guardBottomLeft = CreateActor("Guard", 0 - _guardStartOffset, _singularityActor.Element.MapLocation.Y + 4, Direction.West,
                 null, true);
             _guardBottomLeftCommander = new ElementCommander(_guardBottomLeft.Element);
             Director.AddCommander(_guardBottomLeftCommander);
 
-            _guardTopRight = CreateActor("Guard", LevelPainter.Level.SizeX - 1 + _guardStartOffset, _singularityActor.Element.MapLocation.Y + 2, Direction.Right,
+            _guardTopRight = CreateActor("Guard", LevelPainter.Level.SizeX - 1 + _guardStartOffset, _singularityActor.Element.MapLocation.Y + 2, Direction.East,
                 null, true);
             _guardTopRightCommander = new ElementCommander(_guardTopRight.Element);
             Director.AddCommander(_guardTopRightCommander);
 
-            _guardBottomRight = CreateActor("Guard", LevelPainter.Level.SizeX - 1 + _guardStartOffset, _singularityActor.Element.MapLocation.Y + 4, Direction.Right,
+            _guardBottomRight = CreateActor("Guard", LevelPainter.Level.SizeX - 1 + _guardStartOffset, _singularityActor.Element.MapLocation.Y + 4, Direction.East,
                 null, true);
             _guardBottomRightCommander = new ElementCommander(_guardBottomRight.Element);
             Director.AddCommander(_guardBottomRightCommander);
 
-            _turretTopLeft = CreateTurret(0 - _turretStartOffset, _singularityActor.Element.MapLocation.Y + 2, Direction.Left);
+            _turretTopLeft = CreateTurret(0 - _turretStartOffset, _singularityActor.Element.MapLocation.Y + 2, Direction.West);
             _turretTopLeftCommander = new ElementCommander(_turretTopLeft.Element);
             Director.AddCommander(_turretTopLeftCommander);
 
-            _turretBottomLeft = CreateTurret(0 - _turretStartOffset, _singularityActor.Element.MapLocation.Y + 4, Direction.Left);
+            _turretBottomLeft = CreateTurret(0 - _turretStartOffset, _singularityActor.Element.MapLocation.Y + 4, Direction.West);
             _turretBottomLeftCommander = new ElementCommander(_turretBottomLeft.Element);
             Director.AddCommander(_turretBottomLeftCommander);
 
-            _turretTopRight = CreateTurret(LevelPainter.Level.SizeX - 1 + _turretStartOffset, _singularityActor.Element.MapLocation.Y + 2, Direction.Right);
+            _turretTopRight = CreateTurret(LevelPainter.Level.SizeX - 1 + _turretStartOffset, _singularityActor.Element.MapLocation.Y + 2, Direction.East);
             _turretTopRightCommander = new ElementCommander(_turretTopRight.Element);
             Director.AddCommander(_turretTopRightCommander);
 
-            _turretBottomRight = CreateTurret(LevelPainter.Level.SizeX - 1 + _turretStartOffset, _singularityActor.Element.MapLocation.Y + 4, Direction.Right);
+            _turretBottomRight = CreateTurret(LevelPainter.Level.SizeX - 1 + _turretStartOffset, _singularityActor.Element.MapLocation.Y + 4, Direction.East);
             _turretBottomRightCommander = new ElementCommander(_turretBottomRight.Element);
             Director.AddCommander(_turretBottomRightCommander);
         }
@@ -195,38 +194,38 @@ namespace Render.Scenes.VictoryScenes
         {
             // The heroes turn to face outward, Wark to the right and Wimble to the left, toward
             // the arriving enemies.
-            _warkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.Right, CommandKind.SetFacing));
-            _wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.Left, CommandKind.SetFacing));
+            _warkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.East, CommandKind.ChangeFacing));
+            _wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.West, CommandKind.ChangeFacing));
 
             for (int i = 0; i < _moveCount; i++)
             {
-                _guardTopLeftCommander.Walk(Direction.Left);
-                _guardBottomLeftCommander.Walk(Direction.Left);
-                _guardTopRightCommander.Walk(Direction.Right);
-                _guardBottomRightCommander.Walk(Direction.Right);
+                _guardTopLeftCommander.Walk(Direction.West);
+                _guardBottomLeftCommander.Walk(Direction.West);
+                _guardTopRightCommander.Walk(Direction.East);
+                _guardBottomRightCommander.Walk(Direction.East);
 
-                _turretTopLeftCommander.Walk(Direction.Left);
-                _turretBottomLeftCommander.Walk(Direction.Left);
-                _turretTopRightCommander.Walk(Direction.Right);
-                _turretBottomRightCommander.Walk(Direction.Right);
+                _turretTopLeftCommander.Walk(Direction.West);
+                _turretBottomLeftCommander.Walk(Direction.West);
+                _turretTopRightCommander.Walk(Direction.East);
+                _turretBottomRightCommander.Walk(Direction.East);
             }
 
             // After marching in, each actor holds a zero-length wait. The turrets then watch for
             // contact on their own side.
-            _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.Wait));
-            _guardBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.Wait));
-            _guardTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Wait));
-            _guardBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Wait));
+            _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Wait));
+            _guardBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Wait));
+            _guardTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Wait));
+            _guardBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Wait));
 
-            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.Wait));
-            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.Wait));
-            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Wait));
-            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Wait));
+            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Wait));
+            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Wait));
+            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Wait));
+            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Wait));
 
-            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.WatchForContact));
-            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.WatchForContact));
-            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.WatchForContact));
-            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.WatchForContact));
+            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
+            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
+            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Look));
+            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Look));
 
             // The top-left guard's commander acts as the timer for WarkSend. Its wait is queued
             // behind that guard's walks and closing wait, so the send follows the march in.
@@ -235,22 +234,22 @@ namespace Render.Scenes.VictoryScenes
 
         private void WakeScreen()
         {
-            LevelPainter.CueAll(new Cue(GameEvent.LevelStart));
+            LevelPainter.CueAll(new Cue(GameEvent.Waking));
         }
 
         private void HorrifyScreen()
         {
-            _mainScreen.Cue(new Cue(GameEvent.PlayerHibernate), burn: true);
+            _mainScreen.Cue(new Cue(GameEvent.Horrified), resetAnimation: true);
         }
 
         private void ShowStatic()
         {
-            LevelPainter.CueAll(new Cue(GameEvent.ShowLastLevelStatic));
+            LevelPainter.CueAll(new Cue(GameEvent.Static));
         }
 
         private void ShowWark()
         {
-            LevelPainter.CueAll(new Cue(GameEvent.ShowLastWarkScreen));
+            LevelPainter.CueAll(new Cue(GameEvent.Wark));
         }
 
         private void TurnOnLights()
@@ -260,39 +259,39 @@ namespace Render.Scenes.VictoryScenes
 
         private void TurretsTurn()
         {
-            _turretBottomLeft.Cue(new Cue(GameEvent.TurretsSpinUpLeft), burn: true);
-            _turretTopLeft.Cue(new Cue(GameEvent.TurretsSpinUpLeft), burn: true);
+            _turretBottomLeft.Cue(new Cue(GameEvent.SlowlyTurnLeft), resetAnimation: true);
+            _turretTopLeft.Cue(new Cue(GameEvent.SlowlyTurnLeft), resetAnimation: true);
 
-            _turretBottomRight.Cue(new Cue(GameEvent.TurretsSpinUpRight), burn: true);
-            _turretTopRight.Cue(new Cue(GameEvent.TurretsSpinUpRight), burn: true);
+            _turretBottomRight.Cue(new Cue(GameEvent.SlowlyTurnRight), resetAnimation: true);
+            _turretTopRight.Cue(new Cue(GameEvent.SlowlyTurnRight), resetAnimation: true);
         }
 
         private void TurretsFire()
         {
-            _turretTopLeftCommander.Wait(TimeSpan.FromSeconds(0), () => _turretTopLeft.DryFire(Direction.Right));
+            _turretTopLeftCommander.Wait(TimeSpan.FromSeconds(0), () => _turretTopLeft.DryFire(Direction.East));
             // The commander that runs each callback and the turret that fires are paired as
             // written here. Each delay staggers one shot so the four do not land on the same
             // frame.
-            _turretBottomLeftCommander.Wait(TimeSpan.FromSeconds(0.03), () => _turretBottomRight.DryFire(Direction.Left));
-            _turretTopRightCommander.Wait(TimeSpan.FromSeconds(0.1), () => _turretTopRight.DryFire(Direction.Left));
-            _turretBottomRightCommander.Wait(TimeSpan.FromSeconds(0.05), () => _turretBottomLeft.DryFire(Direction.Right));
+            _turretBottomLeftCommander.Wait(TimeSpan.FromSeconds(0.03), () => _turretBottomRight.DryFire(Direction.West));
+            _turretTopRightCommander.Wait(TimeSpan.FromSeconds(0.1), () => _turretTopRight.DryFire(Direction.West));
+            _turretBottomRightCommander.Wait(TimeSpan.FromSeconds(0.05), () => _turretBottomLeft.DryFire(Direction.East));
         }
 
         private void TurretsLeave()
         {
             // A move against the arrival direction comes first, followed by _moveCount walks, so
             // each turret leaves by the side it came in from.
-            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Move));
-            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Move));
-            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.Move));
-            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.Move));
+            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
 
             for (int i = 0; i < _moveCount; i++)
             {
-                _turretTopLeftCommander.Walk(Direction.Right);
-                _turretBottomLeftCommander.Walk(Direction.Right);
-                _turretTopRightCommander.Walk(Direction.Left);
-                _turretBottomRightCommander.Walk(Direction.Left);
+                _turretTopLeftCommander.Walk(Direction.East);
+                _turretBottomLeftCommander.Walk(Direction.East);
+                _turretTopRightCommander.Walk(Direction.West);
+                _turretBottomRightCommander.Walk(Direction.West);
             }
         }
 
@@ -300,30 +299,30 @@ namespace Render.Scenes.VictoryScenes
         {
             // Watching for contact is now set toward the centre, where the guards stand, the
             // opposite of the direction the turrets arrived from.
-            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.WatchForContact));
-            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.WatchForContact));
-            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.WatchForContact));
-            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.WatchForContact));
+            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Look));
+            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Look));
+            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
+            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
 
             // The guards turn back to face outward half a second later, toward the turrets.
-            _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.Left, CommandKind.SetFacing));
-            _guardBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.Left, CommandKind.SetFacing));
-            _guardTopRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.Right, CommandKind.SetFacing));
-            _guardBottomRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.Right, CommandKind.SetFacing));
+            _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.West, CommandKind.ChangeFacing));
+            _guardBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.West, CommandKind.ChangeFacing));
+            _guardTopRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.East, CommandKind.ChangeFacing));
+            _guardBottomRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.East, CommandKind.ChangeFacing));
 
             // The staggered first delays keep the four guards from reacting in sync. The loop
             // below then queues five more of the same command with no delay.
-            _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.1), Direction.Right, CommandKind.CursorLeft));
-            _guardBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.15), Direction.Right, CommandKind.CursorLeft));
-            _guardTopRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.1), Direction.Left, CommandKind.CursorLeft));
-            _guardBottomRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.2), Direction.Left, CommandKind.CursorLeft));
+            _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.1), Direction.East, CommandKind.Worry));
+            _guardBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.15), Direction.East, CommandKind.Worry));
+            _guardTopRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.1), Direction.West, CommandKind.Worry));
+            _guardBottomRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.2), Direction.West, CommandKind.Worry));
 
             for (int i = 0; i < 5; i++)
             {
-                _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.Right, CommandKind.CursorLeft));
-                _guardBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.Right, CommandKind.CursorLeft));
-                _guardTopRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.Left, CommandKind.CursorLeft));
-                _guardBottomRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.Left, CommandKind.CursorLeft));
+                _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.East, CommandKind.Worry));
+                _guardBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.East, CommandKind.Worry));
+                _guardTopRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.West, CommandKind.Worry));
+                _guardBottomRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.West, CommandKind.Worry));
             }
         }
 
@@ -346,15 +345,15 @@ namespace Render.Scenes.VictoryScenes
 
             // These run as soon as WarkSend fires, unlike the timed beats above, so the turrets
             // make one more move and then wait while the screen reacts.
-            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.Move));
-            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.Move));
-            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Move));
-            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Move));
+            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
 
-            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.Wait));
-            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Left, CommandKind.Wait));
-            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Wait));
-            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Wait));
+            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Wait));
+            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Wait));
+            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Wait));
+            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Wait));
         }
 
         private void ShowOffScreenBlasts()
@@ -372,13 +371,13 @@ namespace Render.Scenes.VictoryScenes
 
         private void ShowLeftBlast()
         {
-            _laserBlastTileLeft.VisualManager.CueParticle(_laserBlastLeft, new Cue(GameEvent.Shoot), _laserBlastTileLeft);
+            _laserBlastTileLeft.VisualManager.CueParticle(_laserBlastLeft, new Cue(GameEvent.Firing), _laserBlastTileLeft);
             ShakeScreenEventArgs.Raise(ScreenShakeType.Light);
         }
 
         private void ShowRightBlast()
         {
-            _laserBlastTileRight.VisualManager.CueParticle(_laserBlastRight, new Cue(GameEvent.Shoot), _laserBlastTileRight);
+            _laserBlastTileRight.VisualManager.CueParticle(_laserBlastRight, new Cue(GameEvent.Firing), _laserBlastTileRight);
             ShakeScreenEventArgs.Raise(ScreenShakeType.Light);
         }
 

@@ -8,11 +8,10 @@ namespace Render.Scenes.VictoryScenes
     using GalraLin.Kinds;
     using ContentManagement;
     using Events;
-    using Layout;
+    using global::Layout;
+    using LevelSelection;
     using Microsoft.Xna.Framework;
     using TalteroAudio;
-    using Scripting;
-    using SceneGraphs;
     using Transitions;
     using UIs;
     using VisualCore;
@@ -80,8 +79,8 @@ namespace Render.Scenes.VictoryScenes
                     {
                         ElementCommander elementCommander = new ElementCommander(_guards[i]);
                         Director.AddCommander(elementCommander);
-                        elementCommander.Add(new ScriptedCommand(_timeBetweenExplosions, Direction.NotSet, CommandKind.Wait));
-                        elementCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.NotSet, CommandKind.RaiseHandAndScream));
+                        elementCommander.Add(new ScriptedCommand(_timeBetweenExplosions, Direction.None, CommandKind.Wait));
+                        elementCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.None, CommandKind.Scream));
                         GuardFlee(elementCommander);
                     }
 
@@ -91,7 +90,7 @@ namespace Render.Scenes.VictoryScenes
                         Director.AddCommander(elementCommander);
                         var tile = _players[i].VisualData;
                         elementCommander.Add(new ScriptedCommand(_timeBetweenExplosions, _players[i].Facing, CommandKind.Wait));
-                        elementCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.NotSet, CommandKind.RaiseHandAndScream));
+                        elementCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.None, CommandKind.Scream));
                     }
                 }
 
@@ -116,12 +115,12 @@ namespace Render.Scenes.VictoryScenes
                         _timeTilNextExplosion = _timeBetweenExplosions;
                         var elem = _explodeables.RemoveRandom();
                         elem.Explode();
-                        ParticleCuedEventArgs.Raise(elem as PaintableBase, new Cue(GameEvent.ObjectPassed), _explosionParticles);
-                        // GetRandom(0, 2) is compared with zero, so fire follows roughly half of
-                        // the explosions, assuming the upper bound is exclusive.
-                        if (RandomUtilities.GetRandom(0, 2) == 0)
+                        ParticleCuedEventArgs.Raise(elem as PaintableBase, new Cue(GameEvent.Exploded), _explosionParticles);
+                        // GetRandom(0, 1) is compared with zero, so fire follows roughly half of
+                        // the explosions; the upper bound is inclusive.
+                        if (RandomUtilities.GetRandom(0, 1) == 0)
                         {
-                            ParticleCuedEventArgs.Raise(elem as PaintableBase, new Cue(GameEvent.ObjectPassed), _fireParticles);
+                            ParticleCuedEventArgs.Raise(elem as PaintableBase, new Cue(GameEvent.Exploded), _fireParticles);
                         }
                     }
 
@@ -134,10 +133,10 @@ namespace Render.Scenes.VictoryScenes
                         for (int i = 0; i < _players.Count; i++)
                         {
                             var playerCommander = Director.FindCommander(_players[i]);
-                            playerCommander.Add(new ScriptedCommand(TimeSpan.Zero, _players[i].Facing, CommandKind.ThumbsUp));
+                            playerCommander.Add(new ScriptedCommand(TimeSpan.Zero, _players[i].Facing, CommandKind.Celebrate));
                             // The second thumbs-up holds for a random 5 to 6 seconds before the
                             // walk off. This sits inside the 7-second fade delay set below.
-                            playerCommander.Add(new ScriptedCommand(RandomUtilities.GetRandom(TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(6)), Direction.Right, CommandKind.ThumbsUp));
+                            playerCommander.Add(new ScriptedCommand(RandomUtilities.GetRandom(TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(6)), Direction.East, CommandKind.Celebrate));
                             this.PlayerLeave(playerCommander);
                         }
                     }
@@ -170,10 +169,10 @@ namespace Render.Scenes.VictoryScenes
         /// </summary>
         public void GuardFlee(ElementCommander elementCommander)
         {
-            var direction = Direction.Left;
+            var direction = Direction.West;
             if (elementCommander.Element.MapLocation.X > this.LevelPainter.Level.SizeX / 2)
             {
-                direction = Direction.Right;
+                direction = Direction.East;
             }
 
             elementCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), direction, CommandKind.Move));
@@ -191,7 +190,7 @@ namespace Render.Scenes.VictoryScenes
         {
             for (int i = 0; i < 20; i++)
             {
-                elementCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.Right, CommandKind.Move));
+                elementCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
             }
         }
     }

@@ -1,9 +1,7 @@
 namespace Render.Scenes.VictoryScenes
 {
     using GalraLin;
-    using Layout;
-    using Layout.Events;
-    using Levels;
+    using global::Layout;
     using LevelSelection;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
@@ -100,7 +98,7 @@ namespace Render.Scenes.VictoryScenes
         {
             this.ShowLevelSelectionMenu();
             this.LevelSelectionMenu.CompleteCurrentLevel(true);
-            this.LevelSelectionMenu.FlyIn(Direction.Up);
+            this.LevelSelectionMenu.FlyIn(Direction.North);
         }
 
         /// <summary>
