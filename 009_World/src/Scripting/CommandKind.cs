@@ -122,6 +122,16 @@ namespace World.Scripting
         Trigger,
         Launch,
         Flip,
-        Explode
+        Explode,
+        Burst,
+        Select,
+        HoldWeapon,
+        CursorLeft,
+        StartPacing,
+        TurnOnLight,
+        WatchForContact,
+        Ascend,
+        Angry,
+        SpecialCutsceneCommand
     }
 }

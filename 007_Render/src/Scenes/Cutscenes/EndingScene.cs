@@ -52,7 +52,7 @@ namespace Render.Scenes.Cutscenes
 			_wimbleCommander = new ElementCommander(wimble.Element);
 			Director.AddCommander(_wimbleCommander);
 			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.ChangeFacing, null!));
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.ChargingUp, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HoldWeapon, null!));
 			// This wait is the only trigger for the rest of the cutscene: CreateTurrets wakes the
 			// porbles, brings in the turrets and chains on to WarkArrives and Reunite.
 			_wimbleCommander.Wait(TimeSpan.FromSeconds(7), CreateTurrets);
@@ -81,13 +81,13 @@ namespace Render.Scenes.Cutscenes
 				ElementCommander talteroCommander = _talteroCommanders[i];
 				// Each burst is scheduled with the delay accumulated so far, so the first taltero
 				// bursts at once and each later one 75 ms after the previous.
-				talteroCommander.Add(new ScriptedCommand(wait, Direction.East, CommandKind.Shake, null!));
+				talteroCommander.Add(new ScriptedCommand(wait, Direction.East, CommandKind.Burst, null!));
 
 				// Only six sleeping porbles are created in Start, so indices run 0 to 5; i == 6 is
 				// never reached and only the last taltero gets the extra backward Select.
 				if (i == 5 || i == 6)
 				{
-					talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.WalkMove, null!));
+					talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Select, null!));
 				}
 
 				// The delay grows by 75 ms per taltero before use in the wait, so the first waits
@@ -98,7 +98,7 @@ namespace Render.Scenes.Cutscenes
 				// hidden.
 				for (int s = 0; s < 2; s++)
 				{
-					talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WalkMove, null!));
+					talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Select, null!));
 					talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move, null!));
 				}
 				talteroCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.RemoveFloor, null!));
@@ -110,11 +110,11 @@ namespace Render.Scenes.Cutscenes
 			MusicFadeOutRequest.Raise(TimeSpan.FromSeconds(1));
 			WakePorbles();
 
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5f), Direction.East, CommandKind.Shake, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5f), Direction.East, CommandKind.Burst, null!));
 			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1f), Direction.West, CommandKind.Move, null!));
 			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.West, CommandKind.Move, null!));
 			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.West, CommandKind.Move, null!));
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.East, CommandKind.ChargingUp, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.0f), Direction.East, CommandKind.HoldWeapon, null!));
 
 			// Both turrets start at the map's right edge, one row above and three rows below the
 			// hero, then walk four steps forward before shooting.
@@ -161,7 +161,7 @@ namespace Render.Scenes.Cutscenes
 
 		private void WarkArrives()
 		{
-			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1f), Direction.East, CommandKind.Shake, null!));
+			_wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1f), Direction.East, CommandKind.Burst, null!));
 			for (int i = 0; i < 7; i++)
 			{
 				_warkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move, null!));

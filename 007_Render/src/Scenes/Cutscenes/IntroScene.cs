@@ -157,7 +157,7 @@ namespace Render.Scenes.Cutscenes
             wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Horrified));
             // StartPacing leaves Wimble busy until BobosFlee and WarkAndWimbleComeOut queue more
             // on the same commander.
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Worry));
+            wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.StartPacing));
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace Render.Scenes.Cutscenes
             var p = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "PinkTalteroNPC").First();
 
             var pCommander = Director.FindCommander(p.Element);
-            pCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Stomp));
+            pCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Angry));
             pCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HappyIdle));
             // Each step is preceded by a StopPanicking command, so pink alternates the two for
             // twenty rounds.
@@ -226,7 +226,7 @@ namespace Render.Scenes.Cutscenes
             var g = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "GreenTalteroNPC").First();
 
             var gCommander = Director.FindCommander(g.Element);
-            gCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.8), Direction.West, CommandKind.Stomp));
+            gCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.8), Direction.West, CommandKind.Angry));
             gCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HappyIdle));
             for (int i = 0; i < 20; i++)
             {
@@ -237,7 +237,7 @@ namespace Render.Scenes.Cutscenes
             var gr = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "GrayTalteroNPC").First();
 
             var grCommander = Director.FindCommander(gr.Element);
-            grCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2.5f), Direction.West, CommandKind.Stomp));
+            grCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2.5f), Direction.West, CommandKind.Angry));
             grCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HappyIdle));
             for (int i = 0; i < 20; i++)
             {
@@ -277,10 +277,10 @@ namespace Render.Scenes.Cutscenes
 
             var commander = new ElementCommander(yellow.Element);
             this.Director.AddCommander(commander);
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Hop));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Ascend));
             commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.HappyIdle));
             commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.HappyIdle));
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Hop));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Ascend));
         }
 
         private void GrayVeltatiaStart()
@@ -318,9 +318,9 @@ namespace Render.Scenes.Cutscenes
 
             var commander = new ElementCommander(red.Element);
             this.Director.AddCommander(commander);
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Hop));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Ascend));
             commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2), Direction.West, CommandKind.HappyIdle));
-            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Hop));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Ascend));
         }
 
         /// <summary>
@@ -377,9 +377,9 @@ namespace Render.Scenes.Cutscenes
                 greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Content));
                 greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
             }
-            greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Hop));
+            greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Ascend));
             greenCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(.5f), Direction.West, CommandKind.HappyIdle));
-            greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Hop));
+            greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Ascend));
         }
         
         /// <summary>
@@ -432,7 +432,7 @@ namespace Render.Scenes.Cutscenes
             // its light.
             guardCommander.Walk(Direction.West, GuardOneStart);
             guardCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.None, CommandKind.Idle));
-            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.None, CommandKind.Look));
+            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.None, CommandKind.TurnOnLight));
         }
 
         /// <summary>
@@ -449,7 +449,7 @@ namespace Render.Scenes.Cutscenes
             commander.Walk(Direction.West);
             commander.Walk(Direction.West);
             commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.None, CommandKind.Idle));
-            commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.None, CommandKind.Look));
+            commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.None, CommandKind.TurnOnLight));
             commander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2), Direction.None, CommandKind.Idle));
             commander.Walk(Direction.West);
             commander.Walk(Direction.West);
@@ -477,7 +477,7 @@ namespace Render.Scenes.Cutscenes
             guardCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
             // This command electrocutes red, and through HorrifyAll it also frightens the others
             // and sets them fleeing.
-            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Attack, RedVeltatiaElectrocute));
+            guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.SpecialCutsceneCommand, RedVeltatiaElectrocute));
             guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(.5f), Direction.West, CommandKind.Look));
             guardCommander.Wait(TimeSpan.FromSeconds(.5f));
             guardCommander.Walk(Direction.West);
@@ -506,7 +506,7 @@ namespace Render.Scenes.Cutscenes
             guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.Look));
             guardCommander.Walk(Direction.West);
             guardCommander.Walk(Direction.West);
-            guardCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Attack, TealVeltatiaElectrocute));
+            guardCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.SpecialCutsceneCommand, TealVeltatiaElectrocute));
             guardCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(.5f), Direction.West, CommandKind.Look));
             guardCommander.Wait(TimeSpan.FromSeconds(.5f));
             guardCommander.Walk(Direction.West);

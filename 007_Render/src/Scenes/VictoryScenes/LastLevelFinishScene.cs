@@ -222,10 +222,10 @@ namespace Render.Scenes.VictoryScenes
             _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Wait));
             _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Wait));
 
-            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
-            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
-            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Look));
-            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Look));
+            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WatchForContact));
+            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WatchForContact));
+            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.WatchForContact));
+            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.WatchForContact));
 
             // The top-left guard's commander acts as the timer for WarkSend. Its wait is queued
             // behind that guard's walks and closing wait, so the send follows the march in.
@@ -299,10 +299,10 @@ namespace Render.Scenes.VictoryScenes
         {
             // Watching for contact is now set toward the centre, where the guards stand, the
             // opposite of the direction the turrets arrived from.
-            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Look));
-            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Look));
-            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
-            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
+            _turretTopLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.WatchForContact));
+            _turretBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.WatchForContact));
+            _turretTopRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WatchForContact));
+            _turretBottomRightCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.WatchForContact));
 
             // The guards turn back to face outward half a second later, toward the turrets.
             _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.5), Direction.West, CommandKind.ChangeFacing));
@@ -312,17 +312,17 @@ namespace Render.Scenes.VictoryScenes
 
             // The staggered first delays keep the four guards from reacting in sync. The loop
             // below then queues five more of the same command with no delay.
-            _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.1), Direction.East, CommandKind.Worry));
-            _guardBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.15), Direction.East, CommandKind.Worry));
-            _guardTopRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.1), Direction.West, CommandKind.Worry));
-            _guardBottomRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.2), Direction.West, CommandKind.Worry));
+            _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.1), Direction.East, CommandKind.CursorLeft));
+            _guardBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.15), Direction.East, CommandKind.CursorLeft));
+            _guardTopRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.1), Direction.West, CommandKind.CursorLeft));
+            _guardBottomRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0.2), Direction.West, CommandKind.CursorLeft));
 
             for (int i = 0; i < 5; i++)
             {
-                _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.East, CommandKind.Worry));
-                _guardBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.East, CommandKind.Worry));
-                _guardTopRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.West, CommandKind.Worry));
-                _guardBottomRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.West, CommandKind.Worry));
+                _guardTopLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.East, CommandKind.CursorLeft));
+                _guardBottomLeftCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.East, CommandKind.CursorLeft));
+                _guardTopRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.West, CommandKind.CursorLeft));
+                _guardBottomRightCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(0), Direction.West, CommandKind.CursorLeft));
             }
         }
 
