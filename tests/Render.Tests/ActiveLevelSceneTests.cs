@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using GalraLin;
-using Layout;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Render.Scenes;
@@ -132,20 +131,20 @@ namespace Render.Tests
             scenes.SetScene(NewSceneRequestedArgs.Instance);
             NewSceneRequestedArgs.Instance.SceneType = SceneType.MainMenu;
             scenes.SetScene(NewSceneRequestedArgs.Instance);
+            GameSettings.Instance.MusicVolumeSettings.Volume = 0.5f;
             using var options = new OptionsMenu();
             int closes = 0;
             options.Closed += (s, e) => closes++;
 
             // Right on the music row raises the volume a step; a release while focused mutes it.
             var music = options.MusicSliderNavigationNode;
-            ButtonNavigator.Instance.Focus(music);
-            GameSettings.Instance.MusicVolumeSettings.Volume = 0.5f;
+            music.Focus();
             music.Item.Move(Direction.East);
             music.Item.Release();
             Assert.False(GameSettings.Instance.MusicVolumeSettings.IsEnabled);
 
             var cancel = options.CancelButtonNavigationNode;
-            ButtonNavigator.Instance.Focus(cancel);
+            cancel.Focus();
             cancel.Item.Press();
             cancel.Item.Release();
             Assert.Equal(1, closes);
