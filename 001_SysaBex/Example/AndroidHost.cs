@@ -18,6 +18,9 @@ namespace SysaBex.Example
         /// </summary>
         public static void Start(Activity activity)
         {
+            // Android gives every app its files folder, which the app reaches as the personal
+            // folder; here it is made where the system puts that folder.
+            System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.Create);
             MainHandler.Post(() => Resume(activity));
             Instrumentation.CallActivityOnCreate(activity, null);
         }

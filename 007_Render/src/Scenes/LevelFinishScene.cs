@@ -56,6 +56,7 @@ namespace Render.Scenes
         {
             LayoutManager.CorePanel.AddChild(LevelSelectionMenu);
             _isShowingLevelSelectionMenu = true;
+            ButtonNavigator.Instance.Focus(LevelSelectionMenu.LevelSelectButtonGroup.ButtonNavigationRegion);
         }
 
         #region Event Invokers

@@ -251,8 +251,8 @@ namespace Render.Scenes
         /// <param name="level"></param>
         public void DrawLevel(IPaintableLevel level)
         {
-            // Paint order is all tiles, the Background overlay, all flows, then the Middle overlay. Objects
-            // and the top Foreground overlay are drawn after this in Draw.
+            // Paint order is all tiles, the Background overlay, all flows, then the Middle overlay.
+            // Objects and the top Foreground overlay are drawn after this in Draw.
             for (int i = 0; i < level.Tiles.Count; i++)
                 DrawTile(level.Tiles[i]);
 

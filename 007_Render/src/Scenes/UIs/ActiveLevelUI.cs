@@ -83,8 +83,8 @@ namespace Render.Scenes.UIs
         this.UndoButton.Translation = new Point(0, RenderUtilities.CurrentEnvironment.YClipped);
         LayoutManager.CorePanel.AddChild(this.UndoButton);
 
-        // Character-switch buttons exist only when the level prefers both characters (WarkAndWimble). Wark
-        // and Wimble are always created together.
+        // Character-switch buttons exist only when the level prefers WarkAndWimble. Wark and Wimble
+        // are always created together.
         if (levelGroupCollection.CurrentLevel.PreferredCharacter == PreferredCharacter.WarkAndWimble)
         {
           WarkButton = new Button("CircleButton", "WarkButton");
