@@ -31,9 +31,9 @@ namespace Render.Tests
             _fixture = fixture;
         }
 
-        private SceneManager StartLevel(LevelGroupCollection levels, TestXMLLoader loader)
+        internal static SceneManager StartLevel(GraphicsFixture fixture, LevelGroupCollection levels, TestXMLLoader loader)
         {
-            var scenes = new SceneManager(new ContentManager(_fixture.Game.Services, "Content"), levels, loader);
+            var scenes = new SceneManager(new ContentManager(fixture.Game.Services, "Content"), levels, loader);
             NewSceneRequestedArgs.Instance.SceneType = SceneType.Splash;
             scenes.SetScene(NewSceneRequestedArgs.Instance);
             NewSceneRequestedArgs.Instance.SceneType = SceneType.Level;
@@ -43,7 +43,7 @@ namespace Render.Tests
             return scenes;
         }
 
-        private static bool RunUntil(SceneManager scenes, Func<bool> condition, int maxFrames)
+        internal static bool RunUntil(SceneManager scenes, Func<bool> condition, int maxFrames)
         {
             for (int i = 0; i < maxFrames; i++)
             {
@@ -67,7 +67,7 @@ namespace Render.Tests
         {
             var loader = new TestXMLLoader(true);
             using var levels = new LevelGroupCollection(loader);
-            using var scenes = StartLevel(levels, loader);
+            using var scenes = StartLevel(_fixture, levels, loader);
             var scene = Assert.IsType<ActiveLevelScene>(scenes.CurrentScene);
 
             scene.ActiveLevelUI.MenuButton.Command();
@@ -88,7 +88,7 @@ namespace Render.Tests
         {
             var loader = new TestXMLLoader(true);
             using var levels = new LevelGroupCollection(loader);
-            using var scenes = StartLevel(levels, loader);
+            using var scenes = StartLevel(_fixture, levels, loader);
             var scene = Assert.IsType<ActiveLevelScene>(scenes.CurrentScene);
             var start = WarkLocation(scene);
 
@@ -107,7 +107,7 @@ namespace Render.Tests
         {
             var loader = new TestXMLLoader(true);
             using var levels = new LevelGroupCollection(loader);
-            using var scenes = StartLevel(levels, loader);
+            using var scenes = StartLevel(_fixture, levels, loader);
             var skipped = levels.CurrentLevel;
 
             ResetController.Instance.Skip();

@@ -43,7 +43,7 @@ namespace Render.Tests
             public void Dispose() { }
         }
 
-        private static void SetKeys(params Keys[] keys)
+        internal static void SetKeys(params Keys[] keys)
         {
             typeof(KeyboardStateHolder).GetProperty(nameof(KeyboardStateHolder.State)).SetValue(null, new KeyboardState(keys));
         }
