@@ -12,30 +12,11 @@ namespace Render.Tests
     [Collection("Render")]
     public class SceneTests
     {
-        private static readonly GameTime Frame = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60));
-
         private readonly GraphicsFixture _fixture;
 
         public SceneTests(GraphicsFixture fixture)
         {
             _fixture = fixture;
-        }
-
-        /// <summary>
-        /// Runs frames as the renderer does until the scene manager shows a scene of the type.
-        /// </summary>
-        private static bool RunUntil(SceneManager scenes, SceneType sceneType, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames; i++)
-            {
-                scenes.Update(Frame);
-                scenes.Draw();
-                if (scenes.CurrentScene.SceneType == sceneType)
-                {
-                    return true;
-                }
-            }
-            return false;
         }
 
         [Fact]
@@ -47,7 +28,7 @@ namespace Render.Tests
             scenes.SetScene(NewSceneRequestedArgs.Instance);
             Assert.IsType<SplashScene>(scenes.CurrentScene);
 
-            Assert.True(RunUntil(scenes, SceneType.Title, 60 * 10));
+            Assert.True(ActiveLevelSceneTests.RunUntil(scenes, () => scenes.CurrentScene.SceneType == SceneType.Title, 60 * 10));
             Assert.IsType<TitleScene>(scenes.CurrentScene);
         }
 
@@ -71,14 +52,10 @@ namespace Render.Tests
             PlayerController.Instance.AddAutoPilotMove(Direction.East);
             PlayerController.Instance.AddAutoPilotMove(Direction.East);
 
-            Assert.True(RunUntil(scenes, SceneType.Victory, 60 * 20));
+            Assert.True(ActiveLevelSceneTests.RunUntil(scenes, () => scenes.CurrentScene.SceneType == SceneType.Victory, 60 * 20));
             Assert.IsType<Render.Scenes.VictoryScenes.EggVictoryScene>(scenes.CurrentScene);
 
-            for (int i = 0; i < 60 * 20 && levels.CurrentLevel.GetLevelName() == "00"; i++)
-            {
-                scenes.Update(Frame);
-                scenes.Draw();
-            }
+            Assert.True(ActiveLevelSceneTests.RunUntil(scenes, () => levels.CurrentLevel.GetLevelName() != "00", 60 * 20));
             Assert.Equal("01", levels.CurrentLevel.GetLevelName());
             Assert.Equal(LevelState.Solved, levels.LevelGroups[0].Levels[0].LevelState);
             Assert.Contains("CurrentLevelIndex=\"1\"", loader.Files["Levels.ini"]);
