@@ -1,3 +1,5 @@
+// Stand-in for the Android host's part in the start example: an activity's lifecycle, called in
+// the order Android calls it.
 using Android.App;
 using Android.OS;
 
