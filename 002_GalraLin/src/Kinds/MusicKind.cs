@@ -10,6 +10,7 @@ namespace GalraLin.Kinds
         Menu,
         Fanfare,
         Intro,
+        Splash,
         Escape,
         Chaos,
         FerventAction,

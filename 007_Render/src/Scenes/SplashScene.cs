@@ -58,7 +58,7 @@ namespace Render.Scenes
 
 		public override void Start()
 		{
-			MusicCueRequest.Raise(GalraLin.Kinds.MusicKind.Menu, false);
+			MusicCueRequest.Raise(GalraLin.Kinds.MusicKind.Splash, false);
 
 			ClearColor = Color.White;
 			// Draws once before the fade-in starts.
