@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using FMOD.Studio;
 using GalraLin;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -8,6 +9,7 @@ using Render.Scenes.LevelSelection;
 using Render.Scenes.UIs;
 using Render.Settings;
 using Render.TextWriter;
+using TalteroAudio.FmodEngine;
 using World.Elements.Player;
 using World.Maps;
 using World.Undo;
@@ -100,6 +102,44 @@ namespace Render.Tests
             Assert.True(RunUntil(scenes, () => PlayerController.Instance.IsInputEnabled, 60 * 5));
             Assert.Same(scene, scenes.CurrentScene);
             Assert.Equal(start, WarkLocation(scene));
+        }
+
+        /// <summary>
+        /// Level 00 plays the tune of its tileset's bank at the music volume, and each step of Wark
+        /// starts his step sound at the SFX volume, silent once SFX is muted.
+        /// </summary>
+        [Fact]
+        public void ALevelPlaysItsTuneAndWarksStepsAtTheirVolumes()
+        {
+            var loader = new TestXMLLoader(true);
+            GameSettings.Initialize(false, false, TouchControl.Swipe, loader);
+            using var levels = new LevelGroupCollection(loader);
+            using var scenes = StartLevel(_fixture, levels, loader);
+
+            FmodEngine.GetEventDescription("event:/Music/FieldMusic").getInstanceList(out EventInstance[] tunes);
+            tunes.Single().getPlaybackState(out PLAYBACK_STATE state);
+            GameSettings.Instance.MusicVolumeSettings.Volume = 0.5f;
+            tunes.Single().getVolume(out float tuneVolume);
+            Assert.Equal(PLAYBACK_STATE.PLAYING, state);
+            Assert.Equal(0.5f, tuneVolume);
+
+            EventDescription step = FmodEngine.GetEventDescription("event:/SFX/Step");
+            float[] StepVolumes()
+            {
+                step.getInstanceList(out EventInstance[] steps);
+                return steps.Select(i => { i.getVolume(out float volume); return volume; }).ToArray();
+            }
+            int played = StepVolumes().Length;
+            GameSettings.Instance.SFXVolumeSettings.Volume = 0.25f;
+            PlayerController.Instance.AddAutoPilotMove(Direction.East);
+            Assert.True(RunUntil(scenes, () => StepVolumes().Length > played, 60 * 2));
+            Assert.All(StepVolumes().Skip(played), volume => Assert.Equal(0.25f, volume));
+
+            played = StepVolumes().Length;
+            GameSettings.Instance.SFXVolumeSettings.IsEnabled = false;
+            PlayerController.Instance.AddAutoPilotMove(Direction.East);
+            Assert.True(RunUntil(scenes, () => StepVolumes().Length > played, 60 * 2));
+            Assert.All(StepVolumes().Skip(played), volume => Assert.Equal(0, volume));
         }
 
         [Fact]

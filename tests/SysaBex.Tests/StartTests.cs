@@ -2,15 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
-using System.Text;
 using System.Threading;
-using System.Xml.Linq;
 using Android.OS;
 using Android.Views;
 using FMOD.Studio;
-using GalraLin.XML;
 using Microsoft.Xna.Framework.Input;
 using Render.Ads;
 using Render.Scenes;
@@ -22,7 +20,7 @@ using Xunit;
 namespace SysaBex.Tests
 {
     /// <summary>
-    /// Starts the game once, as Android does, on a thread of its own; on the title screen it holds
+    /// Starts the game once, as Android does, on a thread of its own; on the title screen it taps
     /// Enter, and once the main menu shows it lets the tests act between the game's frames until
     /// they are done. Needs a display (xvfb-run).
     /// </summary>
@@ -45,6 +43,7 @@ namespace SysaBex.Tests
         {
             System.Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory().FullName);
             Stopwatch clock = Stopwatch.StartNew();
+            int ticks = 0;
 
             void Watch()
             {
@@ -60,7 +59,8 @@ namespace SysaBex.Tests
                     MainHandler.PostDelayed(_atMainMenu.Set, 1000);
                     return;
                 }
-                if (scene == SceneType.Title && clock.Elapsed.TotalSeconds > 1)
+                // Enter is tapped, one tick down and four up, so that no press outlasts the title.
+                if (scene == SceneType.Title && clock.Elapsed.TotalSeconds > 1 && ticks++ % 5 == 0)
                 {
                     HeldKeys.Add(Keys.Enter);
                 }
@@ -125,21 +125,6 @@ namespace SysaBex.Tests
 
     public class StartTests : IClassFixture<RunningGame>
     {
-        /// <summary>
-        /// Serves one bank with one tune, as the content loader serves a pack's bank.
-        /// </summary>
-        private class BankLoader : IXMLLoader
-        {
-            public XElement GetXMLAsset(string path) { return null; }
-            public XElement GetXMLFile(string path) { return null; }
-            public void SaveXMLFile(string path, XElement element) { }
-
-            public Stream GetResourceStream(string resourceName)
-            {
-                return resourceName == "Content/Banks/Focus.bank" ? new MemoryStream(Encoding.UTF8.GetBytes("event:/Music/FocusMusic\n")) : null;
-            }
-        }
-
         private readonly RunningGame _game;
 
         public StartTests(RunningGame game)
@@ -147,10 +132,28 @@ namespace SysaBex.Tests
             _game = game;
         }
 
+        /// <summary>
+        /// The instance of the main menu's tune, from the content's MainMenu bank.
+        /// </summary>
+        private static EventInstance MenuMusic()
+        {
+            FmodEngine.GetEventDescription("event:/Music/MainMenuMusic").getInstanceList(out EventInstance[] instances);
+            return instances.Single();
+        }
+
         [Fact]
-        public void StartShowsSplashThenTitleThenMainMenuOnAKey()
+        public void StartShowsSplashThenTitleThenMainMenuOnAKeyWithItsTune()
         {
             Assert.Equal(new[] { SceneType.Splash, SceneType.Title, SceneType.MainMenu }, _game.Scenes);
+            PLAYBACK_STATE state = PLAYBACK_STATE.STOPPED;
+            float volume = 0;
+            _game.RunOnGame(() =>
+            {
+                MenuMusic().getPlaybackState(out state);
+                MenuMusic().getVolume(out volume);
+            });
+            Assert.Equal(PLAYBACK_STATE.PLAYING, state);
+            Assert.True(volume > 0);
         }
 
         /// <summary>
@@ -165,10 +168,7 @@ namespace SysaBex.Tests
             ViewStates bannerShown = ViewStates.Gone, bannerWhilePaused = ViewStates.Visible;
             _game.RunOnGame(() =>
             {
-                FmodEngine.LoadBank("Focus", new BankLoader());
-                FmodEngine.GetTune("FocusMusic").PlayBody();
-                FmodEngine.GetEventDescription("event:/Music/FocusMusic").getInstanceList(out EventInstance[] instances);
-                music = instances[0];
+                music = MenuMusic();
                 // A menu shows, and the banner with it.
                 MenuShownStateChangedEventArgs.Raise(true, false);
                 banner = (View)typeof(AndroidAdController).GetField("_bannerFrame", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AdDisplayController.Instance.AdController);
