@@ -107,9 +107,9 @@ namespace Layout
             if (!IsEnabled || !IsVisible)
                 return;
 
-            // The mouse check uses its own flag, so a poke that started elsewhere cannot be handed
-            // to this button; the result is folded into isHandled afterwards.
-            bool prePoked = false;
+            // The mouse check uses its own flag, seeded with the incoming handled state; the
+            // result is folded into isHandled afterwards.
+            bool prePoked = isHandled;
             if (!_preventMouseCheck)
                 base.CheckMouse(ref prePoked, ref position);
 

@@ -200,6 +200,31 @@ namespace Layout.Tests
             slider.CheckMouse(ref isHandled, ref position);
         }
 
+        /// <summary>
+        /// A panel checks its children from the top one down; a poke that the top button took is
+        /// handled for the button beneath it.
+        /// </summary>
+        [Fact]
+        public void APokeClicksOnlyTheTopOfTwoOverlappingButtons()
+        {
+            Content.Display();
+            int lowerClicks = 0, upperClicks = 0;
+            var panel = new BasicPanel();
+            panel.AddChild(new Button("Lower") { Command = () => lowerClicks++ });
+            panel.AddChild(new Button("Upper") { Command = () => upperClicks++ });
+            panel.Measure();
+            panel.Arrange(new Rectangle(0, 0, 10, 10));
+
+            foreach (bool isPoking in new[] { true, false })
+            {
+                Content.Set(typeof(PokeStateHolder), "IsPoking", isPoking);
+                var position = new Point(5, 5);
+                bool isHandled = false;
+                panel.CheckMouse(ref isHandled, ref position);
+            }
+            Assert.Equal((0, 1), (lowerClicks, upperClicks));
+        }
+
         [Fact]
         public void RadioGroupKeepsOneChoice()
         {
