@@ -133,7 +133,7 @@ namespace Layout
         /// <param name="position"></param>
         public override void CheckMouse(ref bool isHandled, ref Point position)
         {
-            if (!IsClickable) return;
+            if (!IsClickable || !IsVisible) return;
 
             // Runs from last to first, so children drawn later, which sit on top, get the mouse
             // first. The index check guards against a handler removing children during the loop.
