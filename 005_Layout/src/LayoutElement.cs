@@ -272,6 +272,7 @@ namespace Layout
 				if (_width != value)
 				{
 					_width = value;
+					Invalidate();
 				}
 			}
 		}
@@ -288,6 +289,7 @@ namespace Layout
 				if (_height != value)
 				{
 					_height = value;
+					Invalidate();
 				}
 			}
 		}
