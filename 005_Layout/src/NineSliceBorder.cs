@@ -167,9 +167,9 @@ namespace Layout
             {
                 Content.Measure();
                 // When there is content this replaces any explicit Width and Height; e.g. content
-                // 50 wide, margin 4, thickness 8 gives 50 + 8 + 8 = 66.
-                width = Content.DestinationRectangle.Width + _minWidth + Content.Margin * 2;
-                height = Content.DestinationRectangle.Height + _minWidth + Content.Margin * 2;
+                // 50 wide, margin 4, thickness 8, no padding gives 50 + 8 + 16 = 74.
+                width = Content.DestinationRectangle.Width + _minWidth * 2 + Padding * 2 + Content.Margin * 2;
+                height = Content.DestinationRectangle.Height + _minWidth * 2 + Padding * 2 + Content.Margin * 2;
             }
 
             DestinationRectangle = new Rectangle(0, 0, width, height);
