@@ -26,6 +26,7 @@ namespace Layout
                     // The old paintable is released before the new one is stored; it is disposed
                     // only if this presenter created it.
                     UnloadPaintable();
+                    _disposePaintableOnUnload = false;
                     _paintable = value;
                     LoadPaintable();
                 }
