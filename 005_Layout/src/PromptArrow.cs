@@ -21,9 +21,9 @@ namespace Layout
         {
             base.Update(gameTime);
             
-            // Gravity is applied only while the base Position is to the right of zero; _position
+            // Gravity is applied while _position is at or left of zero; _position
             // itself only ever goes to zero or below.
-            if (this.Position.X > 0)
+            if (_position.X <= 0)
             {
                 _momentum += _gravity * (float)gameTime.ElapsedGameTime.TotalSeconds;
             }
