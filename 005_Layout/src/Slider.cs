@@ -75,7 +75,7 @@ namespace Layout
             base.Arrange( availableSpace );
 
             _thumbStart = DestinationRectangle.Left + _thumb.DestinationRectangle.Width / 2;
-            _thumbDistance = Width - _thumb.DestinationRectangle.Width;
+            _thumbDistance = DestinationRectangle.Width - _thumb.DestinationRectangle.Width;
 
             PositionThumb();
         }
@@ -125,8 +125,8 @@ namespace Layout
             if ( Increment != 0 )
             {
                 var numberOfStops    = ( MaxValue - MinValue ) / Increment;
-                var distancePerClick = _thumbDistance / numberOfStops;
-                var numberOfClicks   = xPos / distancePerClick;
+                var distancePerClick = (double)_thumbDistance / numberOfStops;
+                var numberOfClicks   = (int)( xPos / distancePerClick );
 
                 if ( xPos % distancePerClick >= distancePerClick / 2 )
                 {
