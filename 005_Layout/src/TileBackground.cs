@@ -158,6 +158,7 @@ namespace Layout
 
       // The tiles are drawn once per Arrange into this target; Draw only moves the source window
       // over it.
+      RenderTarget?.Dispose();
       RenderTarget = new RenderTarget2D(RenderUtilities.GraphicsDevice, renderWidth, renderHeight);
       RenderUtilities.GraphicsDevice.SetRenderTarget(RenderTarget);
       RenderUtilities.SpriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp);
@@ -247,6 +248,12 @@ namespace Layout
       {
         TilePaintable.Dispose();
         TilePaintable = null;
+      }
+
+      if (disposing && RenderTarget != null)
+      {
+        RenderTarget.Dispose();
+        RenderTarget = null;
       }
 
       base.Dispose(disposing);
