@@ -46,6 +46,8 @@ namespace Layout
     {
       int width = 0;
       int height = 0;
+      _cellWidth = 0;
+      _cellHeight = 0;
 
       if (Children.Count > 0)
       {
