@@ -91,7 +91,8 @@ namespace TalteroAudio
                     SoundEffectInstance newInstance = _originalSounds.GetRandom().CreateInstance();
                     newInstance.Volume = _volumeSettings.Volume * VolumeMultiplier;
                     _soundEffectList.Add(newInstance);
-                    _multipleAvailableList.Add(newInstance);
+                    _multipleUnavailableList.Add(newInstance);
+                    newInstance.Play();
                 }
                 else
                 {
