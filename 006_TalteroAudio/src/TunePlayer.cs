@@ -122,6 +122,8 @@ namespace TalteroAudio
             }
             else if (_musicKind == e.MusicKind)
             {
+                // Restores full volume after an earlier fade.
+                VolumeMultiplier = 1;
                 // The same kind restarts only on an explicit Reset or when stopped.
                 if (e.Reset || !IsPlaying)
                 {

@@ -112,6 +112,10 @@ namespace TalteroAudio.Tests
             Assert.Equal(0.5f, VolumeOf(level), 3);
             _player.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.6)));
             Assert.Equal(0f, VolumeOf(level));
+
+            // Cueing the same kind again, as an undo in a level does, brings the tune back.
+            MusicCueRequest.Raise(MusicKind.Level, false);
+            Assert.Equal(1f, VolumeOf(level));
         }
 
         [Fact]
