@@ -108,6 +108,10 @@ namespace Render.Actors
                 {
                     VisualManager.Loaded -= VisualManager_Loaded;
                 }
+                if (Tongue != null && Tongue.VisualManager != null)
+                {
+                    Tongue.VisualManager.AnimationEnded -= GribTongue_AnimationEnded;
+                }
                 if (Grib != null)
                 {
                     Grib.Grabbed -= Grib_Grabbed;
