@@ -6,6 +6,7 @@ using TalteroAudio.FmodEngine;
 using Render.Read;
 using Render.Scenes;
 using System;
+using System.Collections.Generic;
 using System.Xml.Linq;
 using VisualCore;
 using VisualCore.Definitions;
@@ -24,6 +25,8 @@ namespace Render
 
         private VeltatiaXMLReader _reader = new VeltatiaXMLReader();
 
+        private readonly HashSet<string> _loading = new HashSet<string>();
+
         public ContentLoader(IXMLLoader xmlLoader)
         {
             _loader = xmlLoader;
@@ -41,19 +44,26 @@ namespace Render
         {
             // Stops a pack from being loaded twice, including one reached again through
             // LinkedProjects.
-            if(ContentLibrary.IsLoaded(resourcePackName))
+            if(ContentLibrary.IsLoaded(resourcePackName) || !_loading.Add(resourcePackName))
             {
                 return;
             }
 
-            if(loadMusic)
+            try
             {
-                // Linked packs always load their bank, whatever this flag says.
-                FmodEngine.LoadBank(resourcePackName, _loader);
+                if(loadMusic)
+                {
+                    // Linked packs always load their bank, whatever this flag says.
+                    FmodEngine.LoadBank(resourcePackName, _loader);
+                }
+                // Pack "Forest" in environment "Desktop" reads
+                // "Content/Forest/Exports/Desktop/Forest/Definition.xml".
+                LoadResources(resourcePackName, resourcePackName + "/Exports/" + RenderUtilities.CurrentEnvironment.Name + "/" + resourcePackName);
             }
-            // Pack "Forest" in environment "Desktop" reads
-            // "Content/Forest/Exports/Desktop/Forest/Definition.xml".
-            LoadResources(resourcePackName, resourcePackName + "/Exports/" + RenderUtilities.CurrentEnvironment.Name + "/" + resourcePackName);
+            finally
+            {
+                _loading.Remove(resourcePackName);
+            }
         }
 
         public void Unload(string resourcePackName)
