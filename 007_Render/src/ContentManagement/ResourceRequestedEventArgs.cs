@@ -26,8 +26,9 @@ namespace Render.ContentManagement
         public static T Raise<T>(string name)
         {
             Instance.Name = name;
+            Instance.Resource = null;
             EventAggregator.Publish(Instance);
-            // Resource is never cleared, so a stale value from an earlier request can be returned.
+            // Resource is cleared before publishing, so only a value set for this request is returned.
             if (Instance.Resource is T)
                 return (T)Instance.Resource;
 
