@@ -67,6 +67,7 @@ namespace Render.IOControllers
         protected override void Dispose(bool disposing)
         {
             PokeStateHolder.IsPokingChanged -= TouchStateHolder_IsPokingChanged;
+            base.Dispose(disposing);
         }
     }
 }
