@@ -385,7 +385,7 @@ namespace Render.Scenes
 
                     //if the sprite effects is flipped, move the source rect down.
                     if (paintableObject.WarpingOptions.SpriteEffects == SpriteEffects.FlipVertically)
-                        sourRect.Offset(0, sourRect.Height);
+                        sourRect.Offset(0, uncap);
                 }
             }
 
