@@ -93,8 +93,15 @@ namespace Render.Tests
             Assert.All(group.Levels, l => Assert.Equal(LevelState.Complete, l.LevelState));
             Assert.All(group.BonusLevels, l => Assert.Equal(LevelState.Available, l.LevelState));
 
+            // The next start has the next group's first level, and only that one, open.
+            var reloaded = new LevelGroupCollection(loader);
+            reloaded.Load();
+            Assert.Equal(LevelState.Available, reloaded.LevelGroups[1].Levels[0].LevelState);
+            Assert.Equal(LevelState.Locked, reloaded.LevelGroups[1].Levels[1].LevelState);
+
             menu.Dispose();
             levels.Dispose();
+            reloaded.Dispose();
         }
     }
 }

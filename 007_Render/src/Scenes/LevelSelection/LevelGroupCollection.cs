@@ -193,7 +193,7 @@ namespace Render.Scenes.LevelSelection
                 LastUnlockedGroupIndex = level.GroupIndex;
                 LastUnlockedLevelIndex = level.LevelIndex;
             }
-            else if(level.LevelIndex > LastUnlockedLevelIndex)
+            else if(level.GroupIndex == LastUnlockedGroupIndex && level.LevelIndex > LastUnlockedLevelIndex)
             {
                 LastUnlockedLevelIndex = level.LevelIndex;
             }
