@@ -64,7 +64,7 @@ namespace Render.Scenes.Transitions
             if (TimeRemaining > TimeSpan.Zero)
             {
                 TimeRemaining -= gameTime.ElapsedGameTime;
-                if (TimeRemaining < TimeSpan.Zero)
+                if (TimeRemaining <= TimeSpan.Zero)
                 {
                     TimeRemaining = TimeSpan.Zero;
                     IsStarted = false;
