@@ -268,7 +268,7 @@ namespace Render.Scenes.UIs
         // The undo and Wark buttons use the negated X of the reset button, so they mirror it from
         // the right edge. With SceneWidth 800 at the halfway point, reset sits at X -400 while
         // undo sits at X +400, and both reach 0 together.
-        this.UndoButton.Translation = new Point(- _flyoutPointToPoint.CurrentLocation.X, 0);
+        this.UndoButton.Translation = new Point(- _flyoutPointToPoint.CurrentLocation.X, RenderUtilities.CurrentEnvironment.YClipped);
 
         if (WarkButton != null)
           WarkButton.Translation = new Point(- _flyoutPointToPoint.CurrentLocation.X, 0);
