@@ -66,6 +66,7 @@ namespace Render.Scenes.VictoryScenes
                 {
                     _timeTilExplosionsStart = TimeSpan.Zero;
                     _timeTilNextExplosion = _timeBetweenExplosions;
+                    _timeTilFade = TimeSpan.FromSeconds(7);
                     // Explodeables come from the paintables, while guards and players come from
                     // the level elements. Each set is captured only once, so anything added later
                     // is never exploded or scripted.
@@ -98,7 +99,7 @@ namespace Render.Scenes.VictoryScenes
             }
 
             // An empty level still has to reach the fade. If there are no explodeables, this
-            // branch is skipped, but _timeTilFade is then still zero, so no fade ever starts.
+            // branch is skipped, and the fade delay set when the opening wait ended counts down.
             if (_explodeables.Count > 0)
             {
                 if (_timeTilNextExplosion > TimeSpan.Zero)
