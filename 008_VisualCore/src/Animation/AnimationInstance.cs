@@ -198,7 +198,7 @@ namespace VisualCore.Animation
                     CurrentFrame = Definition.Frames.First();
                     // The loop carries the overshoot into the new pass rather than restarting at
                     // zero.
-                    CurrentAnimationTime = timeSpan - (CurrentAnimationTime - Definition.AnimationLength);
+                    CurrentAnimationTime = CurrentAnimationTime - Definition.AnimationLength;
                     if (CurrentFrame.EventResponses.Count > 0)
                     {
                         RaiseEventResponse(CurrentFrame, context);
