@@ -20,9 +20,9 @@ namespace VisualCore.Animation
             FlowType = flowType;
             foreach (FlowInformation flowInformation in flowMap.Values)
             {
-                // Each flow uses a 2 by 2 frame grid at its own tile location, so the per-frame
-                // duration sets the whole length.
-                FlowAnimationDefinition definition = new FlowAnimationDefinition(FlowType, _sourceFrame.AnimationFrameSource, sourceFrame.DurationPerFrame, 2, 2, new Point(flowInformation.X, flowInformation.Y), sourceFrame.Behavior, flowInformation.Rotation, flowInformation.HasTransparentPixels, flowInformation.Hashcode);
+                // Each flow uses a 2 by 2 frame grid at its own tile location, so the whole length
+                // is the per-frame duration times the frame count.
+                FlowAnimationDefinition definition = new FlowAnimationDefinition(FlowType, _sourceFrame.AnimationFrameSource, sourceFrame.DurationPerFrame * (2 * 2), 2, 2, new Point(flowInformation.X, flowInformation.Y), sourceFrame.Behavior, flowInformation.Rotation, flowInformation.HasTransparentPixels, flowInformation.Hashcode);
                 Add(flowInformation.Hashcode, definition);
             }
         }
