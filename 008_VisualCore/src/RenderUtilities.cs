@@ -152,8 +152,8 @@ namespace VisualCore
 
         public static Point GetCenterPoint(Rectangle rectangle)
         {
-            return new Point(rectangle.Right - rectangle.Left - rectangle.Width / 2,
-                rectangle.Bottom - rectangle.Top - rectangle.Height / 2);
+            return new Point(rectangle.Right - rectangle.Width / 2,
+                rectangle.Bottom - rectangle.Height / 2);
         }
 
         /// <summary>
