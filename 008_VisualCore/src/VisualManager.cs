@@ -57,8 +57,15 @@ namespace VisualCore
         {
             // Requires the other manager to have a current animation; this one is placed at the
             // same time in that definition.
+            if (CurrentAnimation != null)
+            {
+                CurrentAnimation.Changed -= CurrentAnimation_Changed;
+                CurrentAnimation.Ended -= CurrentAnimation_Ended;
+            }
             CurrentAnimation = other.CurrentAnimation.Definition.GetInstance();
             CurrentAnimation.SetToTime(other.CurrentAnimation.CurrentAnimationTime);
+            CurrentAnimation.Changed += CurrentAnimation_Changed;
+            CurrentAnimation.Ended += CurrentAnimation_Ended;
             AnimationChanged?.Invoke(this, EventArgs.Empty);
         }
 
