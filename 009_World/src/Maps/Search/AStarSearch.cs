@@ -17,6 +17,7 @@ namespace World.Maps.Search
         
         private PriorityQueue<SearchNode> _openList = new PriorityQueue<SearchNode>();
         private List<SearchNode> _closedList = new List<SearchNode>();
+        private HashSet<SearchNode> _openSet = new HashSet<SearchNode>();
 
         public AStarSearch(Level level) : base(level)
         {
@@ -45,6 +46,7 @@ namespace World.Maps.Search
             _endMapLocation = endMapLocation;
             _closedList.Clear();
             _openList.Clear();
+            _openSet.Clear();
 
             SearchNode startNode = _searchArray[startMapLocation.X, startMapLocation.Y];
             _closedList.Add(startNode);
@@ -113,13 +115,19 @@ namespace World.Maps.Search
             }
 
             SearchNode newNode = _searchArray[newNodeMapLoaction.X, newNodeMapLoaction.Y];
-            // Open nodes are not checked, so a node may be re-queued with a new parent; the queue
-            // keeps both entries.
             if (_closedList.Contains(newNode) || !isPassable(Level[newNode.MapLocation]))
             {
                 return;
             }
 
+            // A node already open takes a later parent only when that gives a shorter route; the
+            // queue then keeps both entries.
+            if (_openSet.Contains(newNode) && newNode.CostFromStart <= parentNode.CostFromStart + 1)
+            {
+                return;
+            }
+
+            _openSet.Add(newNode);
             newNode.Update(parentNode, _endMapLocation);
             _openList.Enqueue(newNode);
         }
