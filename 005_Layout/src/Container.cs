@@ -86,6 +86,7 @@ namespace Layout
         public override void CheckMouse(ref bool isHandled, ref Point position)
         {
             // Only the child is tested; the container itself never takes mouse input.
+            if (!IsVisible) return;
             Child?.CheckMouse(ref isHandled, ref position);   
         }
 

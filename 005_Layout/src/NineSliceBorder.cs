@@ -220,6 +220,7 @@ namespace Layout
         public override void CheckMouse(ref bool isHandled, ref Point position)
         {
             // Only the content gets the mouse; the frame itself never handles it.
+            if (!IsVisible) return;
             Content?.CheckMouse(ref isHandled, ref position);
         }
         
