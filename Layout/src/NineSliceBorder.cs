@@ -15,7 +15,7 @@ namespace Layout
     public class NineSliceBorder : ContentPresenter
     {
         private List<BasicPaintable> _backgroundPaintables;
-        private int _minWidth;
+        private int _borderThickness;
 
         public Color? Tint
         {
@@ -44,7 +44,7 @@ namespace Layout
 
             // Index 8 is taken as the slice whose width sets the border thickness; this depends on
             // the order of DirectionUtilities.Directions.
-            _minWidth = _backgroundPaintables[8].Width;
+            _borderThickness = _backgroundPaintables[8].Width;
         }
 
         public override void Arrange(Rectangle availableSpace)
@@ -62,7 +62,7 @@ namespace Layout
                     var destinationRectangle = availableSpace;
                     // Inset by the border thickness on every side, e.g. 100x60 with thickness 8
                     // gives an 84x44 centre at (8,8).
-                    destinationRectangle.Inflate(-_minWidth, -_minWidth);
+                    destinationRectangle.Inflate(-_borderThickness, -_borderThickness);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
                 else if (cueDirection == Direction.North)
@@ -71,14 +71,14 @@ namespace Layout
                     var destinationRectangle = availableSpace;
                     // Trims a thickness off each end so the edge runs between the two corners,
                     // then fixes its height to one thickness.
-                    destinationRectangle.Inflate(-_minWidth, 0);
-                    destinationRectangle = new Rectangle(destinationRectangle.X, destinationRectangle.Y, destinationRectangle.Width, _minWidth);
+                    destinationRectangle.Inflate(-_borderThickness, 0);
+                    destinationRectangle = new Rectangle(destinationRectangle.X, destinationRectangle.Y, destinationRectangle.Width, _borderThickness);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
                 else if (cueDirection == Direction.Northeast)
                 {
                     // Top right corner.
-                    var destinationRectangle = new Rectangle(availableSpace.Right - _minWidth, availableSpace.Top, _minWidth, _minWidth);
+                    var destinationRectangle = new Rectangle(availableSpace.Right - _borderThickness, availableSpace.Top, _borderThickness, _borderThickness);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
                 else if (cueDirection == Direction.East)
@@ -87,42 +87,42 @@ namespace Layout
                     var destinationRectangle = availableSpace;
                     // Trims top and bottom so the side edge sits between the corners; its X is
                     // then pinned to the right edge.
-                    destinationRectangle.Inflate(0, -_minWidth);
-                    destinationRectangle = new Rectangle(availableSpace.Right - _minWidth, destinationRectangle.Y, _minWidth, destinationRectangle.Height);
+                    destinationRectangle.Inflate(0, -_borderThickness);
+                    destinationRectangle = new Rectangle(availableSpace.Right - _borderThickness, destinationRectangle.Y, _borderThickness, destinationRectangle.Height);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
                 else if (cueDirection == Direction.Southeast)
                 {
                     // Bottom right corener.
-                    var destinationRectangle = new Rectangle(availableSpace.Right - _minWidth, availableSpace.Bottom - _minWidth, _minWidth, _minWidth);
+                    var destinationRectangle = new Rectangle(availableSpace.Right - _borderThickness, availableSpace.Bottom - _borderThickness, _borderThickness, _borderThickness);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
                 else if (cueDirection == Direction.South)
                 {
                     // Stretch horizontally along bottom.
                     var destinationRectangle = availableSpace;
-                    destinationRectangle.Inflate(-_minWidth, 0);
-                    destinationRectangle = new Rectangle(destinationRectangle.X, availableSpace.Bottom - _minWidth, destinationRectangle.Width, _minWidth);
+                    destinationRectangle.Inflate(-_borderThickness, 0);
+                    destinationRectangle = new Rectangle(destinationRectangle.X, availableSpace.Bottom - _borderThickness, destinationRectangle.Width, _borderThickness);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
                 else if (cueDirection == Direction.Southwest)
                 {
                     // Bottom left corner.
-                    var destinationRectangle = new Rectangle(availableSpace.Left, availableSpace.Bottom - _minWidth, _minWidth, _minWidth);
+                    var destinationRectangle = new Rectangle(availableSpace.Left, availableSpace.Bottom - _borderThickness, _borderThickness, _borderThickness);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
                 else if (cueDirection == Direction.West)
                 {
                     // Stretch vertically down left side.
                     var destinationRectangle = availableSpace;
-                    destinationRectangle.Inflate(0, -_minWidth);
-                    destinationRectangle = new Rectangle(availableSpace.Left, destinationRectangle.Y, _minWidth, destinationRectangle.Height);
+                    destinationRectangle.Inflate(0, -_borderThickness);
+                    destinationRectangle = new Rectangle(availableSpace.Left, destinationRectangle.Y, _borderThickness, destinationRectangle.Height);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
                 else if (cueDirection == Direction.Northwest)
                 {
                     // Top left corner.
-                    var destinationRectangle = new Rectangle(availableSpace.Left, availableSpace.Top, _minWidth, _minWidth);
+                    var destinationRectangle = new Rectangle(availableSpace.Left, availableSpace.Top, _borderThickness, _borderThickness);
                     _backgroundPaintables[i].DestinationRectangle = destinationRectangle;
                 }
             }
@@ -151,7 +151,7 @@ namespace Layout
             }
             else
             {
-                width = _minWidth * 2;
+                width = _borderThickness * 2;
             }
 
             if (Height != int.MinValue)
@@ -160,7 +160,7 @@ namespace Layout
             }
             else
             {
-                height = _minWidth * 2;
+                height = _borderThickness * 2;
             }
 
             if (Content != null)
@@ -168,8 +168,8 @@ namespace Layout
                 Content.Measure();
                 // When there is content this replaces any explicit Width and Height; e.g. content
                 // 50 wide, margin 4, thickness 8, no padding gives 50 + 8 + 16 = 74.
-                width = Content.DestinationRectangle.Width + _minWidth * 2 + Padding * 2 + Content.Margin * 2;
-                height = Content.DestinationRectangle.Height + _minWidth * 2 + Padding * 2 + Content.Margin * 2;
+                width = Content.DestinationRectangle.Width + _borderThickness * 2 + Padding * 2 + Content.Margin * 2;
+                height = Content.DestinationRectangle.Height + _borderThickness * 2 + Padding * 2 + Content.Margin * 2;
             }
 
             DestinationRectangle = new Rectangle(0, 0, width, height);

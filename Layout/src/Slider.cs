@@ -152,13 +152,13 @@ namespace Layout
             // range is never divided by.
             if ( MinValue != 0 || MaxValue != 0 )
             {
-                var max   = Math.Abs( MaxValue - MinValue );
-                var min   = Math.Abs( MaxValue - Value );
+                var range           = Math.Abs( MaxValue - MinValue );
+                var distanceFromMax = Math.Abs( MaxValue - Value );
                 // Fraction of the range covered. For example, range 0–100 with Value 25 gives 1 −
                 // 75/100 = 0.25, so a 200 px travel puts the thumb 50 px in.
-                var value = 1.0 - ( min / (double)max );
+                var fraction        = 1.0 - ( distanceFromMax / (double)range );
 
-                offset = (int)( _thumbDistance * value );
+                offset = (int)( _thumbDistance * fraction );
             }
 
             _thumb.Measure();

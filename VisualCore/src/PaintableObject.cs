@@ -80,7 +80,7 @@ namespace VisualCore
             this.WarpingOptions = new WarpingOptions();
 
             // Respond to animation changes
-            this.VisualManager.AnimationChanged += AnimationManager_AnimationChanged;
+            this.VisualManager.AnimationChanged += VisualManager_AnimationChanged;
         }
 
         #endregion
@@ -493,7 +493,7 @@ namespace VisualCore
 
         #region Event Handlers
 
-        private void AnimationManager_AnimationChanged(object sender, EventArgs e)
+        private void VisualManager_AnimationChanged(object sender, EventArgs e)
         {
             // The flip follows each new animation's source, then the rectangle is rebuilt for the
             // new frame.
@@ -514,7 +514,7 @@ namespace VisualCore
                 {
                     // Unsubscribes so the visual manager no longer holds this object through the
                     // handler.
-                    this.VisualManager.AnimationChanged -= AnimationManager_AnimationChanged;
+                    this.VisualManager.AnimationChanged -= VisualManager_AnimationChanged;
                 }
             }
 

@@ -7,7 +7,7 @@ namespace VisualCore.Random
 {
     public class RandomTile : RangedRandom<int>
     {
-        bool _niggle;
+        bool _isEvenWidth;
         Level _level;
         int _halfUpperBound;
 
@@ -22,7 +22,7 @@ namespace VisualCore.Random
             // On even-width levels, parity of the index alternates per row.
             if (level.SizeX % 2 == 0)
             {
-                _niggle = true;
+                _isEvenWidth = true;
             }
         }
 
@@ -42,7 +42,7 @@ namespace VisualCore.Random
             {
                 // Draws an odd index; on odd rows of an even-width level it is shifted by one.
                 int Value = RandomUtilities.Random.Next(_halfUpperBound) * 2 + 1;
-                if (_niggle && (Value / _level.SizeX) % 2 != 0)
+                if (_isEvenWidth && (Value / _level.SizeX) % 2 != 0)
                 {
                     Value++;
                 }
@@ -51,7 +51,7 @@ namespace VisualCore.Random
             else
             {
                 int Value = RandomUtilities.Random.Next(_halfUpperBound) * 2;
-                if (_niggle && (Value / _level.SizeX) % 2 != 0)
+                if (_isEvenWidth && (Value / _level.SizeX) % 2 != 0)
                 {
                     Value--;
                 }
