@@ -550,8 +550,8 @@ namespace World.Elements
             if (IsMoving)
                 return false; // already moving
 
-            Point toLevel = MapLocation + DirectionXNAInterop.PointFromDirection(direction);
-            return CouldMove(direction, toLevel, pusher, grabber, movementType);
+            Point toLocation = MapLocation + DirectionXNAInterop.PointFromDirection(direction);
+            return CouldMove(direction, toLocation, pusher, grabber, movementType);
         }
 
         /// <summary>
@@ -571,8 +571,8 @@ namespace World.Elements
             if (IsMoving || !IsPushable)
                 return Direction.None; // don't let things that aren't pushable push things
 
-            Point toLevel = MapLocation + DirectionXNAInterop.PointFromDirection(direction);
-            if (!Level.IsPlayableLocation(toLevel))
+            Point toLocation = MapLocation + DirectionXNAInterop.PointFromDirection(direction);
+            if (!Level.IsPlayableLocation(toLocation))
                 return Direction.None; // can't escape the level!
 
             if (!CanMove(direction, pushingElement, grabber))

@@ -31,7 +31,7 @@ namespace World.Maps
         /// <summary>
         /// Three seconds pass between a loss and the automatic undo of the last move.
         /// </summary>
-        public static TimeSpan ResetAfterLossTime { get; } = new TimeSpan(0, 0, 3);
+        public static TimeSpan UndoAfterLossTime { get; } = new TimeSpan(0, 0, 3);
         public LevelGoal LevelGoal { get; private set; }
 
         private ElementFactory _elementFactory;
@@ -394,7 +394,7 @@ namespace World.Maps
             if (objective != null)
             {
                 _objectives.Add(objective);
-                objective.ObjectiveStatusChanged += Objective_IsCompleteChanged;
+                objective.ObjectiveStatusChanged += Objective_ObjectiveStatusChanged;
             }
             IPowerSource powerSource = element as IPowerSource;
             if (powerSource != null)
@@ -407,7 +407,7 @@ namespace World.Maps
         /// Status goes back to Incomplete on every change and is then recomputed. Once the level is
         /// completed, later changes are ignored.
         /// </summary>
-        private void Objective_IsCompleteChanged(object sender, EventArgs e)
+        private void Objective_ObjectiveStatusChanged(object sender, EventArgs e)
         {
             if (IsLevelCompleted)
                 return;
@@ -417,7 +417,7 @@ namespace World.Maps
             if (_objectives.Any(t=>t.ObjectiveStatus == ObjectiveStatus.Failed))
             {
                 ObjectivesStatus=ObjectiveStatus.Failed;
-                UndoAfterLossTimeRemaining=ResetAfterLossTime;
+                UndoAfterLossTimeRemaining=UndoAfterLossTime;
             }
             else if (Players.Any(t=>t.IsDestroyed))
             {
@@ -441,7 +441,7 @@ namespace World.Maps
         private void PlayerDestroyed(PlayerDestroyedEventArgs e)
         {
             if (e.Reason != DestroyReason.CleanUp)
-                UndoAfterLossTimeRemaining=ResetAfterLossTime;
+                UndoAfterLossTimeRemaining=UndoAfterLossTime;
         }
 
         private void Element_Destroyed(object sender, DestroyedEventArgs e)
@@ -496,7 +496,7 @@ namespace World.Maps
                 {
                     for (int i = 0; i < _objectives.Count; i++)
                     {
-                        _objectives[i].ObjectiveStatusChanged-=Objective_IsCompleteChanged;
+                        _objectives[i].ObjectiveStatusChanged-=Objective_ObjectiveStatusChanged;
                     }
                     _objectives.Clear();
                 }

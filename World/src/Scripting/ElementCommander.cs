@@ -52,9 +52,9 @@ namespace World.Scripting
             Add(new ScriptedCommand(TimeSpan.Zero, direction, CommandKind.Move, action));
         }
 
-        public void Add(ScriptedCommand timedMove)
+        public void Add(ScriptedCommand command)
         {
-            _commands.Enqueue(timedMove);
+            _commands.Enqueue(command);
             // The delay is loaded only for a new head. Later commands get theirs when they reach
             // the front.
             if (_commands.Count == 1)

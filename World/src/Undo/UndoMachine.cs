@@ -95,17 +95,17 @@ namespace World.Undo
         /// </summary>
         internal static UndoStateRecycler<T> GetUndoStateRecycler<T>()
         {
-            object temp;
+            object existing;
             UndoStateRecycler<T> recycler;
 
-            if (!_recyclers.TryGetValue(typeof(T), out temp))
+            if (!_recyclers.TryGetValue(typeof(T), out existing))
             {
                 recycler = new UndoStateRecycler<T>();
                 _recyclers.Add(typeof(T), recycler);
             }
             else
             {
-                recycler = temp as UndoStateRecycler<T>;
+                recycler = existing as UndoStateRecycler<T>;
             }
 
             return recycler;

@@ -131,15 +131,15 @@ namespace World.Elements.Enemies
 
         private void SetInterestedTiles()
         {
-            Level[MapLocation].TileUpdated += PowerButton_TileUpdated;
+            Level[MapLocation].TileUpdated += ButtonBase_TileUpdated;
         }
 
         private void ClearInterestedTiles()
         {
-            Level[MapLocation].TileUpdated -= PowerButton_TileUpdated;
+            Level[MapLocation].TileUpdated -= ButtonBase_TileUpdated;
         }
 
-        private void PowerButton_TileUpdated(object sender, EventArgs e)
+        private void ButtonBase_TileUpdated(object sender, EventArgs e)
         {
             CheckPowerState();
         }

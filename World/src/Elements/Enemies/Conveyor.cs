@@ -79,7 +79,7 @@ namespace World.Elements.Enemies
             for (int i = 0; i < _interestedTiles.Count; i++)
             {
                 _interestedTiles[i].PrioritizedElementFinishedMovingToTile.Add(
-                    Tile_TileUpdated, (int)Category);
+                    Tile_ElementFinishedMovingToTile, (int)Category);
             }
             CheckIfPlayerIsBlockedByABlockTheyCouldPush();
         }
@@ -89,7 +89,7 @@ namespace World.Elements.Enemies
             for (int i = 0; i < _interestedTiles.Count; i++)
             {
                 _interestedTiles[i].PrioritizedElementFinishedMovingToTile.Remove(
-                    Tile_TileUpdated);
+                    Tile_ElementFinishedMovingToTile);
             }
             _interestedTiles.Clear();
         }
@@ -143,7 +143,7 @@ namespace World.Elements.Enemies
                     {
                         _interestedTiles.Add(Level[frontLocation]);
                         _interestedTiles.Last().PrioritizedElementFinishedMovingToTile
-                            .Add(Tile_TileUpdated,(int)Category);
+                            .Add(Tile_ElementFinishedMovingToTile,(int)Category);
                     }
                 }
             }
@@ -163,7 +163,7 @@ namespace World.Elements.Enemies
             TryPush();
         }
 
-        private void Tile_TileUpdated(object sender, System.EventArgs e)
+        private void Tile_ElementFinishedMovingToTile(object sender, System.EventArgs e)
         {
             TryPush();
         }

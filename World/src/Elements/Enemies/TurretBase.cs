@@ -103,10 +103,10 @@ namespace World.Elements.Enemies
             if (Level.IsLevelCompleted || !IsAIEnabled) return;
             if (AttemptToMove && !IsMoving && IsIdle)
             {
-                int minDistance;
+                int stepsTaken;
                 // Facing is passed in so the search can continue the current heading, giving the
                 // back-and-forth patrol.
-                var direction = Level.BackAndForthSearch.GetDirection(MapLocation, MapLocation, IsPassable, Facing, out minDistance);
+                var direction = Level.BackAndForthSearch.GetDirection(MapLocation, MapLocation, IsPassable, Facing, out stepsTaken);
                 Facing = direction;
                 if (direction == Direction.None)
                 {
@@ -141,11 +141,11 @@ namespace World.Elements.Enemies
             for (int i = 0; i < Level.Players.Count; i++)
             {
                 Level.Players[i].MovingStarted += Player_MovingStarted;
-                Level.Players[i].Moved += Player_MovingFinished;
+                Level.Players[i].Moved += Player_Moved;
             }
         }
 
-        private void Player_MovingFinished(object sender, EventArgs e)
+        private void Player_Moved(object sender, EventArgs e)
         {
             EvaluateTarget();
         }
@@ -330,7 +330,7 @@ namespace World.Elements.Enemies
                     for (int i = 0; i < Level.Players.Count; i++)
                     {
                         Level.Players[i].MovingStarted -= Player_MovingStarted;
-                        Level.Players[i].Moved -= Player_MovingFinished;
+                        Level.Players[i].Moved -= Player_Moved;
                     }
                 }
                 if (TurretTargetRegions != null)
