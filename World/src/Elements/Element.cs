@@ -787,7 +787,7 @@ namespace World.Elements
         /// </summary>
         private void FindMovementRatio()
         {
-            CurrentMovementRatio = DirectionXNAInterop.VectorFromDirection((float)(MoveTime.Ticks - TimeTilMovementComplete.Ticks) / (float)MoveTime.Ticks, DirectionMoving);
+            CurrentMovementRatio = DirectionXNAInterop.VectorFromDirection((float)(MoveTime.Ticks - TimeTilMovementComplete.Ticks) / MoveTime.Ticks, DirectionMoving);
         }
 
         private void UndoStateManager_UndoStateAddRequested(object sender, EventArgs e)

@@ -38,9 +38,7 @@ namespace World.Elements
             }
             else if (elementMarker.Kind == GameObjectKind.Veltatia)
             {
-                // Veltatia markers are cast to MapMarker to read the character name, so a Veltatia marker
-                // that is not a MapMarker throws InvalidCastException.
-                return new Veltatia(PlayerController, PlayerCharacterUtilities.GetPlayerCharacterFromName(((MapMarker)elementMarker).Name));
+                return new Veltatia(PlayerController, PlayerCharacterUtilities.GetPlayerCharacterFromName(elementMarker.Name));
             }
             else if (elementMarker.Kind == GameObjectKind.Egg)
             {

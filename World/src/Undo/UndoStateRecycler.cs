@@ -43,9 +43,7 @@ namespace World.Undo
         /// <param name="e"></param>
         void UndoState_Expired(object sender, EventArgs e)
         {
-            UndoState<T> state = sender as UndoState<T>;
-
-            _recycledStates.Push(state);
+            _recycledStates.Push(sender as UndoState<T>);
         }
 
         #region IDisposable implementation

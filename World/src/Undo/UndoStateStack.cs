@@ -45,8 +45,7 @@ namespace World.Undo
             // returns the oldest value.
             while(undoStep < _undoStates.Peek().UndoStep && _undoStates.Count > 1)
             {
-                var undoState  = _undoStates.Pop();
-                undoState.Expire();
+                _undoStates.Pop().Expire();
             }
 
             return _undoStates.Peek().Value;
@@ -71,8 +70,7 @@ namespace World.Undo
         {
             while(_undoStates.Count > 0)
             {
-                var undoState = _undoStates.Pop();
-                undoState.Expire();
+                _undoStates.Pop().Expire();
             }
         }
 

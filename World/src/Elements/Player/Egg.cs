@@ -180,7 +180,7 @@ namespace World.Elements.Player
                         Hatched(this, EventArgs.Empty);
 
                     // Doing this to natively update the visual state of the tile, no greater reason for it being here
-                    Level.Tiles[(int)MapLocation.X, (int)MapLocation.Y].UpdateTileStates(false);
+                    Level.Tiles[MapLocation.X, MapLocation.Y].UpdateTileStates(false);
 
                     // Hatching raises the level alarm.
                     Level.RaiseAlarm();

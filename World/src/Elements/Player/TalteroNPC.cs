@@ -88,8 +88,7 @@ namespace World.Elements.Player
             }
 
             // A move from (3,5) to (3,2) gives (0,-3) relative to an NPC at (3,5), so it faces Up.
-            Point displacement = e.MovedToTile.MapLocation - MapLocation;
-            FacePoint(displacement);
+            FacePoint(e.MovedToTile.MapLocation - MapLocation);
         }
 
         #endregion
