@@ -15,10 +15,10 @@ namespace Render.Actors
         public AlarmButton AlarmButton { get; private set; }
         ParticleKiller _particleKiller = new ParticleKiller();
 
-        public AlarmButtonActor(AlarmButton powerButton)
-            : base(powerButton, "AlarmButton")
+        public AlarmButtonActor(AlarmButton alarmButton)
+            : base(alarmButton, "AlarmButton")
         {
-            AlarmButton = powerButton;
+            AlarmButton = alarmButton;
             AlarmButton.AlarmRaised += AlarmButton_AlarmRaised;
         }
 

@@ -23,7 +23,7 @@ namespace Render.Actors
             ButtonBase = buttonBase;
             IsFlat = true;
 
-            ButtonBase.IsPoweredChanged += PowerButton_IsPoweredChanged;
+            ButtonBase.IsPoweredChanged += ButtonBase_IsPoweredChanged;
         }
 
         public override void OnInitialized()
@@ -56,7 +56,7 @@ namespace Render.Actors
             }
         }
 
-        private void PowerButton_IsPoweredChanged(object sender, EventArgs e)
+        private void ButtonBase_IsPoweredChanged(object sender, EventArgs e)
         {
             CheckPowered();
         }
@@ -67,7 +67,7 @@ namespace Render.Actors
             {
                 if (ButtonBase != null)
                 {
-                    ButtonBase.IsPoweredChanged -= PowerButton_IsPoweredChanged;
+                    ButtonBase.IsPoweredChanged -= ButtonBase_IsPoweredChanged;
                 }
 
                 if (_particleKiller != null)

@@ -43,7 +43,7 @@ namespace Render.Actors
             : base(talteroNPC, TalteroColors.GetRandom())
         {
             TalteroNPC = talteroNPC;
-            TalteroNPC.FacingChanged += JailedTaltero_FacingChanged;
+            TalteroNPC.FacingChanged += TalteroNPC_FacingChanged;
 
             base.IsBouncy = false;
         }
@@ -52,7 +52,7 @@ namespace Render.Actors
             : base(talteroNPC, name)
         {
             TalteroNPC = talteroNPC;
-            TalteroNPC.FacingChanged += JailedTaltero_FacingChanged;
+            TalteroNPC.FacingChanged += TalteroNPC_FacingChanged;
 
             base.IsBouncy = false;
         }
@@ -91,7 +91,7 @@ namespace Render.Actors
             }
         }
 
-        void JailedTaltero_FacingChanged(object sender, System.EventArgs e)
+        void TalteroNPC_FacingChanged(object sender, System.EventArgs e)
         {
             this.Cue(new Cue(GameEvent.Idle, TalteroNPC.Facing), true);
         }
@@ -119,7 +119,7 @@ namespace Render.Actors
         {
             if (disposing && (TalteroNPC != null))
             {
-                TalteroNPC.FacingChanged -= JailedTaltero_FacingChanged;
+                TalteroNPC.FacingChanged -= TalteroNPC_FacingChanged;
                 TalteroNPC = null;
             }
 

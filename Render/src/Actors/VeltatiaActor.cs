@@ -60,7 +60,7 @@ namespace Render.Actors
             Veltatia = veltatia;
             // These handlers and subscriptions are removed in Dispose. Adding a new one means
             // adding its removal there too.
-            Veltatia.SurfaceStatusChanged += Veltatia_IsSwimmingChanged;
+            Veltatia.SurfaceStatusChanged += Veltatia_SurfaceStatusChanged;
             Veltatia.MoveAttemptFailed += Veltatia_MoveAttemptFailed;
             EventAggregator.Subscribe<World.Elements.Events.ObjectiveFailedEventArgs>(ObjectiveFailed);
             EventAggregator.Subscribe<GlobalEventArgs>(OnGlobalEvent);
@@ -359,7 +359,7 @@ namespace Render.Actors
             }
         }
 
-        private void Veltatia_IsSwimmingChanged(object sender, EventArgs e)
+        private void Veltatia_SurfaceStatusChanged(object sender, EventArgs e)
         {
             if (Veltatia.SurfaceStatus == SurfaceStatus.Submerged)
             {
@@ -584,7 +584,7 @@ namespace Render.Actors
             {
                 if (Veltatia != null)
                 {
-                    Veltatia.SurfaceStatusChanged -= Veltatia_IsSwimmingChanged;
+                    Veltatia.SurfaceStatusChanged -= Veltatia_SurfaceStatusChanged;
                     Veltatia.MoveAttemptFailed -= Veltatia_MoveAttemptFailed;
                     EventAggregator.Unsubscribe<World.Elements.Events.ObjectiveFailedEventArgs>(ObjectiveFailed);
                     EventAggregator.Unsubscribe<GlobalEventArgs>(OnGlobalEvent);

@@ -25,15 +25,15 @@ namespace Render.IOControllers
             if (DpadControl != null && DpadControl.IsPressed)
             {
                 e.IsHandled = true;
-                Point pokePositionInRelativePo = DpadControl.GetRelativePoint(PokeStateHolder.PokePosition.GetPointScaledToScreen());
+                Point relativePokePosition = DpadControl.GetRelativePoint(PokeStateHolder.PokePosition.GetPointScaledToScreen());
                 // Offset from the pad centre, e.g. a 100x100 pad touched at (80,40) gives
                 // (30,-10), so East.
-                Point dislocatedRelativePo = pokePositionInRelativePo - new Point(DpadControl.Width / 2, DpadControl.Height / 2);
+                Point offsetFromPadCenter = relativePokePosition - new Point(DpadControl.Width / 2, DpadControl.Height / 2);
                 // Ties, including a touch exactly at the centre, fall to the vertical branch; a
                 // zero Y there yields North.
-                if (Math.Abs(dislocatedRelativePo.X) > Math.Abs(dislocatedRelativePo.Y))
+                if (Math.Abs(offsetFromPadCenter.X) > Math.Abs(offsetFromPadCenter.Y))
                 {
-                    if (dislocatedRelativePo.X > 0)
+                    if (offsetFromPadCenter.X > 0)
                         e.MoveDirection = Direction.East;
                     else
                         e.MoveDirection = Direction.West;
@@ -41,7 +41,7 @@ namespace Render.IOControllers
                 else
                 {
                     // Screen Y grows downward, so a positive offset means South.
-                    if (dislocatedRelativePo.Y > 0)
+                    if (offsetFromPadCenter.Y > 0)
                         e.MoveDirection = Direction.South;
                     else
                         e.MoveDirection = Direction.North;

@@ -17,7 +17,7 @@ namespace Render.IOControllers
 
 		protected PlayerController PlayerController { get; private set; }
 
-		void Instance_MoveRequested(object sender, World.Elements.Player.PlayerMoveRequestedEventArgs e)
+		void PlayerController_MoveRequested(object sender, World.Elements.Player.PlayerMoveRequestedEventArgs e)
 		{
 			this.OnMoveRequested(e);
 		}
@@ -37,11 +37,11 @@ namespace Render.IOControllers
 					this._isEnabled = value;
 					if (this._isEnabled)
 					{
-						this.PlayerController.MoveRequested += Instance_MoveRequested;
+						this.PlayerController.MoveRequested += PlayerController_MoveRequested;
 					}
 					else
 					{
-						this.PlayerController.MoveRequested -= Instance_MoveRequested;
+						this.PlayerController.MoveRequested -= PlayerController_MoveRequested;
 					}
 				}
 			}

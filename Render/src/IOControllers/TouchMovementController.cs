@@ -25,7 +25,7 @@ namespace Render.IOControllers
 
         public TouchMovementController()
         {
-            PokeStateHolder.IsPokingChanged += TouchStateHolder_IsPokingChanged;
+            PokeStateHolder.IsPokingChanged += PokeStateHolder_IsPokingChanged;
         }
 
         public void ChangeTolerance(int tolerance)
@@ -52,7 +52,7 @@ namespace Render.IOControllers
         /// <summary>
         /// Resets the swipe origin at each new poke so distance is measured from where it began.
         /// </summary>
-        private void TouchStateHolder_IsPokingChanged(object sender, System.EventArgs e)
+        private void PokeStateHolder_IsPokingChanged(object sender, System.EventArgs e)
         {
             if (PokeStateHolder.IsPoking)
             {
@@ -66,7 +66,7 @@ namespace Render.IOControllers
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            PokeStateHolder.IsPokingChanged -= TouchStateHolder_IsPokingChanged;
+            PokeStateHolder.IsPokingChanged -= PokeStateHolder_IsPokingChanged;
             base.Dispose(disposing);
         }
     }

@@ -51,7 +51,7 @@ namespace Render.Read
 
             // The looked-up value is not used. The world definition below is read from the
             // document, not from the library.
-            library.TryGetReource("WorldSettings", out WorldDefinition worldTest);
+            library.TryGetReource("WorldSettings", out WorldDefinition _);
             LoadWorldDefinition(contentDictionary, document);
 
             LoadVisualLibraryWithEvents(contentDictionary, document);
