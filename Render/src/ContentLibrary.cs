@@ -147,7 +147,7 @@ namespace Render
         {
             if(_contentDictionaries.TryGetValue(resourcePackName, out ContentDictionary dictionary))
             {
-                return (T)dictionary.Get<T>(resourceName);
+                return dictionary.Get<T>(resourceName);
             }
             else
             {
@@ -174,9 +174,8 @@ namespace Render
 
         public Texture2D LoadTexture(string name)
         {
-            Texture2D texture2D = Texture2D.FromStream(RenderUtilities.GraphicsDevice, 
+            return Texture2D.FromStream(RenderUtilities.GraphicsDevice, 
                 _xmlLoader.GetResourceStream("Content/" + name + ".png"));
-            return texture2D;
         }
 
         public static FmodTune GetFModTune(MusicKind musicKind, string name)

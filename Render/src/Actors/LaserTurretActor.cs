@@ -54,7 +54,7 @@ namespace Render.Actors
                 // pixels.
                 end = new Positionable
                 {
-                    Position = this.Position + new Vector3(DirectionXNAInterop.VectorFromDirection((float)(e.DistanceToTarget * RenderUtilities.TileSize), e.DirectionToTarget), 0f)
+                    Position = this.Position + new Vector3(DirectionXNAInterop.VectorFromDirection(e.DistanceToTarget * RenderUtilities.TileSize, e.DirectionToTarget), 0f)
                 };
             }
 

@@ -115,7 +115,7 @@ namespace Render.Actors
             TimeSpan pukeInterval = new TimeSpan(0, 0, 0, 0, 250);
             TimeSpan pukeStart = pukeInterval;
 
-            var foodEaten = ((Veltatia)Veltatia).Level.Objectives.OfType<Food>().ToList();
+            var foodEaten = Veltatia.Level.Objectives.OfType<Food>().ToList();
 
             for (int i = 0; i < foodEaten.Count; i++)
             {

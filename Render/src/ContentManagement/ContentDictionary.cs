@@ -66,8 +66,7 @@ namespace Render.ContentManagement
 		{
 			// Throws KeyNotFoundException for an unknown name and InvalidCastException for a type
 			// mismatch.
-			var resource = (T)(_resources[name].GetResource());
-			return resource;
+			return (T)_resources[name].GetResource();
 		}
 
 		public IEnumerable<IResourceContainer> GetAll()

@@ -482,11 +482,10 @@ namespace Render.Read
                 animationFrames.Add(animationFrame);
             }
 
-            var animation = new AnimationDefinition(eventCue, direction, behavior, animationUndoState, animationFrames)
+            return new AnimationDefinition(eventCue, direction, behavior, animationUndoState, animationFrames)
             {
                 IsRandomStart = animationElement.ReadAttribute<bool>("IsRandomStart"),
             };
-            return animation;
         }
 
         #endregion Methods
