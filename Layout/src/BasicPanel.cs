@@ -21,8 +21,6 @@ namespace Layout
 
         public override void Measure()
         {
-            // Unused; the size is built from w and h below.
-            var size = Rectangle.Empty;
             int w = 0;
             int h = 0;
             

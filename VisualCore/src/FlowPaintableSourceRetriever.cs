@@ -67,8 +67,7 @@ namespace VisualCore
 
                     if (flowFrameSet != null)
                     {
-                        var definitins = new FlowAnimationDefintionDictionary(flowType, flowFrameSet, LiquidFlowMap.Instance);
-                        _flowSourceDictionary.Add(flowType, definitins);
+                        _flowSourceDictionary.Add(flowType, new FlowAnimationDefintionDictionary(flowType, flowFrameSet, LiquidFlowMap.Instance));
                     }
                 }
             }

@@ -82,8 +82,7 @@ namespace VisualCore
             SpriteBatch = new SpriteBatch(GraphicsDevice);
 
             PointTexture = new Texture2D(GraphicsDevice, 1, 1);
-            var pixel = new[] { Color.White };
-            PointTexture.SetData(pixel);
+            PointTexture.SetData(new[] { Color.White });
 
             // The resolution is always HD here. Only the view size and DPI vary.
             SetEnvironment(new Environment(Resolution.HD, GraphicsDevice.DisplayMode, screenWidth, screenHeight, xDpi, yDpi));
@@ -109,19 +108,15 @@ namespace VisualCore
             TileHalfSize = CurrentEnvironment.TileSize / 2;
             TileQuarterSize = CurrentEnvironment.TileSize / 4;
 
-            TileOrigin = new Vector2((float)TileHalfSize, (float)TileHalfSize);
+            TileOrigin = new Vector2(TileHalfSize, TileHalfSize);
 
             // 32 tiles per second squared along Z. For example, tile 64 gives 2048.
             Gravity = new Vector3(0, 0, TileSize * 32);
 
             // Movement distance is taken into account for Z value (Gravity) to reach time peak
-            var xTime = 0;
-            var yTime = 0;
-            var zTime = Gravity.Z;
-            var moveTimeSpan = GlobalTimeSpans.NormalMoveTime;
             // Uses the Milliseconds component of the span, not its total. For example, gravity
             // 2048 and 300 ms give 2048 * 300 / 1300 / 1.5, about 315.
-            HopMomentum = new Vector3(xTime, yTime, zTime * moveTimeSpan.Milliseconds / 1300.0f / 1.5f);
+            HopMomentum = new Vector3(0, 0, Gravity.Z * GlobalTimeSpans.NormalMoveTime.Milliseconds / 1300.0f / 1.5f);
 
             // For example, tile 64 gives 6.4.
             FloatingActorOffset = TileSize / 10.0;
@@ -242,9 +237,7 @@ namespace VisualCore
         {
             // Multiplies RGB by alpha. Convert.ToByte rounds half to even and throws outside 0 to
             // 255, so alpha must be 0 to 1. For example, R 200 at 0.5 gives 100, and A gives 128.
-            var newColor = new Color(Convert.ToByte(color.R * alpha), Convert.ToByte(color.G * alpha), Convert.ToByte(color.B * alpha), Convert.ToByte(alpha * 255));
-
-            return newColor;
+            return new Color(Convert.ToByte(color.R * alpha), Convert.ToByte(color.G * alpha), Convert.ToByte(color.B * alpha), Convert.ToByte(alpha * 255));
         }
 
         #endregion

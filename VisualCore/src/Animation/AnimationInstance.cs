@@ -65,8 +65,7 @@ namespace VisualCore.Animation
             // the line below sets it again.
             if (Definition.IsRandomStart)
             {
-                RandomTimeSpan randomTimeSpan = new RandomTimeSpan(TimeSpan.Zero, Definition.AnimationLength);
-                SetToTime(randomTimeSpan.GetValue());
+                SetToTime(new RandomTimeSpan(TimeSpan.Zero, Definition.AnimationLength).GetValue());
             }
 
             // Responses on the starting frame fire here because update only fires them when a

@@ -34,8 +34,7 @@ namespace VisualCore.Animation
                     // Offset is tile location times TileSize, plus the frame column or row times
                     // the cell size, plus the sheet rectangle origin.
                     Rectangle sourceRect = new Rectangle(frameLocation.X * RenderUtilities.TileSize + frameX * singleFrameWidth + sourceFrame.SourceRectangle.X, frameLocation.Y * RenderUtilities.TileSize + frameY * singleFrameHeight + sourceFrame.SourceRectangle.Y, RenderUtilities.TileSize, RenderUtilities.TileSize);
-                    AnimationFrameSource source = new AnimationFrameSource(sourceFrame.Texture, sourceRect);
-                    sourceList.Add(source);
+                    sourceList.Add(new AnimationFrameSource(sourceFrame.Texture, sourceRect));
                 }
             }
 

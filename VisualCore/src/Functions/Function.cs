@@ -74,7 +74,7 @@ namespace VisualCore.Functions
 
         public static int WidthHalf(VisualCore.Particles.PaintableParticle particle)
         {
-            return (int)(Width(particle) / 2);
+            return Width(particle) / 2;
         }
 
         public static int Height(VisualCore.Particles.PaintableParticle particle)
@@ -84,7 +84,7 @@ namespace VisualCore.Functions
 
         public static int HeightHalf(VisualCore.Particles.PaintableParticle particle)
         {
-            return (int)(Height(particle) / 2);
+            return Height(particle) / 2;
         }
 
         /// <summary>
@@ -259,7 +259,7 @@ namespace VisualCore.Functions
             // You can actually cancel out the previous value by subtracting it.
             originalValue -= _previous;
             _previous = (float)(this.Amplitude * Math.Sin(this.Period * time));
-            return (float)(originalValue + _previous);
+            return originalValue + _previous;
         }
 
         double _startTime = 0;
