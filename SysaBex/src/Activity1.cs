@@ -30,7 +30,7 @@ namespace SysaBex
             View view = (View)_game.Services.GetService(typeof(View));
             SetContentView(view);
 
-            SetGameScreenStuff();
+            ApplyImmersiveFullScreen();
 
             _game.Run();
         }
@@ -42,7 +42,7 @@ namespace SysaBex
         public override void OnWindowFocusChanged(bool hasFocus)
         {
             base.OnWindowFocusChanged(hasFocus);
-            SetGameScreenStuff();
+            ApplyImmersiveFullScreen();
         }
 
         public Stream GetStream(string filePath)
@@ -54,7 +54,7 @@ namespace SysaBex
         /// Runs more than once, so each step must be safe to repeat; KeepScreenOn stops the display
         /// dimming during play.
         /// </summary>
-        private void SetGameScreenStuff()
+        private void ApplyImmersiveFullScreen()
         {
             ((View)_game.Services.GetService(typeof(View))).SystemUiVisibility = (StatusBarVisibility)(
                     SystemUiFlags.Fullscreen |

@@ -40,8 +40,7 @@ namespace SysaBex
             try
             {
                 IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication();
-                IsolatedStorageFileStream stream = isf.OpenFile(resourceName, FileMode.Open);
-                return stream;
+                return isf.OpenFile(resourceName, FileMode.Open);
             }
             catch (Exception)
             {
@@ -83,7 +82,7 @@ namespace SysaBex
             Stream stream = null;
             try
             {
-                stream = ((Android.App.Activity)SysaBexGame.Activity).Application.ApplicationContext.OpenFileInput(path);
+                stream = SysaBexGame.Activity.Application.ApplicationContext.OpenFileInput(path);
                 return XElement.Load(stream);
             }
             catch (Exception)
@@ -105,8 +104,7 @@ namespace SysaBex
         {
             var folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             var filename = Path.Combine(folder, path);
-            XDocument doc = new XDocument(element);
-            doc.Save(filename);
+            new XDocument(element).Save(filename);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace TalteroAudio
         /// </summary>
         private VolumeSettings _volumeSettings;
         /// <summary>
-        /// Source effects, kept so MultipleSoundsPerSet can create new instances on demand.
+        /// Source effects, kept so Multiple can create new instances on demand.
         /// </summary>
         private RandomCollection<SoundEffect> _originalSounds;
         /// <summary>
@@ -27,11 +27,11 @@ namespace TalteroAudio
 
         #region SoundSetBehavior-specific
 
-        #region SingleSound, SingleSoundInterruptOnPlay
+        #region Singleton, SingletonRestart
         private SoundEffectInstance _singletonInstance;
         #endregion
 
-        #region MultipleSoundsPerSet, MultipleSoundsPerSetMasQ
+        #region MultipleUnique, Multiple
         /// <summary>
         /// Idle instances. An instance is always in exactly one of these two lists.
         /// </summary>

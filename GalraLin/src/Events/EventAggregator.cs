@@ -12,9 +12,9 @@ namespace GalraLin.Events
 
         public static void Subscribe<T>(Action<T> action)
         {
-            object returnValue = null;
+            object storedActions = null;
             List<Action<T>> actions = null;
-            if (!_subscriptions.TryGetValue(typeof(T), out returnValue))
+            if (!_subscriptions.TryGetValue(typeof(T), out storedActions))
             {
                 actions = new List<Action<T>>();
                 _subscriptions.Add(typeof(T), actions);
@@ -23,7 +23,7 @@ namespace GalraLin.Events
             {
                 // The cast holds because every list for typeof(T) is created above as
                 // List<Action<T>>.
-                actions = returnValue as List<Action<T>>;
+                actions = storedActions as List<Action<T>>;
             }
 
             // The same action can be added twice and is then called twice for each publish.
@@ -32,10 +32,10 @@ namespace GalraLin.Events
 
         public static void Unsubscribe<T>(Action<T> action)
         {
-            object returnValue = null;
-            if (_subscriptions.TryGetValue(typeof(T), out returnValue))
+            object storedActions = null;
+            if (_subscriptions.TryGetValue(typeof(T), out storedActions))
             {
-                List<Action<T>> actions = returnValue as List<Action<T>>;
+                List<Action<T>> actions = storedActions as List<Action<T>>;
                 // Remove drops only the first matching entry; a type that was never subscribed is
                 // ignored.
                 actions.Remove(action);
@@ -44,12 +44,12 @@ namespace GalraLin.Events
 
         public static void Publish<T>(T payload)
         {
-            object returnValue = null;
+            object storedActions = null;
             List<Action<T>> actions = null;
 
-            if (_subscriptions.TryGetValue(typeof(T), out returnValue))
+            if (_subscriptions.TryGetValue(typeof(T), out storedActions))
             {
-                actions = returnValue as List<Action<T>>;
+                actions = storedActions as List<Action<T>>;
 
                 // Count is read on every pass, so a handler added during a publish is also called
                 // in that publish, and a removal can make the next handler be skipped.

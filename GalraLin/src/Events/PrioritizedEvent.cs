@@ -37,7 +37,7 @@ namespace GalraLin.Events
             // Deferring keeps the list unchanged while Invoke is walking it by index.
             if (_isInvoking)
             {
-                _actionProcessor.Add(new Action(() => { AddEventHandler(eventHandlerWithPriority); }));
+                _actionProcessor.Add(() => AddEventHandler(eventHandlerWithPriority));
             }
             else
             {
@@ -49,7 +49,7 @@ namespace GalraLin.Events
         {
             if (_isInvoking)
             {
-                _actionProcessor.Add(new Action(() => { RemoveEventHandler(eventHandler); }));
+                _actionProcessor.Add(() => RemoveEventHandler(eventHandler));
             }
             else 
             {

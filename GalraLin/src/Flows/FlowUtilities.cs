@@ -21,8 +21,7 @@ namespace GalraLin.Flows
         static FlowUtilities()
         {
             // Enum order is kept, so FlowTypes starts with None and then Mud, Water, Ice, Lava.
-            var flowTypes = Enum.GetValues(typeof(FlowType)).Cast<FlowType>().ToList();
-            FlowTypes = new ReadOnlyCollection<FlowType>(flowTypes);
+            FlowTypes = new ReadOnlyCollection<FlowType>(Enum.GetValues(typeof(FlowType)).Cast<FlowType>().ToList());
         }
 
         #endregion Static Constructor
@@ -56,49 +55,49 @@ namespace GalraLin.Flows
             bool southeastFlow = false,
             bool southwestFlow = false)
         {
-            int origin = 0;
+            int hashCode = 0;
 
             // When two neighbouring sides flow but the diagonal between them does not, the inner
             // corner is added instead of a side. Otherwise a side is added only when it has no
             // flow.
             if (southFlow && westFlow && !southwestFlow)
             {
-                origin += DirectionUtilities.GetDirectionHash(Direction.Southwest);
+                hashCode += DirectionUtilities.GetDirectionHash(Direction.Southwest);
             }
             else if (!westFlow)
             {
-                origin += DirectionUtilities.GetDirectionHash(Direction.West);
+                hashCode += DirectionUtilities.GetDirectionHash(Direction.West);
             }
 
             if (westFlow && northFlow && !northwestFlow)
             {
-                origin += DirectionUtilities.GetDirectionHash(Direction.Northwest);
+                hashCode += DirectionUtilities.GetDirectionHash(Direction.Northwest);
             }
             else if (!northFlow)
             {
-                origin += DirectionUtilities.GetDirectionHash(Direction.North);
+                hashCode += DirectionUtilities.GetDirectionHash(Direction.North);
             }
 
             if (northFlow && eastFlow && !northeastFlow)
             {
-                origin += DirectionUtilities.GetDirectionHash(Direction.Northeast);
+                hashCode += DirectionUtilities.GetDirectionHash(Direction.Northeast);
             }
             else if (!eastFlow)
             {
-                origin += DirectionUtilities.GetDirectionHash(Direction.East);
+                hashCode += DirectionUtilities.GetDirectionHash(Direction.East);
             }
 
             if (eastFlow && southFlow && !southeastFlow)
             {
-                origin += DirectionUtilities.GetDirectionHash(Direction.Southeast);
+                hashCode += DirectionUtilities.GetDirectionHash(Direction.Southeast);
             }
             else if (!southFlow)
             {
-                origin += DirectionUtilities.GetDirectionHash(Direction.South);
+                hashCode += DirectionUtilities.GetDirectionHash(Direction.South);
             }
 
             // With all eight flags true nothing is added and the result is 0.
-            return origin;
+            return hashCode;
         }
 
         #endregion Flow Hashcodes

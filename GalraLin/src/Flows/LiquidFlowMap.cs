@@ -99,7 +99,7 @@ namespace GalraLin.Flows
             AddFlowToDictionary(x, y, hashCode, hasTransparentPixels, (float)Math.PI, FlowOrientation.Quad, westFlow, northFlow, eastFlow, southFlow, northwestFlow, northeastFlow, southeastFlow, southwestFlow);
             // A shift of three steps gives the three-quarter-turn pattern, drawn at minus 1.5 pi.
             hashCode = FlowUtilities.GetFlowHashCode(southFlow, westFlow, northFlow, eastFlow, southwestFlow, northwestFlow, northeastFlow, southeastFlow);
-            AddFlowToDictionary(x, y, hashCode, hasTransparentPixels, -((float)Math.PI * (float)1.5), FlowOrientation.Quad, westFlow, northFlow, eastFlow, southFlow, northwestFlow, northeastFlow, southeastFlow, southwestFlow);
+            AddFlowToDictionary(x, y, hashCode, hasTransparentPixels, -((float)Math.PI * 1.5f), FlowOrientation.Quad, westFlow, northFlow, eastFlow, southFlow, northwestFlow, northeastFlow, southeastFlow, southwestFlow);
         }
         
         /// <summary>
