@@ -57,7 +57,7 @@ namespace Render.Scenes
 
         #region Constructors
 
-        public ActiveLevelScene(ContentLoader worldDefinition, Level level, LevelGroupCollection levelGroupCollection) : base(worldDefinition, level)
+        public ActiveLevelScene(ContentLoader contentLoader, Level level, LevelGroupCollection levelGroupCollection) : base(contentLoader, level)
         {
             ClearColor = Color.Black;
 

@@ -33,7 +33,7 @@ namespace Render.Scenes
 
         #region Constructors
 
-        public CutScene(ContentLoader worldDefinition, Level level) : base(worldDefinition, level)
+        public CutScene(ContentLoader contentLoader, Level level) : base(contentLoader, level)
         {
             Initialize();
         }

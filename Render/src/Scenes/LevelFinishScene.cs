@@ -42,7 +42,7 @@ namespace Render.Scenes
             LevelPainter.PaintableCollection.IsListeningForCreatedPaintables = true;
 
             LevelGroupCollection = levelGroupCollection;
-            LevelGroupCollection.NewSceneRequested += LevelGroupCollection_CurrentLevelStartRequested;
+            LevelGroupCollection.NewSceneRequested += LevelGroupCollection_NewSceneRequested;
             LevelSelectionMenu = new LevelSelectionMenu(levelGroupCollection, false);
             LevelSelectionMenu.FadeOutToLevelTransition.TransitionCompleted += FadeOutToLevelTransition_TransitionCompleted;
             LevelSelectionMenu.Closed += LevelSelectionMenu_Closed;
@@ -74,7 +74,7 @@ namespace Render.Scenes
             RequestNewScene(SceneType.MainMenu);
         }
 
-        private void LevelGroupCollection_CurrentLevelStartRequested(object sender, SceneType e)
+        private void LevelGroupCollection_NewSceneRequested(object sender, SceneType e)
         {
             ButtonNavigator.Instance.UnFocus(false);
             LevelSelectionMenu.HideCompletedStates();
@@ -114,7 +114,7 @@ namespace Render.Scenes
 
                 if (LevelGroupCollection != null)
                 {
-                    LevelGroupCollection.NewSceneRequested -= LevelGroupCollection_CurrentLevelStartRequested;
+                    LevelGroupCollection.NewSceneRequested -= LevelGroupCollection_NewSceneRequested;
                     LevelGroupCollection = null;
                 }
             }

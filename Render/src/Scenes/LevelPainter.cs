@@ -337,14 +337,14 @@ namespace Render.Scenes
         public void DrawFlow(PaintableTile tile)
         {
             //convert tiles destiniation rectangle to the flows source(tile awere of only its height rectangle by default).
-            Rectangle DR = tile.DestinationRectangle;
+            Rectangle flowDestination = tile.DestinationRectangle;
             // Shifts the destination by half a tile on both axes to pair with
             // RenderUtilities.TileOrigin as the pivot, so a rotated flow turns about that point.
-            DR.Offset(RenderUtilities.TileHalfSize, RenderUtilities.TileHalfSize);
+            flowDestination.Offset(RenderUtilities.TileHalfSize, RenderUtilities.TileHalfSize);
 
             //--Draw all visible flows.
             foreach (FlowAnimationInstance flowInstance in tile.Flows.VisibleFlows)
-                RenderUtilities.SpriteBatch.Draw(flowInstance.CurrentFrame.GetTexture(), Translate(DR),
+                RenderUtilities.SpriteBatch.Draw(flowInstance.CurrentFrame.GetTexture(), Translate(flowDestination),
                     flowInstance.CurrentFrame.SourceRectangle, GetFlowTint(tile), flowInstance.Rotation, RenderUtilities.TileOrigin, SpriteEffects.None, 1);
             
 
@@ -378,14 +378,14 @@ namespace Render.Scenes
                 {
                     // The part of the object hidden below the destination height is cut from the
                     // source in proportion. With Height 32, destination height 24 and source
-                    // height 64, diff is 8, uncap is 8 / 32 * 64 = 16, and the source keeps 48
-                    // rows. The float result is truncated toward zero.
-                    int uncap = (int)((float)diff / (float)paintableObject.Height * (float)sourRect.Height);
-                    sourRect = new Rectangle(sourRect.X, sourRect.Y, sourRect.Width, sourRect.Height - uncap);
+                    // height 64, diff is 8, hiddenSourceRows is 8 / 32 * 64 = 16, and the source
+                    // keeps 48 rows. The float result is truncated toward zero.
+                    int hiddenSourceRows = (int)((float)diff / (float)paintableObject.Height * (float)sourRect.Height);
+                    sourRect = new Rectangle(sourRect.X, sourRect.Y, sourRect.Width, sourRect.Height - hiddenSourceRows);
 
                     //if the sprite effects is flipped, move the source rect down.
                     if (paintableObject.WarpingOptions.SpriteEffects == SpriteEffects.FlipVertically)
-                        sourRect.Offset(0, uncap);
+                        sourRect.Offset(0, hiddenSourceRows);
                 }
             }
 

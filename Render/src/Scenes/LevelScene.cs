@@ -29,12 +29,12 @@ public abstract class LevelScene : Scene
         CutSceneElementStore.ElementCreated += CutSceneElementStore_ElementCreated;
     }
 
-    public LevelScene(ContentLoader worldDefinition, Level level)
+    public LevelScene(ContentLoader contentLoader, Level level)
     {
         CutSceneElementStore.ElementCreated += CutSceneElementStore_ElementCreated;
         // The handler is wired before the painter exists, which is fine because it reads
         // LevelPainter.Level only when an element is created.
-        LevelPainter = new LevelPainter(worldDefinition, level, false);
+        LevelPainter = new LevelPainter(contentLoader, level, false);
         LevelPainter.Initialize();
     }
 

@@ -41,7 +41,7 @@ namespace Render.Scenes
             _levelGroupCollection = levelGroupCollection;
             // A level chosen in the picker arrives here as a requested scene, which is stored and
             // applied when the out transition ends.
-            _levelGroupCollection.NewSceneRequested += LevelGroupCollection_CurrentLevelStartRequested;
+            _levelGroupCollection.NewSceneRequested += LevelGroupCollection_NewSceneRequested;
             this.ClearColor = Color.Black;
             _levelSelectionMenu = new LevelSelectionMenu(levelGroupCollection, true);
             _levelSelectionMenu.Closed += LevelSelectionMenu_Closed;
@@ -145,7 +145,7 @@ namespace Render.Scenes
             BeginTransitionToNewScene();
         }
 
-        private void LevelGroupCollection_CurrentLevelStartRequested(object sender, SceneType e)
+        private void LevelGroupCollection_NewSceneRequested(object sender, SceneType e)
         {
             MenuShownStateChangedEventArgs.Raise(false, false);
             ButtonNavigator.Instance.UnFocus(false);
@@ -252,7 +252,7 @@ namespace Render.Scenes
             {
                 if (_levelGroupCollection != null)
                 {
-                    _levelGroupCollection.NewSceneRequested -= LevelGroupCollection_CurrentLevelStartRequested;
+                    _levelGroupCollection.NewSceneRequested -= LevelGroupCollection_NewSceneRequested;
                     _levelGroupCollection = null;
                 }
 

@@ -29,7 +29,7 @@ namespace Render.Scenes.Cutscenes
 
 		public override SceneType SceneType => SceneType.Ending;
 
-		public EndingScene(LevelGroupCollection levelGroupCollection, ContentLoader worldDefinition, Level level) : base(worldDefinition, level)
+		public EndingScene(LevelGroupCollection levelGroupCollection, ContentLoader contentLoader, Level level) : base(contentLoader, level)
 		{
 			// Skipping is allowed only when the current level is already solved.
 			CanSkip = levelGroupCollection.CurrentLevel.LevelState == LevelState.Solved;

@@ -54,8 +54,8 @@ namespace Render.Scenes.Cutscenes
         /// The level must already hold a NestActor, a FoodActor and paintables named "Wimble" and
         /// "Wark". Find and First are used without checks, so a missing one fails here.
         /// </summary>
-        public IntroScene(LevelGroupCollection levelGroupCollection, ContentLoader worldDefinition, Level level)
-            : base(worldDefinition, level)
+        public IntroScene(LevelGroupCollection levelGroupCollection, ContentLoader contentLoader, Level level)
+            : base(contentLoader, level)
         {
             _levelGroupCollection = levelGroupCollection;
 
@@ -71,8 +71,8 @@ namespace Render.Scenes.Cutscenes
 
             // Column -1 is just off the left edge. Wimble waits there hidden, keeping its row,
             // until WimbleStart steps it east onto the map.
-            var oldMapLocation = new Point(-1, _wimble.Element.MapLocation.Y);
-            _wimble.Element.MoveLocation(oldMapLocation, oldMapLocation, MovementType.Scripted);
+            var offScreenLocation = new Point(-1, _wimble.Element.MapLocation.Y);
+            _wimble.Element.MoveLocation(offScreenLocation, offScreenLocation, MovementType.Scripted);
 
             this._wark = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "Wark").First();
             // Wark is not pushable, so the creatures walking past cannot shove it out of its spot.
@@ -166,9 +166,9 @@ namespace Render.Scenes.Cutscenes
         /// </summary>
         private void WarkStart()
         {
-            var wimbleCommander = new ElementCommander(this._wark.Element);
-            this.Director.AddCommander(wimbleCommander);
-            wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
+            var warkCommander = new ElementCommander(this._wark.Element);
+            this.Director.AddCommander(warkCommander);
+            warkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
         }
 
         private void TealVeltatiaStart()
@@ -187,8 +187,8 @@ namespace Render.Scenes.Cutscenes
         /// </summary>
         private void WarkLookAtWimble()
         {
-            var p = Director.FindCommander(this._wark.Element);
-            p.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Look));
+            var warkCommander = Director.FindCommander(this._wark.Element);
+            warkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Look));
         }
 
         /// <summary>
@@ -198,60 +198,60 @@ namespace Render.Scenes.Cutscenes
         /// </summary>
         private void BobosFlee()
         {
-            var y = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "YellowTalteroNPC").First();
+            var yellow = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "YellowTalteroNPC").First();
             
-            var yCommander = Director.FindCommander(y.Element);
-            yCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Panic));
+            var yellowCommander = Director.FindCommander(yellow.Element);
+            yellowCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Panic));
             // The different delays on the Angry and Stop steps stagger the reactions, so the
             // creatures do not all turn at once.
-            yCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Idle));
-            yCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.HappyIdle));
+            yellowCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Idle));
+            yellowCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.HappyIdle));
             // Twenty queued runs keep yellow moving west for the rest of the scene.
             for (int i = 0; i < 20; i++)
-                yCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+                yellowCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
 
-            var p = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "PinkTalteroNPC").First();
+            var pink = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "PinkTalteroNPC").First();
 
-            var pCommander = Director.FindCommander(p.Element);
-            pCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Angry));
-            pCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HappyIdle));
+            var pinkCommander = Director.FindCommander(pink.Element);
+            pinkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Angry));
+            pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HappyIdle));
             // Each step is preceded by a StopPanicking command, so pink alternates the two for
             // twenty rounds.
             for (int i = 0; i < 20; i++)
             {
-                pCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Content));
-                pCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+                pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Content));
+                pinkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             }
 
-            var g = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "GreenTalteroNPC").First();
+            var green = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "GreenTalteroNPC").First();
 
-            var gCommander = Director.FindCommander(g.Element);
-            gCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.8), Direction.West, CommandKind.Angry));
-            gCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HappyIdle));
+            var greenCommander = Director.FindCommander(green.Element);
+            greenCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.8), Direction.West, CommandKind.Angry));
+            greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HappyIdle));
             for (int i = 0; i < 20; i++)
             {
-                gCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Content));
-                gCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+                greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Content));
+                greenCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             }
 
-            var gr = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "GrayTalteroNPC").First();
+            var gray = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "GrayTalteroNPC").First();
 
-            var grCommander = Director.FindCommander(gr.Element);
-            grCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2.5f), Direction.West, CommandKind.Angry));
-            grCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HappyIdle));
+            var grayCommander = Director.FindCommander(gray.Element);
+            grayCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2.5f), Direction.West, CommandKind.Angry));
+            grayCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.HappyIdle));
             for (int i = 0; i < 20; i++)
             {
-                grCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
+                grayCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Move));
             }
             
             // Wark's commander comes from WarkStart. Its steps here are queued behind anything
             // Wark still has pending.
-            var wCommander = Director.FindCommander(_wark.Element);
+            var warkCommander = Director.FindCommander(_wark.Element);
 
-            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2), Direction.West, CommandKind.Move));
-            wCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Move));
-            wCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Move));
-            wCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
+            warkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(2), Direction.West, CommandKind.Move));
+            warkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Move));
+            warkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Move));
+            warkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Move));
 
             var wimbleCommander = Director.FindCommander(this._wimble.Element);
 
@@ -492,12 +492,12 @@ namespace Render.Scenes.Cutscenes
         }
 
         /// <summary>
-        /// Guard two walks on teal's row. The local named red actually holds teal.
+        /// Guard two walks on teal's row.
         /// </summary>
         private void GuardTwoStart()
         {
-            var red = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "TealTalteroNPC").First();
-            var guard = CreateActor("Guard", LevelPainter.Level.SizeX, red.Element.MapLocation.Y, Direction.East, null, false);
+            var teal = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "TealTalteroNPC").First();
+            var guard = CreateActor("Guard", LevelPainter.Level.SizeX, teal.Element.MapLocation.Y, Direction.East, null, false);
             var guardCommander = new ElementCommander(guard.Element);
             this.Director.AddCommander(guardCommander);
             guardCommander.Walk(Direction.West);
@@ -693,19 +693,19 @@ namespace Render.Scenes.Cutscenes
         /// </summary>
         private void WarkAndWimbleComeOut()
         {
-            var wCommander = Director.FindCommander(_wark.Element);
+            var warkCommander = Director.FindCommander(_wark.Element);
             var wimbleCommander = Director.FindCommander(_wimble.Element);
             //Wark starts moving first
-            wCommander.Move(Direction.West);
-            wCommander.Move(Direction.South);
-            wCommander.Move(Direction.South);
-            wCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Panic));
-            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Panic));
-            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Panic));
-            wCommander.Move(Direction.South);
-            wCommander.Move(Direction.East);
-            wCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Panic));
-            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.3f), Direction.West, CommandKind.Panic));
+            warkCommander.Move(Direction.West);
+            warkCommander.Move(Direction.South);
+            warkCommander.Move(Direction.South);
+            warkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Panic));
+            warkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Panic));
+            warkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Panic));
+            warkCommander.Move(Direction.South);
+            warkCommander.Move(Direction.East);
+            warkCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.East, CommandKind.Panic));
+            warkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1.3f), Direction.West, CommandKind.Panic));
             //Wimble starts just a little bit delayed
             wimbleCommander.Wait(TimeSpan.FromSeconds(.3f));
             wimbleCommander.Move(Direction.East);
@@ -719,21 +719,21 @@ namespace Render.Scenes.Cutscenes
             wimbleCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Panic));
             wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Panic));
             //Both start running once gaurd captain is done
-            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Look));
+            warkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Look));
             wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.West, CommandKind.Look));
-            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Scream));
+            warkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(1), Direction.East, CommandKind.Scream));
             wimbleCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(3), Direction.West, CommandKind.Scream));
-            wCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(4), Direction.East, CommandKind.Look));
+            warkCommander.Add(new ScriptedCommand(TimeSpan.FromSeconds(4), Direction.East, CommandKind.Look));
 
-            wCommander.Wait(TimeSpan.FromSeconds(1));
-            wCommander.Move(Direction.West);
-            wCommander.Move(Direction.West);
-            wCommander.Move(Direction.West);
-            wCommander.Move(Direction.West);
-            wCommander.Move(Direction.West);
-            wCommander.Move(Direction.West);
-            wCommander.Move(Direction.West);
-            wCommander.Move(Direction.West);
+            warkCommander.Wait(TimeSpan.FromSeconds(1));
+            warkCommander.Move(Direction.West);
+            warkCommander.Move(Direction.West);
+            warkCommander.Move(Direction.West);
+            warkCommander.Move(Direction.West);
+            warkCommander.Move(Direction.West);
+            warkCommander.Move(Direction.West);
+            warkCommander.Move(Direction.West);
+            warkCommander.Move(Direction.West);
             // Wimble waits three and a half seconds more than Wark, so Wark runs off first.
             wimbleCommander.Wait(TimeSpan.FromSeconds(3.5f));
             wimbleCommander.Move(Direction.West);
@@ -862,16 +862,15 @@ namespace Render.Scenes.Cutscenes
         }
 
         /// <summary>
-        /// Same as RedVeltatiaElectrocute but for teal, with no horror or flee. The local named red
-        /// holds teal.
+        /// Same as RedVeltatiaElectrocute but for teal, with no horror or flee.
         /// </summary>
         private void TealVeltatiaElectrocute()
         {
-            var red = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "TealTalteroNPC").First();
-            var redCommander = Director.FindCommander(red.Element);
-            red.Element.IsPushable = true;
-            LevelPainter.Level.GetTile(red.Element.MapLocation).UpdateTileStates(false);
-            red.Cue(new Cue(GameEvent.Electrocuted, red.Element.Facing));
+            var teal = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "TealTalteroNPC").First();
+            var tealCommander = Director.FindCommander(teal.Element);
+            teal.Element.IsPushable = true;
+            LevelPainter.Level.GetTile(teal.Element.MapLocation).UpdateTileStates(false);
+            teal.Cue(new Cue(GameEvent.Electrocuted, teal.Element.Facing));
         }
 
         /// <summary>

@@ -141,7 +141,7 @@ namespace Render.Scenes.LevelSelection
             _particleKiller?.Kill();
 
             Level.Unlocked -= Level_Unlocked;
-            Level.Solved -= Level_Completed;
+            Level.Solved -= Level_Solved;
             _level = null;
         }
 
@@ -157,7 +157,7 @@ namespace Render.Scenes.LevelSelection
             }
 
             Level.Unlocked += Level_Unlocked;
-            Level.Solved += Level_Completed;
+            Level.Solved += Level_Solved;
 
             _particleKiller.Kill();
             _panel.ClearChildren();
@@ -265,7 +265,7 @@ namespace Render.Scenes.LevelSelection
             LoadUnlocked();
         }
 
-        private void Level_Completed(object sender, EventArgs e)
+        private void Level_Solved(object sender, EventArgs e)
         {
             LoadCompleted(true);
         }

@@ -11,7 +11,7 @@ namespace Render.Scenes.Transitions
         }
 
         protected override float FindDistance(float start, float end) => end - start;
-        protected override float GetParabolic(double piRatio, float distance) => (float)(distance * piRatio);
+        protected override float GetParabolic(double progress, float distance) => (float)(distance * progress);
 
         protected override float Offset(float curret, float offset)
         {

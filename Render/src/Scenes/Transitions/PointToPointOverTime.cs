@@ -11,7 +11,7 @@ namespace Render.Scenes.Transitions
     public class PointToPointOverTime : ValueOverTime<Point>
     {
         protected override Point FindDistance(Point start, Point end) => end - start;
-        protected override Point GetParabolic(double piRatio, Point distance) => new Point((int)(piRatio * distance.X), (int)(piRatio * distance.Y));
+        protected override Point GetParabolic(double progress, Point distance) => new Point((int)(progress * distance.X), (int)(progress * distance.Y));
 
         protected override Point Offset(Point curret, Point offset)
         {

@@ -48,9 +48,9 @@ namespace Render.Scenes.Transitions
 					this._objectsToFade.Add(paintableObject);
 				}
 			}
-			foreach (PaintableBase current in this._levelScene.LevelPainter.OverlayCollection.OverlayMap.Values)
+			foreach (PaintableBase overlay in this._levelScene.LevelPainter.OverlayCollection.OverlayMap.Values)
 			{
-				this._objectsToClear.Add(current);
+				this._objectsToClear.Add(overlay);
 			}
 		}
 
@@ -74,8 +74,8 @@ namespace Render.Scenes.Transitions
 			}
 			for (int j = 0; j < this._objectsToClear.Count; j++)
 			{
-				PaintableBase paintableBase2 = this._objectsToClear[j];
-				paintableBase2.Tint = new Color?(Color.Lerp(paintableBase2.GetTint(), Color.Transparent, amount));
+				PaintableBase overlay = this._objectsToClear[j];
+				overlay.Tint = new Color?(Color.Lerp(overlay.GetTint(), Color.Transparent, amount));
 			}
 			if (this._timeToFadeRemaining <= TimeSpan.Zero)
 			{

@@ -25,7 +25,7 @@ namespace Render.Scenes.Transitions
 
         protected abstract T FindDistance(T start, T end);
         protected abstract T Offset(T curret, T offset);
-        protected abstract T GetParabolic(double piRatio, T distance);
+        protected abstract T GetParabolic(double progress, T distance);
 
         public ValueOverTime()
         {
@@ -86,24 +86,24 @@ namespace Render.Scenes.Transitions
                 }
             }
 
-            double radianRatio;
+            double timeRatio;
             if (ValueOverTimeMovementType == ValueOverTimeMovementType.Go)
             {
-                // Go: ratio runs from 1 down to 0, so piRatio = 1 - ratio^power rises from 0 to 1,
+                // Go: ratio runs from 1 down to 0, so progress = 1 - ratio^power rises from 0 to 1,
                 // fast at first and easing out.
-                radianRatio = TimeRemaining.TotalSeconds / TotalTime.TotalSeconds;
+                timeRatio = TimeRemaining.TotalSeconds / TotalTime.TotalSeconds;
             }
             else
             {
                 // Any other type: ratio runs from 1 to -1 through 0 at half time; with power 2,
-                // piRatio goes 0, 1, 0, so the value goes out and back. An odd power gives piRatio
+                // progress goes 0, 1, 0, so the value goes out and back. An odd power gives progress
                 // above 1 in the second half.
-                radianRatio = ((TimeRemaining.TotalSeconds * 2) - TotalTime.TotalSeconds) / TotalTime.TotalSeconds;
+                timeRatio = ((TimeRemaining.TotalSeconds * 2) - TotalTime.TotalSeconds) / TotalTime.TotalSeconds;
             }
 
-            double piRatio = 1 - (Math.Pow(radianRatio, _parabolicPower));
-            CurrentLocation = GetParabolic(piRatio, _distance);
-            // The scaled distance is added to the start, so piRatio 0.75 over a 0-to-100 move
+            double progress = 1 - (Math.Pow(timeRatio, _parabolicPower));
+            CurrentLocation = GetParabolic(progress, _distance);
+            // The scaled distance is added to the start, so progress 0.75 over a 0-to-100 move
             // gives 75.
             CurrentLocation = Offset(CurrentLocation, StartLocation);
         }

@@ -27,7 +27,7 @@ namespace Render.Scenes.UIs
     /// <summary>
     /// The fly-in takes one second.
     /// </summary>
-    private static TimeSpan _flyoutTime = TimeSpan.FromSeconds(1.0);
+    private static TimeSpan _flyInTime = TimeSpan.FromSeconds(1.0);
 
     private bool _showingOptions;
     private GameSettings _gameSettings;
@@ -37,7 +37,7 @@ namespace Render.Scenes.UIs
     private ActiveLevelMenu _activeLevelMenu;
     private OptionsMenu _optionsMenu;
     private GameUIBehavior _gameUIBehavior;
-    private PointToPointOverTime _flyoutPointToPoint;
+    private PointToPointOverTime _flyInPointToPoint;
     private HotkeyReminder _undoButtonHotkeyReminder;
     private HotkeyReminder _resetButtonHotkeyReminder;
     private HotkeyReminder _warkButtonHotkeyReminder;
@@ -112,8 +112,8 @@ namespace Render.Scenes.UIs
 
         if (_gameUIBehavior == GameUIBehavior.FlyIn)
         {
-          _flyoutPointToPoint = new PointToPointOverTime();
-          _flyoutPointToPoint.Completed += _flyoutPointToPoint_Completed;
+          _flyInPointToPoint = new PointToPointOverTime();
+          _flyInPointToPoint.Completed += _flyInPointToPoint_Completed;
 
           // The buttons start one scene width off screen, reset on the left and undo on the right.
           // Update then moves them back to 0.
@@ -130,12 +130,12 @@ namespace Render.Scenes.UIs
       this.MenuButton.HorizontalJustification = HorizontalJustification.Right;
       this.MenuButton.VerticalJustification = VerticalJustification.Top;
       this.MenuButton.Margin = RenderUtilities.TileQuarterSize;
-      this.MenuButton.Command = MenuButtonPresenter_Command;
+      this.MenuButton.Command = MenuButton_Command;
       this.MenuButton.Hotkey = Keys.Escape;
       this.MenuButton.HotButton = Buttons.Start;
       LayoutManager.CorePanel.AddChild(this.MenuButton);
 
-      PlayerController.Instance.InputCharacterChanged += Instance_InputCharacterChanged;
+      PlayerController.Instance.InputCharacterChanged += PlayerController_InputCharacterChanged;
 
       _overlayPanel = new BasicPanel();
       _overlayPanel.VerticalJustification = VerticalJustification.Stretch;
@@ -205,7 +205,7 @@ namespace Render.Scenes.UIs
     /// The reminders wait for the fly-in to finish, so no hints appear beside buttons that are
     /// still off screen.
     /// </summary>
-    private void _flyoutPointToPoint_Completed(object sender, EventArgs e)
+    private void _flyInPointToPoint_Completed(object sender, EventArgs e)
     {
       for (int i = 0; i < _hotkeyReminders.Count; i++)
         _hotkeyReminders[i].ShowReminders();
@@ -260,18 +260,18 @@ namespace Render.Scenes.UIs
     {
       // The buttons move only while the flight is running. After it completes, their final
       // translations are left in place.
-      if (_flyoutPointToPoint != null && _flyoutPointToPoint.IsCompleted == false)
+      if (_flyInPointToPoint != null && _flyInPointToPoint.IsCompleted == false)
       {
-        _flyoutPointToPoint.Update(gameTime);
+        _flyInPointToPoint.Update(gameTime);
 
-        this.ResetButton.Translation = _flyoutPointToPoint.CurrentLocation;
+        this.ResetButton.Translation = _flyInPointToPoint.CurrentLocation;
         // The undo and Wark buttons use the negated X of the reset button, so they mirror it from
         // the right edge. With SceneWidth 800 at the halfway point, reset sits at X -400 while
         // undo sits at X +400, and both reach 0 together.
-        this.UndoButton.Translation = new Point(- _flyoutPointToPoint.CurrentLocation.X, RenderUtilities.CurrentEnvironment.YClipped);
+        this.UndoButton.Translation = new Point(- _flyInPointToPoint.CurrentLocation.X, RenderUtilities.CurrentEnvironment.YClipped);
 
         if (WarkButton != null)
-          WarkButton.Translation = new Point(- _flyoutPointToPoint.CurrentLocation.X, 0);
+          WarkButton.Translation = new Point(- _flyInPointToPoint.CurrentLocation.X, 0);
       }
     }
 
@@ -293,7 +293,7 @@ namespace Render.Scenes.UIs
       }
     }
 
-    private void Instance_InputCharacterChanged(object sender, EventArgs e)
+    private void PlayerController_InputCharacterChanged(object sender, EventArgs e)
     {
       if (WarkButton == null)
         return;
@@ -404,7 +404,7 @@ namespace Render.Scenes.UIs
     /// Reminders are suppressed as well as hidden, so nothing shows them while the overlay is up.
     /// CloseMenu clears the suppression and adds back the buttons removed here.
     /// </summary>
-    private void MenuButtonPresenter_Command()
+    private void MenuButton_Command()
     {
       for (int i = 0; i < _hotkeyReminders.Count; i++)
       {
@@ -427,7 +427,7 @@ namespace Render.Scenes.UIs
 
     private void FlyUIIn()
     {
-      _flyoutPointToPoint.Start(_flyoutTime, new Point(- RenderUtilities.CurrentEnvironment.SceneWidth, 0), Point.Zero, ValueOverTimeMovementType.Go, 2);
+      _flyInPointToPoint.Start(_flyInTime, new Point(- RenderUtilities.CurrentEnvironment.SceneWidth, 0), Point.Zero, ValueOverTimeMovementType.Go, 2);
       // Switching to Show makes this a one-time animation. Later ShowInterface calls skip the
       // flight and show the hotkey reminders straight away. The animator itself stays non-null, so
       // Update relies on IsCompleted to stop moving the buttons.
@@ -452,10 +452,10 @@ namespace Render.Scenes.UIs
     {
       if (disposing)
       {
-        if (_flyoutPointToPoint != null)
+        if (_flyInPointToPoint != null)
         {
-          _flyoutPointToPoint.Completed -= _flyoutPointToPoint_Completed;
-          _flyoutPointToPoint = null;
+          _flyInPointToPoint.Completed -= _flyInPointToPoint_Completed;
+          _flyInPointToPoint = null;
         }
 
         if (_resetButtonHotkeyReminder != null)
@@ -520,7 +520,7 @@ namespace Render.Scenes.UIs
 
         // PlayerController is a singleton that outlives this UI. Without unsubscribing, it would
         // keep this instance reachable and call into disposed buttons.
-        PlayerController.Instance.InputCharacterChanged -= Instance_InputCharacterChanged;
+        PlayerController.Instance.InputCharacterChanged -= PlayerController_InputCharacterChanged;
         
         if (WimbleButton != null)
         {

@@ -172,7 +172,7 @@ namespace Render.Scenes.UIs
                 _exitButton.VerticalJustification = VerticalJustification.Top;
                 _exitButton.Margin = RenderUtilities.TileSize;
                 _exitButton.Command = () => ExitRequested?.Invoke(this, EventArgs.Empty);
-                GameSettings.Instance.ScreenModeChanged += Instance_ScreenModeChanged;
+                GameSettings.Instance.ScreenModeChanged += GameSettings_ScreenModeChanged;
 
                 SetExitButtonVisibility();
                 AddChild(_exitButton);
@@ -230,7 +230,7 @@ namespace Render.Scenes.UIs
             }
         }
 
-        private void Instance_ScreenModeChanged(object sender, EventArgs e)
+        private void GameSettings_ScreenModeChanged(object sender, EventArgs e)
         {
             SetExitButtonVisibility();
         }
@@ -404,7 +404,7 @@ namespace Render.Scenes.UIs
         {
             if (_exitButton != null)
             {
-                GameSettings.Instance.ScreenModeChanged -= Instance_ScreenModeChanged;
+                GameSettings.Instance.ScreenModeChanged -= GameSettings_ScreenModeChanged;
                 _exitButton.Dispose();
                 _exitButton = null;
             }

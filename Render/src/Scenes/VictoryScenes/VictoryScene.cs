@@ -33,8 +33,8 @@ namespace Render.Scenes.VictoryScenes
             this.ClearColor = this.LevelPainter.BackgroundColor;
 
             VictoryTransitionIn = new PointTileTransition();
-            VictoryTransitionIn.TransitionDrawingBegun += _victoryTransitionIn_TransitionDrawingBegun;
-            VictoryTransitionIn.TransitionDrawingFinished += VictoryTransitionIn_TransitionDrawingFinishing;
+            VictoryTransitionIn.TransitionDrawingBegun += VictoryTransitionIn_TransitionDrawingBegun;
+            VictoryTransitionIn.TransitionDrawingFinished += VictoryTransitionIn_TransitionDrawingFinished;
 
             LevelPixelOffset = new PointToPointOverTime();
             AlphaOverTime = new FloatOverTime(1);
@@ -104,14 +104,14 @@ namespace Render.Scenes.VictoryScenes
         /// <summary>
         /// Point clamp sampling keeps the tiled background pixel-sharp.
         /// </summary>
-        private void _victoryTransitionIn_TransitionDrawingBegun(object sender, EventArgs e)
+        private void VictoryTransitionIn_TransitionDrawingBegun(object sender, EventArgs e)
         {
             RenderUtilities.SpriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, null);
             _tileBackground.Draw();
             RenderUtilities.SpriteBatch.End();
         }
 
-        private void VictoryTransitionIn_TransitionDrawingFinishing(object sender, EventArgs e)
+        private void VictoryTransitionIn_TransitionDrawingFinished(object sender, EventArgs e)
         {
             RenderUtilities.SpriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, null, null, null);
             this.LevelPainter.Draw();
