@@ -78,7 +78,7 @@ namespace Render.Scenes
 
         public void TransitionOut()
         {
-            MusicFadeOutRequest.Raise(TimeSpan.FromSeconds(2.0));
+            MusicFadeOutRequest.Raise(GlobalTimeSpans.MusicFadeOutTime);
 
             var transition = new FadeTransition();
             StartTransition(transition, new TimeSpan(0, 0, 0, 0, 2000), TransitionKind.Out, Color.Black);

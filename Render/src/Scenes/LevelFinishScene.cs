@@ -68,8 +68,7 @@ namespace Render.Scenes
 
         private void LevelSelectionMenu_Closed(object sender, EventArgs e)
         {
-            var levelButtonSelector = ButtonNavigator.Instance;
-            levelButtonSelector.UnFocus(false);
+            ButtonNavigator.Instance.UnFocus(false);
             LevelSelectionMenu.HideCompletedStates();
             RequestNewScene(SceneType.MainMenu);
         }

@@ -75,11 +75,9 @@ namespace Render.Scenes
         {
             foreach (var paintable in _overlayMap.Values)
             {
-                var paintableBase = (PaintableBase)paintable;
+                paintable.Cue(new Cue(GameEvent.Idle));
 
-                paintableBase.Cue(new Cue(GameEvent.Idle));
-
-                paintableBase.VisualManager.ResetCurrentAnimation();
+                paintable.VisualManager.ResetCurrentAnimation();
             }
         }
 

@@ -193,8 +193,7 @@ namespace Render.Scenes.Cutscenes
             if (_montageCount == 3) {
                 // This needs a stone block on the map with X greater than 4. First throws if the
                 // scene-3 map has none.
-                var elementTowardPlayer = LevelPainter.Level.Elements.First(t => t.Category == GameObjectKind.StoneBlock && t.MapLocation.X > 4);
-                StoneBlock block = (StoneBlock)elementTowardPlayer;
+                StoneBlock block = (StoneBlock)LevelPainter.Level.Elements.First(t => t.Category == GameObjectKind.StoneBlock && t.MapLocation.X > 4);
                 ElementCommander blockCommander = new ElementCommander(block);
                 Director.AddCommander(blockCommander);
                 CreateTaltero("Green", block.MapLocation.Y - 2, block.MapLocation.X - 3);

@@ -422,7 +422,7 @@ namespace Render.Scenes.Cutscenes
         /// </summary>
         private void GaurdCaptainStart()
         {
-            MusicFadeOutRequest.Raise(TimeSpan.FromSeconds(2));
+            MusicFadeOutRequest.Raise(GlobalTimeSpans.MusicFadeOutTime);
             var red = (Actor)LevelPainter.PaintableCollection.Paintables.Where(t => t.Name == "RedTalteroNPC").First();
             _guardCaptain = CreateActor("Guard", LevelPainter.Level.SizeX, red.Element.MapLocation.Y - 1, Direction.East, null, false);
             var guardCommander = new ElementCommander(_guardCaptain.Element);

@@ -22,15 +22,13 @@ namespace Render.Scenes.LevelSelection
 		{
 			for (int i = 0; i < this.BonusLevels.Count; i++)
 			{
-				SelectableLevel selectableLevel = this.BonusLevels[i];
-				selectableLevel.Unlock();
+				this.BonusLevels[i].Unlock();
 			}
 		}
 
 		public void Unlock(int levelIndex)
 		{
-			SelectableLevel selectableLevel = this.Levels[levelIndex];
-			selectableLevel.Unlock();
+			this.Levels[levelIndex].Unlock();
 		}
 		private List<SelectableLevel> _levels;
 		private List<SelectableLevel> _bonusLevels;

@@ -90,9 +90,9 @@ namespace Render.Scenes.LevelSelection
 
         public void UnlockAll()
         {
-            for (int i = 0; i < 9; ++i)
+            for (int i = 0; i < LevelGroups.Count; ++i)
             {
-                for (int j = 0; j < 6; ++j)
+                for (int j = 0; j < LevelGroups[i].LevelCount; ++j)
                 {
                     LevelGroups[i].Levels[j].Unlock();
                     LevelGroups[i].Levels[j].Complete();
@@ -130,7 +130,7 @@ namespace Render.Scenes.LevelSelection
             int levelIndex = selectableLevel.LevelIndex;
             while(result == null || result.LevelState == LevelState.Disabled)
             {
-                if(groupIndex >= 9)
+                if(groupIndex >= LevelGroups.Count)
                 {
                     // Returning the input rather than null leaves IncrementCurrentLevel's
                     // CurrentLevel unchanged at the end of the map.

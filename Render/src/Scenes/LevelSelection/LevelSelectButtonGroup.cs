@@ -156,7 +156,7 @@ namespace Render.Scenes.LevelSelection
         /// </summary>
         public void PrepareForLevelChange()
         {
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < _levelButtons.Count; i++)
             {
                 _levelButtons[i].PrepareForLevelChange();
             }
@@ -164,7 +164,7 @@ namespace Render.Scenes.LevelSelection
 
         public void ShowCompletedStates()
         {
-            for (int i = 0; i < 9; i++)
+            for (int i = 0; i < _levelButtons.Count; i++)
             {
                 _levelButtons[i].ShowCompletedState();
             }
@@ -209,8 +209,8 @@ namespace Render.Scenes.LevelSelection
             {
                 // A regular level's index 0..5 maps row-major. For example, index 5 maps to x = 2,
                 // y = 1.
-                y = currentLevel.LevelIndex / 3;
-                x = currentLevel.LevelIndex % 3;
+                y = currentLevel.LevelIndex / _levelSelectGrid.Columns;
+                x = currentLevel.LevelIndex % _levelSelectGrid.Columns;
             }
 
             ButtonNavigationRegion.LastFocusedNavigationNode = _navigationNodes[x, y];

@@ -60,7 +60,7 @@ namespace Render.Scenes.Transitions
         /// </summary>
         private float GetRotation(bool isEven)
         {
-            double remainingTime = (double)this.TransitionTimeRemaining.TotalSeconds;
+            double remainingTime = this.TransitionTimeRemaining.TotalSeconds;
             if (isEven)
             {
                 // When isEven is true, the tile moves only in the first half: remaining time above

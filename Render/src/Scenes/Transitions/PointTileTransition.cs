@@ -76,7 +76,7 @@ namespace Render.Scenes.Transitions
                         int yPosition = y * RenderUtilities.TileSize - YRemainder;
 
                         RenderUtilities.SpriteBatch.Draw(
-                            (Texture2D)SourceTexture,
+                            SourceTexture,
                             new Rectangle(
                               xPosition,
                               yPosition,
@@ -101,7 +101,7 @@ namespace Render.Scenes.Transitions
                         int yOffset = y * RenderUtilities.TileSize + (RenderUtilities.TileSize - tileSize) / 2 - YRemainder;
 
                         RenderUtilities.SpriteBatch.Draw(
-                          (Texture2D)SourceTexture,
+                          SourceTexture,
                             new Rectangle(
                               xOffset,
                               yOffset,

@@ -91,8 +91,7 @@ namespace Render.Scenes.Transitions
 
 		private void PaintableObject_Expired(object sender, EventArgs e)
 		{
-			PaintableObject paintableObject = sender as PaintableObject;
-			this.RemovePaintableObject(paintableObject);
+			this.RemovePaintableObject(sender as PaintableObject);
 		}
 		private Color _colorToFadeTo;
 		private Color _levelSceneOriginalColor;

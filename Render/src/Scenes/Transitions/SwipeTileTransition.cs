@@ -24,7 +24,7 @@ namespace Render.Scenes.Transitions
             _oneQuarterTime = transitionTime.TotalSeconds * .25;
             // Acceleration chosen so a constant-accelerated slide covers the full width in three
             // quarters of the time: width = a t^2 / 2.
-            _acceleration = 2 * ((Texture2D)RenderTarget).Width / Math.Pow(_threeQuarterTime, 2);
+            _acceleration = 2 * RenderTarget.Width / Math.Pow(_threeQuarterTime, 2);
         }
 
         public override void Update(GameTime gameTime)
@@ -41,17 +41,17 @@ namespace Render.Scenes.Transitions
                 int yPosition = y * RenderUtilities.TileSize - YRemainder;
 
                 RenderUtilities.SpriteBatch.Draw(
-                     (Texture2D)SourceTexture,
+                     SourceTexture,
                     new Rectangle(
                       xPosition,
                       yPosition,
-                      ((Texture2D)RenderTarget).Width,
+                      RenderTarget.Width,
                       RenderUtilities.TileSize
                     ),
                     new Rectangle(
                       0,
                       y * RenderUtilities.TileSize - YRemainder,
-                      ((Texture2D)RenderTarget).Width,
+                      RenderTarget.Width,
                       RenderUtilities.TileSize
                     ),
                     Color.White

@@ -18,11 +18,11 @@ namespace Render.Scenes.Transitions
         public override void Start(RenderTarget2D sourceTexture, TimeSpan transitionTime, TransitionKind kind, Color transitionColor)
         {
             base.Start(sourceTexture, transitionTime, kind, transitionColor);
-            XTileCount = ((Texture2D)SourceTexture).Bounds.Width / RenderUtilities.TileSize;
-            YTileCount = ((Texture2D)SourceTexture).Bounds.Height / RenderUtilities.TileSize;
+            XTileCount = SourceTexture.Bounds.Width / RenderUtilities.TileSize;
+            YTileCount = SourceTexture.Bounds.Height / RenderUtilities.TileSize;
             // Horizontal offset is half the difference between texture width and map width,
             // reduced modulo TileSize and then flipped to TileSize minus that.
-            XRemainder = Math.Abs(( ((Texture2D)SourceTexture).Bounds.Width - RenderUtilities.CurrentEnvironment.MapWidth) / 2) % RenderUtilities.TileSize;
+            XRemainder = Math.Abs(( SourceTexture.Bounds.Width - RenderUtilities.CurrentEnvironment.MapWidth) / 2) % RenderUtilities.TileSize;
             XRemainder = RenderUtilities.TileSize - XRemainder;
 
             // After the flip XRemainder is between 1 and TileSize, so this always adds a column.
@@ -33,13 +33,13 @@ namespace Render.Scenes.Transitions
 
             // A further column is added when the shift plus the leftover width spills past one
             // tile.
-            if (XRemainder + ((Texture2D)SourceTexture).Bounds.Width % RenderUtilities.TileSize > RenderUtilities.TileSize)
+            if (XRemainder + SourceTexture.Bounds.Width % RenderUtilities.TileSize > RenderUtilities.TileSize)
             {
                 XTileCount++;
             }
 
             // Vertical offset is only the leftover height, with no map alignment.
-            YRemainder = ((Texture2D)SourceTexture).Bounds.Height % RenderUtilities.TileSize;
+            YRemainder = SourceTexture.Bounds.Height % RenderUtilities.TileSize;
 
             if (YRemainder > 0)
             {

@@ -65,7 +65,7 @@ namespace Render.Scenes.UIs
                 _skipButton.VerticalJustification = VerticalJustification.Center;
                 _skipButton.Command = () => { this.SkipRequested?.Invoke(this, EventArgs.Empty); };
                 _skipButtonContainer.Child = _skipButton;
-                ((_skipButton.Content as BackAndFrontPaintablePresenter).Foreground as LayoutElement).Translation =
+                (_skipButton.Content as BackAndFrontPaintablePresenter).Foreground.Translation =
                     new Point(RenderUtilities.TileQuarterSize/2, 0);
             }
 

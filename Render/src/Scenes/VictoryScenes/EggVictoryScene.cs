@@ -73,17 +73,12 @@ namespace Render.Scenes.VictoryScenes
                 // dereferences below.
                 var player = LevelPainter.Level.Elements.Where(t => t.Category == GalraLin.GameObjectKind.Veltatia).FirstOrDefault();
                 var egg = LevelPainter.Level.Elements.Where(t => t.Category == GalraLin.GameObjectKind.Egg).FirstOrDefault();
-                var finalPixelOffset = LevelPainter.PixelOffset;
-
-
                 var centerPixelLocation = RenderUtilities.GetCenterPoint(new Rectangle(0,0,RenderUtilities.CurrentEnvironment.MapWidth,RenderUtilities.CurrentEnvironment.MapHeight));
 
                 var playerPixelLocation = RenderUtilities.GetPixelLocationFromTileLocation(player.MapLocation);
 
                 // Offset that moves the player's tile onto the map centre.
-                var subtracted = centerPixelLocation - playerPixelLocation;
-
-                finalPixelOffset = subtracted;
+                var finalPixelOffset = centerPixelLocation - playerPixelLocation;
 
                 // Shifts half a tile further depending on which side the egg is, so player and egg
                 // sit around the centre.
@@ -114,9 +109,8 @@ namespace Render.Scenes.VictoryScenes
         {
             PlayerController.Instance.AutoPilotCompleted -= _playerController_AutoPilotCompleted;
             
-            var veltatiaActor = LevelPainter.PaintableCollection.Find<VeltatiaActor>();
             // Puke returns how long its animation lasts, which sets when the egg is eaten.
-            _timeTilEaten = veltatiaActor.Puke();
+            _timeTilEaten = LevelPainter.PaintableCollection.Find<VeltatiaActor>().Puke();
             LevelPainter.PaintableCollection.Find<EggActor>().StartEat();
         }
 

@@ -89,7 +89,6 @@ namespace Render.Scenes.VictoryScenes
                     {
                         ElementCommander elementCommander = new ElementCommander(_players[i]);
                         Director.AddCommander(elementCommander);
-                        var tile = _players[i].VisualData;
                         elementCommander.Add(new ScriptedCommand(_timeBetweenExplosions, _players[i].Facing, CommandKind.Wait));
                         elementCommander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.None, CommandKind.Scream));
                     }
