@@ -85,8 +85,8 @@ namespace Layout
 
         public override void CheckMouse(ref bool isHandled, ref Point position)
         {
-            // Only the child is tested; the container itself never takes mouse input.
             if (!IsVisible) return;
+            // Only the child is tested; the container itself never takes mouse input.
             Child?.CheckMouse(ref isHandled, ref position);   
         }
 

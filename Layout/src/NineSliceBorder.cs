@@ -219,8 +219,8 @@ namespace Layout
 
         public override void CheckMouse(ref bool isHandled, ref Point position)
         {
-            // Only the content gets the mouse; the frame itself never handles it.
             if (!IsVisible) return;
+            // Only the content gets the mouse; the frame itself never handles it.
             Content?.CheckMouse(ref isHandled, ref position);
         }
         
