@@ -1,18 +1,24 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using FenraTro;
 using GalraLin;
 using GalraLin.Events;
 using GalraLin.Kinds;
+using GalraLin.Maps;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using VisualCore;
 using VisualCore.Animation;
 using VisualCore.Definitions;
 using VisualCore.Events;
+using VisualCore.Functions;
 using VisualCore.Particles;
 using VisualCore.Random;
+using World.Elements.Player;
+using World.Maps;
+using World.Undo;
 using Xunit;
 
 // The navigator, the input holders and the event aggregator are static.
@@ -295,7 +301,7 @@ namespace Layout.Tests
         }
 
         [Fact]
-        public void ParticlesSpawnFromADefinitionAndExpireAfterTheirLifetime()
+        public void ParticlesSpawnFromADefinitionAndExpireAfterTheirLifetimeOrOnRecycle()
         {
             Content.Display();
             var spark = new ParticleDefinition(ParticleKind.Static, new[] { Content.Animation(new Cue(GameEvent.Idle), 8, 8) }, SortLayer.Middle)
@@ -303,6 +309,12 @@ namespace Layout.Tests
                 Name = "Spark",
                 ParticleCount = new RandomInt(3),
                 LifeTime = new RandomTimeSpan(TimeSpan.FromSeconds(1)),
+                // A force of one tile a second eastward.
+                Force = new Vector3FunctionFactorySet(new ConstantFunctionFactory(1), FunctionFactory.ZeroFunctionFactory, FunctionFactory.ZeroFunctionFactory),
+                // Two repeats, which an undo cancels while they wait.
+                RepeatCount = new RandomInt(2),
+                TimeTilRepeat = new RandomTimeSpan(TimeSpan.FromSeconds(1)),
+                ParticleUndoBehavior = ParticleUndoBehavior.Expire,
             };
             Content.Definitions["Spark"] = spark;
             var target = new BasicPaintable("Target", VisualLayer.UI);
@@ -312,15 +324,41 @@ namespace Layout.Tests
             using var manager = new ParticleManager(VisualLayer.UI);
 
             target.VisualManager.CueParticle(spark, new Cue(GameEvent.Idle), target);
-            EventAggregator.Unsubscribe(collect);
+            UndoingEventArgs.Raise();
+            manager.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(3)));
 
             Assert.Equal(3, particles.Count);
             Assert.All(particles, p => Assert.Same(spark, p.Definition));
+            var first = particles.ToList();
             var half = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.6));
-            particles.ForEach(p => p.Update(half));
-            Assert.All(particles, p => Assert.True(p.IsActive && !p.IsExpired));
-            particles.ForEach(p => p.Update(half));
+            var start = first.Select(p => p.Position.X).ToList();
+            first.ForEach(p => p.Update(half));
+            Assert.All(first, p => Assert.True(p.IsActive && !p.IsExpired));
+            Assert.All(first.Zip(start), t => Assert.True(t.First.Position.X > t.Second));
+
+            // The first three expire by their lifetime, a second cue's three by a recycle.
+            target.VisualManager.CueParticle(spark, new Cue(GameEvent.Idle), target);
+            EventAggregator.Unsubscribe(collect);
+            Assert.Equal(6, particles.Count);
+            first.ForEach(p => p.Update(half));
+            Assert.All(first, p => Assert.True(p.IsExpired));
+            manager.Recycle();
             Assert.All(particles, p => Assert.True(p.IsExpired));
+        }
+
+        [Fact]
+        public void RandomTilesOfAParityStayOnTheMapWithThatParity()
+        {
+            var mapData = new MapData();
+            mapData.FromXElement(XElement.Parse("<MapData TilesetName='Test'><Tiles/><Elements/><Flows/></MapData>"));
+            using var level = new Level(new LevelDefinition(mapData, 4, 4), PlayerController.Instance, PreferredCharacter.Wark, LevelGoal.Egg);
+            var random = new RandomTile(level);
+            for (int i = 0; i < 100; i++)
+            {
+                Point odd = random.GetTile(Oddity.Odd), even = random.GetTile(Oddity.Even);
+                Assert.True(odd.Y < 4 && (odd.X + odd.Y) % 2 == 1, $"odd {odd}");
+                Assert.True((even.X + even.Y) % 2 == 0, $"even {even}");
+            }
         }
     }
 }

@@ -129,6 +129,8 @@ namespace VisualCore.Particles
             {
                 Position = PositionFunctionSet.Apply(Position, gameTime);
             }
+            // The force function set works on the momentum that base.Update then moves by.
+            Momentum = _force.Apply(Momentum, gameTime);
 
             base.Update(gameTime);
             if (AngleTowardsMomentum)

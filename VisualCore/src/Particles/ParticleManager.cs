@@ -53,7 +53,8 @@ namespace VisualCore.Particles
 
 		public void Recycle()
 		{
-			for (int a = 0; a < _particles.Count; a++)
+			// Backwards, since each expiring particle leaves the list through Particle_Expired.
+			for (int a = _particles.Count - 1; a >= 0; a--)
 			{
 				if(!_particles[a].IsExpired)
 					_particles[a].Expire();
@@ -149,9 +150,8 @@ namespace VisualCore.Particles
 			{
 				_livingDelayedParticleActivations[a].Update(gameTime);
 			}
-			// Activations that fired, or that Undoing cancelled, are only collected in the
-			// activated list. They leave the living list here, after the update loop, so that list
-			// is never changed while indexed.
+			// Activations that fired are only collected in the activated list. They leave the
+			// living list here, after the update loop, so that list is never changed while indexed.
 			for (int a = 0; a < _activatedDelayedParticleActivations.Count; a++)
 			{
 				_livingDelayedParticleActivations.Remove(_activatedDelayedParticleActivations[a]);
@@ -163,13 +163,14 @@ namespace VisualCore.Particles
 
 		private void Undoing(UndoingEventArgs e)
 		{
-			for (int a = 0; a < _livingDelayedParticleActivations.Count; a++)
+			for (int a = _livingDelayedParticleActivations.Count - 1; a >= 0; a--)
 			{
-				// Waiting repeats are not removed here; the next Update moves them to the dead
-				// pool.
+				// Waiting repeats leave the living list here, so the next Update can't fire them,
+				// and go to the dead pool once.
 				if(_livingDelayedParticleActivations[a].ParticleDefiniton.ParticleUndoBehavior == ParticleUndoBehavior.Expire)
 				{
-					_activatedDelayedParticleActivations.Add(_livingDelayedParticleActivations[a]);
+					_deadDelayedParticleActivations.Add(_livingDelayedParticleActivations[a]);
+					_livingDelayedParticleActivations.RemoveAt(a);
 				}
 			}
 		}

@@ -40,11 +40,12 @@ namespace VisualCore.Random
             }
             else if (oddity == Oddity.Odd)
             {
-                // Draws an odd index; on odd rows of an even-width level it is shifted by one.
+                // Draws an odd index; on odd rows of an even-width level it is shifted back by one,
+                // which keeps it in its row.
                 int Value = RandomUtilities.Random.Next(_halfUpperBound) * 2 + 1;
                 if (_isEvenWidth && (Value / _level.SizeX) % 2 != 0)
                 {
-                    Value++;
+                    Value--;
                 }
                 return Value;
             }
@@ -53,7 +54,7 @@ namespace VisualCore.Random
                 int Value = RandomUtilities.Random.Next(_halfUpperBound) * 2;
                 if (_isEvenWidth && (Value / _level.SizeX) % 2 != 0)
                 {
-                    Value--;
+                    Value++;
                 }
                 return Value;
             }
