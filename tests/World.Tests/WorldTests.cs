@@ -138,6 +138,9 @@ namespace World.Tests
             Assert.Equal(SurfaceStatus.Submerged, Wark.SurfaceStatus);
             Assert.False(Wark.IsDestroyed);
 
+            // A tile made with its flow is liquid from the start.
+            Assert.True(new Tile(0, 0, FlowType.Water).TileProperties.IsLiquid);
+
             Load(E("Veltatia", 2, 4, name: "Wark"), F("Lava", 3, 4));
             Walk(Direction.East);
             Assert.True(Wark.IsDestroyed);
@@ -302,6 +305,7 @@ namespace World.Tests
             director.AddCommander(commander);
             commander.Walk(Direction.East);
             commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.South, CommandKind.HappyMove));
+            commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.North, CommandKind.Panic));
             commander.Add(new ScriptedCommand(TimeSpan.Zero, Direction.West, CommandKind.Look));
             for (int i = 0; i < 120; i++)
             {

@@ -72,15 +72,15 @@ namespace World.Maps
             _elements = new List<Element>();
             Elements = new ReadOnlyCollection<Element>(_elements);
 
+            // Created before FlowType is set, since a flow other than None recomputes the tile and
+            // raises these events.
+            PrioritizedTileUpdated = new PrioritizedEvent<EventArgs>(this);
+            PrioritizedElementFinishedMovingToTile = new PrioritizedEvent<EventArgs>(this);
+
             // Goes through the property setter; since the default FlowType differs from None only
             // if the enum says so, the first recompute may be skipped here, which is harmless
             // because TileProperties starts all false.
             FlowType = flowType;
-
-            // Created after FlowType is set, so the first UpdateTileStates from the constructor
-            // relies on the null-conditional TileUpdated and must not touch these events.
-            PrioritizedTileUpdated = new PrioritizedEvent<EventArgs>(this);
-            PrioritizedElementFinishedMovingToTile = new PrioritizedEvent<EventArgs>(this);
         }
         
         /// <summary>

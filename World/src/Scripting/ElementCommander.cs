@@ -96,10 +96,8 @@ namespace World.Scripting
             {
                 case CommandKind.Move:
                 case CommandKind.HappyMove:
-                case CommandKind.WorryHop:
                 case CommandKind.EatMove:
                 case CommandKind.ScreamMove:
-                case CommandKind.Panic:
                     // Each of these kinds turns the element and steps it one tile in the command's
                     // direction.
                     Element.Facing = command.Direction;
