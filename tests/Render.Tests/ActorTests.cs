@@ -3,12 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using FenraTro;
 using GalraLin;
+using GalraLin.Kinds;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Render.Actors;
 using Render.Ads;
 using Render.IOControllers;
 using Render.Scenes.Events;
 using Render.Scenes.LevelSelection;
+using VisualCore;
+using VisualCore.Animation;
+using VisualCore.Definitions;
+using World.Elements.Enemies;
 using World.Elements.Player;
 using World.Maps;
 using Xunit;
@@ -101,6 +107,25 @@ namespace Render.Tests
             {
                 AdDisplayController.Instance.SetupAdController(new NoAdsController());
             }
+        }
+
+        [Fact]
+        public void ASnapTrapResetsOnceAfterItsSnapAndThenRests()
+        {
+            var frame = new AnimationFrame(new AnimationFrameSource(null, new Rectangle(0, 0, 8, 8)), TimeSpan.FromSeconds(0.1));
+            var animations = new[] { GameEvent.SnapTrapped, GameEvent.Unsnap }.Select(kind =>
+                new AnimationDefinition(new Cue(kind), Direction.None, AnimationBehavior.Once, AnimationUndoStateBehavior.Ignore, new[] { frame }));
+            using var trap = new SnapTrap();
+            using var actor = new SnapTrapActor(trap);
+            actor.LoadFromDefinition(new VisualDefinition(animations, SortLayer.Middle));
+
+            actor.Cue(new Cue(GameEvent.SnapTrapped), true);
+            for (int i = 0; i < 5; i++)
+            {
+                actor.VisualManager.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.1)));
+            }
+            Assert.Equal(GameEvent.Unsnap, actor.VisualManager.CurrentAnimation.Definition.Cue.Category);
+            Assert.False(actor.VisualManager.CurrentAnimation.IsStarted);
         }
 
         [Fact]

@@ -42,13 +42,13 @@ namespace Render.Actors
         {
             base.OnAnimationEnded(e);
 
-            // Snap animations loop into their Unsnap animation, so the trap keeps resetting after
-            // each snap.
-            if (e.Cue.Category == GameEvent.SnapTrapped || e.Cue.Category == GameEvent.Unsnap)
+            // Snap animations go on into their Unsnap animation once, so the trap resets after
+            // each snap and then rests.
+            if (e.Cue.Category == GameEvent.SnapTrapped)
             {
                 this.Cue(new Cue(GameEvent.Unsnap), true);
             }
-            else if (e.Cue.Category == GameEvent.SnapBig || e.Cue.Category == GameEvent.UnsnapBig)
+            else if (e.Cue.Category == GameEvent.SnapBig)
             {
                 this.Cue(new Cue(GameEvent.UnsnapBig), true);
             }

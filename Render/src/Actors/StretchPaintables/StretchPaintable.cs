@@ -65,7 +65,7 @@ namespace Render.Actors.StretchPaintables
     public override void OnInitialized()
     {
       base.OnInitialized();
-      // Stretching runs horizontally only.
+      // Fills its rectangle, so Length stretches the sprite along either axis.
       WarpingOptions.Stretch = Stretch.Fill;
     }
 

@@ -67,14 +67,14 @@ namespace Render.Scenes.Layout
 
         private void PaintableAdded(VisualCore.Events.PaintableCollectionObjectCreatedEventArgs paintableObjectAddedEventArgs)
         {
-            // Paintables on other layers are ignored. A paintable that is not a PaintableObject is
-            // added as null.
-            if (paintableObjectAddedEventArgs.Paintable.VisualLayer != VisualLayer.UI)
+            // Paintables on other layers, and those that are not a PaintableObject, are ignored.
+            if (paintableObjectAddedEventArgs.Paintable.VisualLayer != VisualLayer.UI
+                || !(paintableObjectAddedEventArgs.Paintable is PaintableObject paintableObject))
             {
                 return;
             }
 
-            _paintables.Add(paintableObjectAddedEventArgs.Paintable as PaintableObject);
+            _paintables.Add(paintableObject);
         }
 
         protected override void Dispose(bool disposing)
